@@ -1,0 +1,22 @@
+using BelriTra;
+using PrineFen.Foundation;
+using UnityEngine;
+using BelriTraCommon;
+
+namespace BelriTra
+{
+  public sealed class InitialPhase : GamePhase
+  {
+    protected override void OnActivate(bool firstActivate)
+    {
+      base.OnActivate(firstActivate);
+
+      if (firstActivate)
+      {
+        // Logs the outcome that was restored, then moves straight to betting.
+        AppTools.Console.Log(this, "Initial slot position: {0}", LastOutcome);
+        StateManager.SetState<BetPhase>();
+      }
+    }
+  }
+}

@@ -1,0 +1,18 @@
+namespace BelriTra
+{
+    /// <summary>
+    /// Available user login methods.
+    /// </summary>
+    public enum UserLoginType
+    {
+        /// <summary>
+        /// Facebook.
+        /// </summary>
+        Facebook,
+        
+        /// <summary>
+        /// Guest user.
+        /// </summary>
+        Guest
+    }
+}

@@ -1,0 +1,29 @@
+namespace PrineFen.Foundation
+{
+	/// <summary>
+	/// Specifies popup types.
+	/// </summary>
+	public enum PopupTypeId
+	{
+		/// <summary>
+		/// Custom popup.
+		/// </summary>
+		Dialog,
+		/// <summary>
+		/// Popup with cancelation functionality.
+		/// </summary>
+		WaitBox,
+		/// <summary>
+		/// Popup that displays message text.
+		/// </summary>
+		MessageBox,
+		/// <summary>
+		/// Popup with confirmation functionality.
+		/// </summary>
+		ConfirmationBox,
+		/// <summary>
+		/// Notification that will be hidden after timeout.
+		/// </summary>
+		Notification
+	}
+}

@@ -1,0 +1,105 @@
+using System.IO;
+
+namespace PrineFen.Foundation.Serialization
+{
+    /// <summary>
+    /// Writes a data tree as compact JSON text, with no whitespace between tokens, by recursing
+    /// into arrays and keyed objects.
+    /// </summary>
+    internal static class JsonHelpers
+    {
+        /// <summary>
+        /// Null nodes become the literal null, value nodes become strings or bare scalars, arrays
+        /// become [...], and anything else is written as an object {...}.
+        /// </summary>
+        public static void Serialize(IDataNode node, TextWriter stream)
+        {
+            if (node.IsNull) { stream.Write("null"); }
+            else if (node.IsValue)
+            {
+                // Only string-typed values are quoted and escaped; every other type is written
+                // bare using the writer's format provider, so numbers follow that culture's
+                // separators.
+                if (node.Value.GetTypeCode() == System.TypeCode.String)
+                {
+                    // The writer's FormatProvider is used so that the text matches whatever
+                    // culture the TextWriter was created with.
+                    string text = ((System.IConvertible)node.Value).ToString(stream.FormatProvider);
+                    stream.Write('"');
+                    for (int index = 0; index < text.Length; index++)
+                    {
+                        // Only these seven characters are escaped; every other character,
+                        // including other control characters below 0x20, is copied through as is.
+                        switch (text[index])
+                        {
+                            case '\t':
+                                stream.Write("\\t");
+                                break;
+                            case '\r':
+                                stream.Write("\\r");
+                                break;
+                            case '\n':
+                                stream.Write("\\n");
+                                break;
+                            case '\b':
+                                stream.Write("\\b");
+                                break;
+                            case '\f':
+                                stream.Write("\\f");
+                                break;
+                            case '"':
+                                stream.Write("\\\"");
+                                break;
+                            case '\\':
+                                stream.Write("\\\\");
+                                break;
+                            default:
+                                stream.Write(text[index]);
+                                break;
+                        }
+                    }
+                    stream.Write('"');
+                }
+                else { stream.Write(((System.IConvertible)node.Value).ToString(stream.FormatProvider)); }
+            }
+            else if (node.IsArray)
+            {
+                // The flag marks the first element so that commas go only between elements. For
+                // example, three children give [a,b,c].
+                bool flag = true;
+                stream.Write('[');
+                foreach (IDataNode childNode in node)
+                {
+                    if (flag) { flag = false; }
+                    else { stream.Write(','); }
+                    Serialize(childNode, stream);
+                }
+                stream.Write(']');
+            }
+            else
+            {
+                bool flag = true;
+                stream.Write('{');
+                foreach (IDataNode childNode in node)
+                {
+                    // Children with a null or empty name are dropped from object output. The comma
+                    // flag is only cleared by a written member, so skipped children leave no stray
+                    // commas.
+                    if (!string.IsNullOrEmpty(childNode.Name))
+                    {
+                        if (flag) { flag = false; }
+                        else { stream.Write(','); }
+                        stream.Write('"');
+                        // Member names are written between quotes without the escaping applied to
+                        // string values.
+                        stream.Write(childNode.Name);
+                        stream.Write('"');
+                        stream.Write(':');
+                        Serialize(childNode, stream);
+                    }
+                }
+                stream.Write('}');
+            }
+        }
+    }
+}

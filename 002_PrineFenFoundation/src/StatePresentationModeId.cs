@@ -1,0 +1,21 @@
+namespace PrineFen.Foundation
+{
+	/// <summary>
+	/// Specifies how to display the state.
+	/// </summary>
+	public enum StatePresentationModeId
+	{
+		/// <summary>
+		/// Display state exclusive  on the whole screen.
+		/// </summary>
+		Exclusive,
+		/// <summary>
+		/// Display state as modal popup.
+		/// </summary>
+		ModalPopup,
+		/// <summary>
+		/// Display state as popover.
+		/// </summary>
+		Popover
+	}
+}

@@ -1,0 +1,13 @@
+namespace BelriTra
+{
+	public interface ISlotWheelVisualConfig
+	{
+		float AccelerationTime { get; }
+
+		float SpinTime { get; }
+		
+		float SpinSpeed { get; }
+
+		float StopTime { get; }
+	}
+}

@@ -16,6 +16,10 @@ namespace PrineFen.Foundation
         Pending,     // operation started and in progress
         Success,     // operation completed with success
         Failure,     // operation completed with error
+        Undefined = Initialized,
+        NotStarted = Initialized,
+        Running = Pending,
+        Failed = Failure,
     }
 
     public enum FolderId
@@ -52,13 +56,6 @@ namespace PrineFen.Foundation
         Cancelled,                  // The gesture recognizer cannot fulfill the gesture due to some system event being triggered.
     }
 
-    public enum StatePresentationModeId
-    {
-        Scrollable, // State is scrollable to other states
-        Freezable,  // State is freezed when pushing other states
-        Hidden,     // State is not visible when another state is pushed
-    }
-
     public enum PopupMessageTypeId
     {
         Default,
@@ -67,6 +64,7 @@ namespace PrineFen.Foundation
         Error,
         Information,
         Question,
+        Ok = Default, // a message with an OK button only
     }
 
     public enum PopupCommandId
@@ -76,6 +74,8 @@ namespace PrineFen.Foundation
         Cancel,
         Yes,
         No,
+        OkPressed = Ok,
+        YesReply = Ok, // the message box's OK button is the confirmation box's Yes
     }
 
     #endregion
@@ -217,10 +217,6 @@ namespace PrineFen.Foundation
     }
 
     // Recognizes tap gestures.
-    public interface ITapGestureRecognizer : IGestureRecognizer
-    {
-    }
-
     // Recognizes touch-and-hold gestures.
     public interface ILongPressGestureRecognizer : IGestureRecognizer
     {
@@ -282,6 +278,30 @@ namespace PrineFen.Foundation
     public interface INamedContext
     {
         string Name { get; }
+    }
+
+    // Marker base of every service manager the application registers.
+    public interface IServiceManager
+    {
+    }
+
+    // The handle of a pushed state: completes when the state has been pushed.
+    public interface IAppStateHandle : IAsyncOperation
+    {
+    }
+
+    public interface IAsyncOperationControllable : IAsyncOperation, IAsyncOperationController
+    {
+    }
+
+    // The view of a state: the behaviour in the state's scene that the state controls.
+    public interface IAppView
+    {
+    }
+
+    public interface IAppViewController
+    {
+        IAppView View { get; }
     }
 
     public interface IPopupController : IDisposable

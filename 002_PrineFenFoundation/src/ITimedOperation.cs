@@ -29,4 +29,11 @@ namespace PrineFen.Foundation
 		/// </summary>
 		void ResetTimer();
 	}
+
+	/// <summary>
+	/// A timed operation whose async operation gives a result of type T.
+	/// </summary>
+	public interface ITimedOperation<T> : ITimedOperation
+	{
+	}
 }

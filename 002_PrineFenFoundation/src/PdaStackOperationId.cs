@@ -20,6 +20,10 @@ namespace PrineFen.Foundation
 		/// <summary>
 		/// Pops all states from the stack.
 		/// </summary>
-		PopAll
+		PopAll,
+		/// <summary>
+		/// Starts a state in place of the current one (a Set), with the fade transition.
+		/// </summary>
+		Start = Set,
 	}
 }

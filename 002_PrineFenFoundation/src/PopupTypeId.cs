@@ -24,6 +24,10 @@ namespace PrineFen.Foundation
 		/// <summary>
 		/// Notification that will be hidden after timeout.
 		/// </summary>
-		Notification
+		Notification,
+		Wait = WaitBox,
+		Message = MessageBox,
+		Confirmation = ConfirmationBox,
+		Question = ConfirmationBox, // a question box is the confirmation box
 	}
 }

@@ -16,6 +16,14 @@ namespace PrineFen.Foundation
 		/// <summary>
 		/// Display state as popover.
 		/// </summary>
-		Popover
+		Popover,
+		// Full-screen states make their level scene active and hide the states below.
+		Default = Exclusive,
+		Normal = Exclusive,
+		Full = Exclusive,
+		ShowExclusive = Exclusive,
+		// Popups and dialogs leave the active scene alone.
+		Popup = ModalPopup,
+		Dialog = ModalPopup,
 	}
 }

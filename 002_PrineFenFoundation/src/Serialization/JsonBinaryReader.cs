@@ -8,5 +8,11 @@ namespace PrineFen.Foundation.Serialization
         public JsonBinaryReader()
         {
         }
+
+        // The bytes are the document's UTF-8 text.
+        public IDataNode Read(System.IO.BinaryReader stream)
+        {
+            return new JsonTextReader().Read(new System.IO.StreamReader(stream.BaseStream, System.Text.Encoding.UTF8));
+        }
     }
 }

@@ -1,0 +1,6 @@
+namespace BelriTra
+{
+	public interface ISlotScatterWinCollection : ISlotPayruleCollection<ISlotScatterWin>
+	{
+	}
+}

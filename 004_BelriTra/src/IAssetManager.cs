@@ -26,7 +26,10 @@ namespace BelriTra
     {
         Default,
         High,
-        Low
+        Low,
+        Medium,
+        Extra,
+        Max = Extra
     }
 
     internal struct BonusCreditsData

@@ -24,6 +24,8 @@ namespace BelriTra
     public enum MiniGameTypeId
     {
         Default,
-        Placeholder
+        Placeholder,
+        BuzzBuzzBuzz,
+        Slot = Default
     }
 }

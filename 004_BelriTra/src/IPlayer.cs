@@ -139,7 +139,13 @@ namespace BelriTra
         Spin,
         Win,
         TournamentReward,
-        Purchase
+        Purchase,
+        Denom,
+        PromotionalRewards = Bonus,
+        GameSpin = Spin,
+        Payout = Win,
+        LevelUpAward = LevelUp,
+        TournamentPayout = TournamentReward
     }
 
     /// <summary>

@@ -49,5 +49,10 @@ namespace BelriTra
 		ISlotPaytable Paytable { get; }
 
 		ISlotSymbolCollection Symbols { get; }
+
+		/// <summary>
+		/// The config is its own visual config.
+		/// </summary>
+		ISlotVisualConfig VisualConfig => this;
 	}
 }

@@ -14,7 +14,12 @@ namespace BelriTra
 		RespinTriggered,
 		RespinLimitTriggered,
 		RespinComplete,
-		RespinCompleteWin
+		RespinCompleteWin,
+
+		FreeSpinsCompleted = FreeSpinsCompleteWin,
+		FreeSpinsNoWin = FreeSpinsComplete,
+		RespinCompleted = RespinCompleteWin,
+		RespinNoWin = RespinComplete
 	}
 	
 	public enum SlotFeatureId

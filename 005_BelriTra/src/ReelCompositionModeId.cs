@@ -6,6 +6,7 @@ namespace BelriTra
 		/// Wide sets reels out in a wide layout.
 		/// </summary>
 		Default = 0,
-		Wide
+		Wide,
+		ThreeReelsView
 	}
 }

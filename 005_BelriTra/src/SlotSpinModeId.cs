@@ -7,6 +7,11 @@ namespace BelriTra
 		/// </summary>
 		Default = 0,
 		Respin,
-		FreeSpin
+		FreeSpin,
+		ClassicBonus,
+		FreeSpinRespin,
+		Basic = Default,
+		Normal = Default,
+		Bonus = FreeSpin
 	}
 }

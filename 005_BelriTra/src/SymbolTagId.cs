@@ -9,6 +9,12 @@ namespace BelriTra
 		NudgeUp,
 		NudgeDown,
 		VariableWild,
-		VariableWildSimple
+		VariableWildSimple,
+		Bonus,
+		Helper,
+		Transient,
+		ReelsSpinGreyBackground,
+		Up = NudgeUp,
+		Down = NudgeDown
 	}
 }

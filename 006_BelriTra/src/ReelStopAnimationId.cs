@@ -26,5 +26,16 @@ namespace BelriTra
         /// Same bits as Anticipation | BonusWin, giving 0x301.
         /// </summary>
         AnticipationBonusWin = Anticipation | (1 << 8) | (1 << 9),
+
+        // The names AnticipationPhase picks, by the look each one stands for.
+        None = Default,
+        Stop = Tease,
+        StopNormal = Tease,
+        StopBonus = TeaseSpecial,
+        StopBonusNormal = TeaseSpecial,
+        NoTease = Anticipation,
+        StopSymbolLate = AnticipationWin,
+        StopBonusSymbolLate = AnticipationBonusWin,
+        StopBonusLateSlow = AnticipationBonusWin,
     }
 }

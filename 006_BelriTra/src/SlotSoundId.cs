@@ -38,6 +38,12 @@ namespace BelriTra
         BonusWheelEnding_03,   // needed
         BonusWheelEnding_04,   // needed
 
-        BonusWheelSpin         // needed
+        BonusWheelSpin,        // needed
+
+        FreeSpinsTriggered,
+        SpinButtonPressed,
+        WheelSpinStart,
+        // Tease1 + n is played for the n-th tease, so these stay consecutive.
+        Tease1, Tease2, Tease3, Tease4, Tease5, Tease6
     }
 }

@@ -10,6 +10,13 @@ namespace BelriTra
         Background_TopLeft,
         Background_TopRight,
         Background_BottomLeft,
-        Background_BottomRight
+        Background_BottomRight,
+        EmpireStickersBg,
+        MayanPyramidBg,
+        EmpireStickers,
+        MayanPyramid,
+        CasinoSlotMachine,
+        StoreIcon,
+        StoreIconBg
     }
 }

@@ -10,5 +10,13 @@ namespace BelriTra
         Spin,
         FreeSpin,
         Respin,
+        FreeRespin,
+        ShowingResult,
+        HudStyle1,
+        Hidden,
+        Idle = Default,
+        // The reels spin: only spin (slam stop) and auto-spin stop stay pressable.
+        SpinStart = Spin,
+        Roll = Spin,
     }
 }

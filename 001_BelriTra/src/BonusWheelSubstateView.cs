@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using PrineFen.Foundation;
-using BelriTraCommon;
 
 namespace BelriTra
 {

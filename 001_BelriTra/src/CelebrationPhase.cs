@@ -1,7 +1,6 @@
 using System.Collections;
 using PrineFen.Foundation;
 using UnityEngine;
-using BelriTraCommon;
 
 namespace BelriTra
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using PrineFen.Foundation;
-using PrineFen.Foundation.Information;
 using PrineFen.Foundation.Unity;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using BelriTra;
 using PrineFen.Foundation;
 using UnityEngine;
-using BelriTraCommon;
 
 namespace BelriTra
 {
@@ -14,7 +13,7 @@ namespace BelriTra
       if (firstActivate)
       {
         // Logs the outcome that was restored, then moves straight to betting.
-        AppTools.Console.Log(this, "Initial slot position: {0}", LastOutcome);
+        AppTools.Console.Log(this, "Initial slot position: {0}", SlotGame.LastOutcome);
         StateManager.SetState<BetPhase>();
       }
     }

@@ -1,7 +1,6 @@
 using System.Collections;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
-using ServerApi;
 using UnityEngine;
 
 namespace BelriTra

@@ -2,7 +2,6 @@ using UnityEngine;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
 using System.Collections;
-using ServerApi;
 using System;
 
 namespace BelriTra

@@ -4,13 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
-using PrineFen.Foundation.Targets;
-using SyneRix.Templates.AsyncLibrary.StoreWrapper;
 using UnityEngine.UI;
 using System.Globalization;
-using SyneRix.Templates.Async.App;
-using SyneRix.Templates.Async.Tool;
-using PrineFen.Foundation.Collections;
 
 namespace BelriTra
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using PrineFen.Foundation;
-using PrineFen.Foundation.Information;
 using PrineFen.Foundation.Unity;
 
 namespace BelriTra

@@ -1,6 +1,5 @@
 using PrineFen.Foundation;
 using UnityEngine;
-using BelriTraCommon;
 
 namespace BelriTra
 {

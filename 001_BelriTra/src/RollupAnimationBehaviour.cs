@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using PrineFen.Foundation;
-using PrineFen.Foundation.Timers;
 using PrineFen.Foundation.Unity;
 using BelriTra;
 

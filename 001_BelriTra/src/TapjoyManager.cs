@@ -334,7 +334,7 @@ namespace BelriTra
 							Tapjoy.TrackEvent(_eventCategoryFirstTime, GameRoot.GetEventName(eventId), data.LoginType.ToString());
 						}
 
-						if (data.LoginType == LoginType.Facebook)
+						if (data.LoginType == UserLoginType.Facebook)
 							Tapjoy.AddUserTag("isfacebookuser");
 						else
 							Tapjoy.AddUserTag("isguest");

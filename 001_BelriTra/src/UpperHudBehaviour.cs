@@ -3,14 +3,8 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SyneRix.Templates.AsyncLibrary;
 using PrineFen.Foundation;
-using PrineFen.Foundation.Timers;
 using PrineFen.Foundation.Unity;
-using SyneRix.Templates.Async;
-using SyneRix.Templates.Async.App;
-using SyneRix.Templates.Async.Data;
-using SyneRix.Templates.Async.Tool;
 using BelriTra;
 
 namespace BelriTra
@@ -201,6 +195,11 @@ namespace BelriTra
         {
             get { return _gearButton; }
         }
+
+        /// <summary>
+        /// Whether the gear (settings) menu is open; its state sets it while it is on the stack.
+        /// </summary>
+        public bool GearMenuVisible { get; set; }
 
         public Button GiftButton
         {

@@ -28,6 +28,16 @@ namespace PrineFen.Foundation.Unity
         /// in development mode to allow working with Unity IDE. It should be activated when
         /// building release version or in production.
         /// </summary>
-        EnableMultipleInstances = 4
+        EnableMultipleInstances = 4,
+
+        /// <summary>
+        /// The state pushes states under a HUD of its own.
+        /// </summary>
+        PushingHud = 8,
+
+        /// <summary>
+        /// The scheduler keeps running while the state is shown.
+        /// </summary>
+        SchedulerEnabled = 16
     }
 }

@@ -228,4 +228,46 @@ namespace PrineFen.Foundation.Unity {
         _musicSource.enabled = enabled;
     }
   }
+
+  /// <summary>
+  /// A clip's source made by the audio manager; Play goes through the manager, so the sound switch
+  /// applies. It counts as completed while it is not playing.
+  /// </summary>
+  internal class UnityAudioSource : MonoBehaviour, IUnityAudioSource {
+
+    private AudioSource _source;
+    private UnityAudioManager _manager;
+    private WaitUntil _handle;
+
+
+    internal void Initialize(AudioSource source, UnityAudioManager manager) {
+      _source = source;
+      _manager = manager;
+      _handle = new WaitUntil(() => IsCompleted);
+    }
+
+    public AudioClip Clip { get { return _source.clip; } }
+
+    public bool Loop { get { return _source.loop; } set { _source.loop = value; } }
+
+    public float Phase { get { return _source.time; } set { _source.time = value; } }
+
+    public float Volume { get { return _source.volume; } set { _source.volume = value; } }
+
+    public void Play() {
+      _manager.PlaySound(_source, true);
+    }
+
+    public void Stop() {
+      _source.Stop();
+    }
+
+    public void Pause() {
+      _source.Pause();
+    }
+
+    public object WaitHandle { get { return _handle; } }
+
+    public bool IsCompleted { get { return !_source.isPlaying; } }
+  }
 }

@@ -1,4 +1,3 @@
-using BelriTra.Src.Private;
 using UnityEngine;
 
 namespace BelriTra

@@ -601,6 +601,85 @@ namespace BelriTra
         }
         #endregion
     }
+    internal abstract class ServerApiRequest : IServerRequest
+    {
+        #region IServerRequest implementation
+        public AsyncOperationStatusId Status { get; protected set; }
+        public string StatusText { get; protected set; }
+        public virtual float Progress
+        {
+            get { return IsCompleted ? 1 : 0; }
+        }
+        public bool IsCompleted
+        {
+            get { return Status == AsyncOperationStatusId.Success || Status == AsyncOperationStatusId.Failed; }
+        }
+        public bool IsCompletedSuccessfully
+        {
+            get { return Status == AsyncOperationStatusId.Success; }
+        }
+        public bool IsTransportError { get; protected set; }
+        public object WaitHandle
+        {
+            get { return _waitHandle; }
+        }
+        public string Name { get; private set; }
+        #endregion
+        #region Public members
+        public ServerApi ServerApi { get; private set; }
+        public string Url { get; private set; }
+        public Dictionary<string, string> Params { get; private set; }
+
+        public void AddParam(string name, string value)
+        {
+            Params[name] = value;
+        }
+        public void SetRequestHeader(string name, string value)
+        {
+            Headers[name] = value;
+        }
+        public void SetSuspended(bool suspended)
+        {
+            _suspended = suspended;
+        }
+        public IServerRequest Execute()
+        {
+            Status = AsyncOperationStatusId.Running;
+            ServerApi.StartCoroutine(ExecuteWhenResumed());
+            return this;
+        }
+        #endregion
+        #region Protected members
+        protected Dictionary<string, string> Headers { get; private set; }
+        protected abstract System.Collections.IEnumerator ExecuteInternal();
+        protected ServerApiRequest(ServerApi serverApi, string methodName, string url)
+        {
+            ServerApi = serverApi;
+            Name = methodName;
+            Url = url;
+            Params = new Dictionary<string, string>();
+            Headers = new Dictionary<string, string>();
+            StatusText = string.Empty;
+            _waitHandle = new WaitUntil(() => IsCompleted);
+        }
+        #endregion
+        #region Private members
+        private readonly object _waitHandle;
+        private volatile bool _suspended;
+        private System.Collections.IEnumerator ExecuteWhenResumed()
+        {
+            while (_suspended)
+            {
+                yield return null;
+            }
+            var routine = ExecuteInternal();
+            while (routine.MoveNext())
+            {
+                yield return routine.Current;
+            }
+        }
+        #endregion
+    }
     internal abstract class ServerApiRequest<T>: ServerApiRequest, IServerRequest<T> where T: class
     {
         #region IServerRequest implementation

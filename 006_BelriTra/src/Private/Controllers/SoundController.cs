@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using PrineFen.Foundation.Extensions;
-using PrineFen.Foundation.Logging;
 using PrineFen.Foundation.Unity;
 using UnityEngine;
-using Logger = PrineFen.Foundation.Logging.Logger;
 
 namespace BelriTra.Src.Private.Controllers
 {

@@ -1,0 +1,117 @@
+using System.Collections;
+using PrineFen.Foundation;
+using UnityEngine;
+
+namespace BelriTra
+{
+    /// <summary>
+    /// Splash screen at startup: opens the session, loads the configs, the lobby and shared
+    /// mini-game resources and the assets, then starts the game (GameRoot.StartGame goes on to
+    /// the login or the lobby).
+    /// </summary>
+    public sealed class LoadingState : RalteroState
+    {
+        private LoadingStateView _view;
+
+        /// <summary>
+        /// Seconds since the state was created; the splash stays at least SplashShowTimeout.
+        /// </summary>
+        private float _time;
+
+        public LoadingState()
+        {
+        }
+
+        protected override void OnLevelLoaded()
+        {
+            base.OnLevelLoaded();
+            _view = ContentManager.GetComponent<LoadingStateView>();
+        }
+
+        protected override void OnActivate(bool firstActivate)
+        {
+            base.OnActivate(firstActivate);
+
+            if (firstActivate)
+            {
+                StartCoroutine(Load());
+            }
+        }
+
+        private void Update()
+        {
+            _time += Time.deltaTime;
+        }
+
+        private IEnumerator Load()
+        {
+            IGameTools tools = GameRoot.Tools;
+            IGameInfo info = GameRoot.Info;
+            IServerApi serverApi = tools.ServerApi;
+
+            // A server that does not answer the session request leaves the game in off-line mode.
+            yield return serverApi.InitSession().WaitHandle;
+            if (!serverApi.IsServerOnline)
+            {
+                serverApi.SetOfflineMode();
+            }
+            SetProgress(0.25f);
+
+            LoadConfigsOperation configOp = new LoadConfigsOperation(serverApi, info, this);
+            yield return configOp.WaitHandle;
+            if (!configOp.IsCompletedSuccessfully)
+            {
+                AppTools.MessageBox(GameConstants.MsgAppLoadFailed);
+                yield break;
+            }
+            SetProgress(0.5f);
+
+            if (serverApi.IsServerOnline)
+            {
+                // Online the lobby graphics come as the shared asset bundles of the asset list.
+                LoadingLobbyAssetsOperation lobbyOp = new LoadingLobbyAssetsOperation(serverApi, info.AssetManager.GetSharedAssets(tools.AssetQuality));
+                lobbyOp.Start(this);
+                while (!lobbyOp.IsCompleted)
+                {
+                    SetProgress(0.5f + lobbyOp.Progress * 0.25f);
+                    yield return null;
+                }
+                if (!lobbyOp.IsCompletedSuccessfully)
+                {
+                    AppTools.MessageBox(GameConstants.MsgAppLoadFailed);
+                    yield break;
+                }
+
+                tools.InitLobbyResources();
+                foreach (AssetBundle assetBundle in lobbyOp.Result)
+                {
+                    tools.LobbyResources.AddAssetBundle(assetBundle);
+                }
+            }
+            else
+            {
+                tools.InitLobbyResources(Resources.Load<GameObject>(GameRoot.LobbyResourcesPrefabName));
+            }
+            tools.InitMiniGameSharedResources(Resources.Load<GameObject>(GameRoot.MiniGameSharedResourcesPrefabName));
+            SetProgress(0.75f);
+
+            yield return tools.AssetCacheManager.InitializeAssets(info.AssetManager, info.MiniGames).WaitHandle;
+            SetProgress(1f);
+
+            while (_time < GameConstants.SplashShowTimeout)
+            {
+                yield return null;
+            }
+
+            tools.StartGame(StateManager);
+        }
+
+        private void SetProgress(float progress)
+        {
+            if (_view != null)
+            {
+                _view.SetProgress(progress);
+            }
+        }
+    }
+}

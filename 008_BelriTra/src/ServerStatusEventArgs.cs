@@ -1,0 +1,9 @@
+using System;
+
+namespace BelriTra
+{
+    public class ServerStatusEventArgs : EventArgs
+    {
+        public bool IsOnline { get; set; }
+    }
+}

@@ -14,7 +14,7 @@ static class Program
 
     static int Main()
     {
-        var root = new GameObject("GameRoot");
+        var root = EngineLoop.CreatePlaceholder("GameRoot");
         root.AddComponent<GameRoot>();
         EngineLoop.RunSeconds(10f);
         string line;
@@ -41,7 +41,7 @@ static class Program
             }
             catch (Exception e)
             {
-                Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+                Console.WriteLine("error: " + (e.InnerException ?? e));
             }
             EngineLoop.RunSeconds(SettleSeconds);
         }

@@ -64,6 +64,11 @@ namespace BelriTra
                 AppTools.MessageBox(GameConstants.MsgAppLoadFailed);
                 yield break;
             }
+            // A player who has not logged in starts from the loaded config: level 1 and its credits.
+            if (!tools.IsLoggedIn)
+            {
+                info.Player.ResetToDefaults();
+            }
             SetProgress(0.5f);
 
             if (serverApi.IsServerOnline)

@@ -19,7 +19,7 @@ namespace BelriTra
             {
                 sb.AppendFormat("{0}: {1}\n", string.Join(" ", rule.SymbolPattern), rule.Payout);
             }
-            _payrules.text = sb.ToString();
+            _payrules.text = sb.ToString().TrimEnd();
         }
 
         public void OnClose()

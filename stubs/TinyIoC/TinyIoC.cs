@@ -1,6 +1,6 @@
 // Stand-in for TinyIoC (served by no registry here): a small working dependency container — register a
 // type to an instance, or a type to an implementation type (singleton or a new one each time), resolve with
-// constructor injection of resolvable types, child containers that fall back to their parent, unregister.
+// constructor injection of resolvable types, unregister.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,18 +33,15 @@ namespace TinyIoC
 
         static TinyIoCContainer s_current;
         readonly Dictionary<Type, Registration> _map = new Dictionary<Type, Registration>();
-        readonly TinyIoCContainer _parent;
         readonly object _lock = new object();
         bool _disposed;
 
         public TinyIoCContainer() { }
-        TinyIoCContainer(TinyIoCContainer parent) { _parent = parent; }
 
         /// <summary>The process-wide container.</summary>
         public static TinyIoCContainer Current { get { return s_current ?? (s_current = new TinyIoCContainer()); } }
-        internal static void ResetCurrent() { var c = s_current; s_current = null; c?.Dispose(); }
-
-        public TinyIoCContainer GetChildContainer() { return new TinyIoCContainer(this); }
+        /// <summary>Drops the process-wide container (EngineLoop.Reset); nothing in it is disposed.</summary>
+        internal static void ResetCurrent() { s_current = null; }
 
         #region Register
         public RegisterOptions Register(Type registerType, object instance)
@@ -64,12 +61,10 @@ namespace TinyIoC
                 throw new ArgumentException(registerImplementation + " cannot be made for " + registerType);
             return Put(registerType, new Registration { Implementation = registerImplementation, Singleton = true });
         }
-        public RegisterOptions Register(Type registerType) { return Register(registerType, registerType); }
         public RegisterOptions Register<RegisterType, RegisterImplementation>() where RegisterType : class where RegisterImplementation : class, RegisterType
         {
             return Register(typeof(RegisterType), typeof(RegisterImplementation));
         }
-        public RegisterOptions Register<RegisterType>() where RegisterType : class { return Register(typeof(RegisterType), typeof(RegisterType)); }
 
         RegisterOptions Put(Type t, Registration r)
         {
@@ -120,9 +115,7 @@ namespace TinyIoC
 
         Registration Find(Type t)
         {
-            for (var c = this; c != null; c = c._parent)
-                lock (c._lock) if (c._map.TryGetValue(t, out var r)) return r;
-            return null;
+            lock (_lock) return _map.TryGetValue(t, out var r) ? r : null;
         }
 
         bool CanBuild(Type t, HashSet<Type> busy)

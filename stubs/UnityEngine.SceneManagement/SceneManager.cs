@@ -12,7 +12,7 @@ namespace UnityEngine.SceneManagement
     {
         public int Handle, BuildIndex;
         public string Name, Path;
-        public bool Loaded;
+        public bool Loaded, Unloading;
     }
 
     public struct Scene
@@ -126,15 +126,18 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        /// <summary>Null when the scene is not loaded or is the last one loaded.</summary>
+        /// <summary>Null when the scene is not loaded or is the last one loaded; the scene goes next frame.</summary>
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             var d = scene.Data;
-            if (d == null || !d.Loaded || s_loaded.Count <= 1) return null;
+            int left = 0;
+            foreach (var o in s_loaded) if (!o.Unloading) left++;
+            if (d == null || !d.Loaded || d.Unloading || left <= 1) return null;
+            d.Unloading = true;
             DestroyRoots(d);
-            Drop(d);
+            if (s_active == d) foreach (var o in s_loaded) if (o != d) { s_active = o; break; }
             var op = new AsyncOperation();
-            Engine.AddOp(op, null);
+            Engine.AddOp(op, () => Drop(d));
             return op;
         }
 

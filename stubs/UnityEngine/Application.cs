@@ -51,10 +51,16 @@ namespace UnityEngine
             EngineLoop.QuitRequested = true;
         }
 
+        [ThreadStatic] static bool s_raising;
+
+        /// <summary>Tells the listeners of a log line; a line logged by a listener itself is not passed on again.</summary>
         internal static void Raise(string condition, string stackTrace, LogType type)
         {
             var h = logMessageReceived;
-            if (h != null) h(condition, stackTrace, type);
+            if (h == null || s_raising) return;
+            s_raising = true;
+            try { h(condition, stackTrace, type); }
+            finally { s_raising = false; }
         }
 
         internal static void ResetState() { logMessageReceived = null; targetFrameRate = -1; }

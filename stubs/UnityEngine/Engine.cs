@@ -251,13 +251,17 @@ namespace UnityEngine
                 old._destroyed = true;
                 if (old is MonoBehaviour m) StopAll(m);
             }
-            Fill(c, go, depth);
+            Fill(c, go, depth, true);
             Refresh(c);
             return c;
         }
 
-        /// <summary>Gives the null serialized fields declared by game code blank values, as a loaded scene would.</summary>
-        static void Fill(object target, GameObject go, int depth)
+        /// <summary>
+        /// Gives the null serialized fields declared by game code the values the engine's serializer gives
+        /// them (empty strings, arrays and lists, new serializable class instances); with objects, also blank
+        /// placeholder objects, as a loaded scene would.
+        /// </summary>
+        internal static void Fill(object target, GameObject go, int depth, bool objects)
         {
             foreach (var f in SerializedFields(target.GetType()))
             {
@@ -268,8 +272,8 @@ namespace UnityEngine
                 else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
                 else if (IsList(ft)) v = Activator.CreateInstance(ft);
                 else if (depth >= MaxFillDepth) continue;
-                else if (typeof(Object).IsAssignableFrom(ft)) v = BlankFor(ft, go, f.Name, depth);
-                else if (!ft.IsValueType && IsSerializable(ft)) { v = NewInstance(ft); if (v != null) Fill(v, go, depth + 1); }
+                else if (typeof(Object).IsAssignableFrom(ft)) { if (objects) v = BlankFor(ft, go, f.Name, depth); }
+                else if (!ft.IsValueType && IsSerializable(ft)) { v = NewInstance(ft); if (v != null) Fill(v, go, depth + 1, objects); }
                 if (v != null) f.SetValue(target, v);
             }
         }
@@ -318,7 +322,7 @@ namespace UnityEngine
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (var x = t; x != null && x != typeof(Object) && x != typeof(object); x = x.BaseType)
                 foreach (var f in x.GetFields(flags))
-                    if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializable(f.FieldType))
+                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializable(f.FieldType))
                         list.Add(f);
             return s_fields[t] = list.ToArray();
         }

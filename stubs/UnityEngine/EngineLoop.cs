@@ -97,6 +97,12 @@ namespace UnityEngine
             return list.ToArray();
         }
 
+        /// <summary>
+        /// A placeholder root object in the active scene, standing for one of a scene that is not shipped:
+        /// children looked up by name and concrete components asked for are made blank on first request.
+        /// </summary>
+        public static GameObject CreatePlaceholder(string name) { return Engine.Placeholder(name, false); }
+
         /// <summary>True for blank stand-ins of objects that are not shipped (scenes, prefabs, looked-up children).</summary>
         public static bool IsPlaceholder(GameObject go) { return (object)go != null && go._placeholder; }
     }

@@ -95,7 +95,11 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             var c = Engine.CreateComponent(this, componentType);
-            if (c != null && !(c is Transform)) Engine.Refresh(c);
+            if (c != null && !(c is Transform))
+            {
+                Engine.Fill(c, this, 0, false);
+                Engine.Refresh(c);
+            }
             return c;
         }
 

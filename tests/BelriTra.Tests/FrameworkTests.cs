@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using BelriTra;
+using PrineFen.Foundation;
+using PrineFen.Foundation.Unity;
+using TinyIoC;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The app framework (003) on the engine stand-in; each test has a data folder of its own.</summary>
+[Collection("Engine")]
+public class FrameworkTests : IDisposable
+{
+    private readonly string _dataDir = Path.Combine(Path.GetTempPath(), "belritra-fw-" + Guid.NewGuid().ToString("N"));
+
+    public FrameworkTests()
+    {
+        Environment.SetEnvironmentVariable("BELRITRA_DATA_DIR", _dataDir);
+        EngineLoop.Reset();
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Quit();
+        EngineLoop.Reset();
+        Directory.Delete(_dataDir, true);
+    }
+
+    private static GameObject Boot()
+    {
+        var go = new GameObject("App");
+        go.AddComponent<UnityAppRoot>();
+        EngineLoop.RunFrame();
+        return go;
+    }
+
+    /// <summary>The app quits and starts again: only what was saved in the data folder is left.</summary>
+    private static GameObject Restart()
+    {
+        EngineLoop.Quit();
+        EngineLoop.Reset();
+        return Boot();
+    }
+
+    private static T Get<T>() where T : class { return TinyIoCContainer.Current.Resolve<T>(); }
+
+    [Fact]
+    public void RootBootsWithItsServicesRegisteredAndAStateManagerThatPushes()
+    {
+        var root = Boot();
+
+        var services = new[] { typeof(IConsole), typeof(IUserSettings), typeof(IFileSystem), typeof(IInputManager), typeof(ILocalizationManager), typeof(IUnityAudioManager), typeof(IUnityResourceManager), typeof(IUnitySceneManager), typeof(IThreadManager), typeof(IAppStateManager) };
+        foreach (var service in services)
+            Assert.Same(root.GetComponent<UnityAppRoot>(), ((Component)TinyIoCContainer.Current.Resolve(service)).GetComponentInParent<UnityAppRoot>());
+        Assert.Same(Get<ILocalizationManager>(), Get<ITextProvider>());
+        Assert.Same(Get<IUnityAudioManager>(), Get<IAudioManager>());
+        Assert.Equal("MsgNoTable", Get<ITextProvider>().GetText("MsgNoTable"));
+
+        var states = Get<IAppStateManager>();
+        var handle = states.PushState<EmptyState>();
+        EngineLoop.RunFrames(2);
+        Assert.True(states.ActiveState is EmptyState && states.ActiveState.IsActive && !handle.IsCompleted);
+    }
+
+    [Fact]
+    public void UserSettingsWrittenBeforeARestartReadBackAfterIt()
+    {
+        Boot();
+        Get<IUserSettings>().SetValue("Name", "Ann");
+        Get<IUserSettings>().SetValue("Coins", 12345678901L);
+        Get<IUserSettings>().SetValue("Volume", 0.25f);
+
+        Restart();
+        var settings = Get<IUserSettings>();
+        string name; long coins; float volume; int wrongType;
+        var found = (settings.GetValue("Name", out name), settings.GetValue("Coins", out coins), settings.GetValue("Volume", out volume));
+        Assert.Equal((true, true, true, "Ann", 12345678901L, 0.25f), (found.Item1, found.Item2, found.Item3, name, coins, volume));
+        Assert.False(settings.GetValue("Name", out wrongType) || settings.HasValue("Missing"));
+    }
+
+    [Fact]
+    public void AudioSoundAndMusicSwitchesPersist()
+    {
+        Boot();
+        var audio = Get<IUnityAudioManager>();
+        int changes = 0;
+        audio.SoundSettingsChanged += (s, e) => changes++;
+        audio.SoundOn = false;
+        audio.MusicOn = false;
+        audio.SoundOn = false;
+        Assert.Equal((false, false, 1), (audio.SoundOn, audio.MusicOn, changes));
+
+        Restart();
+        audio = Get<IUnityAudioManager>();
+        Assert.Equal((false, false), (audio.SoundOn, audio.MusicOn));
+        audio.MusicOn = true;
+
+        Restart();
+        Assert.Equal((false, true), (Get<IUnityAudioManager>().SoundOn, Get<IUnityAudioManager>().MusicOn));
+    }
+
+    [Fact]
+    public void AsyncQueueRunsAnItemsChildrenAfterItsOperation()
+    {
+        var order = new List<string>();
+        var first = UnityAsyncOperation.GetControllable("first");
+        var queue = NewQueue("load");
+        var a = queue.CreateItem("a", () => { order.Add("a"); return first; });
+        a.CreateItem("a.child", () => { order.Add("a.child"); return UnityAsyncOperation.Dummy; });
+        queue.CreateItem("b", () => { order.Add("b"); return null; });
+
+        Assert.NotNull(queue.WaitHandle);
+        EngineLoop.RunFrames(3);
+        Assert.Equal(new[] { "a", "b" }, order);
+        Assert.False(queue.IsCompleted);
+
+        first.Success();
+        Assert.True(EngineLoop.RunUntil(() => queue.IsCompleted, 1));
+        Assert.Equal(new[] { "a", "b", "a.child" }, order);
+        Assert.True(queue.IsCompletedSuccessfully && queue.Progress == 1f && queue.FailedItem == null);
+    }
+
+    [Fact]
+    public void AsyncQueueFailsWithTheFailingItemUnlessItsErrorIsIgnored()
+    {
+        var queue = NewQueue("load");
+        var broken = UnityAsyncOperation.GetControllable("broken");
+        var ignored = UnityAsyncOperation.GetControllable("ignored");
+        var item = queue.CreateItem("config", () => broken);
+        object failedOp = null;
+        item.OperationFailed += (s, e) => failedOp = s;
+        queue.CreateItem("ads", () => ignored).IgnoreOperationError = true;
+
+        Assert.NotNull(queue.WaitHandle);
+        ignored.Fail("no ads");
+        broken.Fail("no network");
+        Assert.True(EngineLoop.RunUntil(() => queue.IsCompleted, 1));
+
+        Assert.Equal(AsyncOperationStatusId.Failed, queue.Status);
+        Assert.Same(item, queue.FailedItem);
+        Assert.Same(broken, failedOp);
+        Assert.Equal("no network", queue.FailedItem.Operation.StatusText);
+    }
+
+    [Fact]
+    public void ResourceManagerPoolsReleasedResourcesAndReusesThem()
+    {
+        var root = Boot();
+        var resources = Get<IUnityResourceManager>();
+        int made = 0;
+        resources.ResourceFactory = new Factory(() => { made++; return new GameObject("Coin"); });
+
+        var coin = resources.GetResource<UnityResourceBehaviour>(7);
+        coin.Dispose();
+        Assert.False(coin.gameObject.activeInHierarchy);
+
+        var reused = resources.GetResource(7);
+        reused.ParentTransform = root.transform; // taken out of the pool by its user
+        var second = resources.GetResource(7);
+        Assert.Same(coin, reused);
+        Assert.Equal((2, 1, 2, 7), (made, coin.Id, second.Id, second.TypeId));
+    }
+
+    [Fact]
+    public void DailyBonusGivesTableCreditsAndOpensAgainAtTheNextUtcMidnight()
+    {
+        Boot();
+        var info = GameCommonRoot.CreateGameInfo(Get<IUserSettings>(), false);
+        info.Config.FromJson("{\"dailyBonusTable\":[{\"credits\":2500,\"weight\":1}]}");
+        var daily = info.DailyBonus;
+        long raised = 0;
+        daily.Collected += (s, e) => raised = e.BonusCredits;
+
+        Assert.Equal(2500L, daily.Collect());
+        Assert.Equal(2500L, raised);
+        var now = DateTime.UtcNow;
+        Assert.InRange((now.Date.AddDays(1) - now - daily.TimeToWait).Duration().TotalSeconds, 0, 2);
+        Assert.False(daily.IsAvailable);
+    }
+
+    [Fact]
+    public void HourlyBonusCollectedTooSoonAfterARestartGivesNothingAndRaisesNoEvent()
+    {
+        Boot();
+        var hourly = GameCommonRoot.CreateGameInfo(Get<IUserSettings>(), false).HourlyBonus;
+        Assert.True(hourly.IsAvailable);
+        hourly.Collect();
+
+        Restart();
+        hourly = GameCommonRoot.CreateGameInfo(Get<IUserSettings>(), false).HourlyBonus;
+        bool raised = false;
+        hourly.Collected += (s, e) => raised = true;
+        Assert.InRange(hourly.TimeToWait.TotalMinutes, 59.9, 60);
+        Assert.Equal((0L, false, false), (hourly.Collect(), raised, hourly.IsAvailable));
+    }
+
+    private static IAsyncQueue NewQueue(string name)
+    {
+        var host = new GameObject("Host").AddComponent<Host>();
+        var type = typeof(UnityAppRoot).Assembly.GetType("PrineFen.Foundation.Unity.UnityAsyncQueue");
+        return (IAsyncQueue)Activator.CreateInstance(type, name, host);
+    }
+
+    private class Host : MonoBehaviour { }
+
+    public class EmptyState : UnityAppViewController
+    {
+        protected override string GetLevelName() { return null; }
+    }
+
+    private class Factory : IUnityResourceFactory
+    {
+        private readonly Func<GameObject> _create;
+        public Factory(Func<GameObject> create) { _create = create; }
+        public GameObject CreateResource(int resourceTypeId) { return _create(); }
+    }
+}

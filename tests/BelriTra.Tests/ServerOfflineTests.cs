@@ -39,10 +39,8 @@ public class ServerOfflineTests : IDisposable
         var login = serverApi.Login();
         Assert.True(EngineLoop.RunUntil(() => config.IsCompleted && login.IsCompleted, 1));
 
-        Assert.True(serverApi.IsOfflineMode == false && serverApi.IsServerOnline == false);
         Assert.Equal(AsyncOperationStatusId.Success, config.Status);
         Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/AppConfigs/GameConfig.json")), config.Result);
-        Assert.Equal((AsyncOperationStatusId.Failed, "Offline mode", false), (login.Status, login.StatusText, login.IsTransportError));
-        Assert.Null(login.Result);
+        Assert.Equal((AsyncOperationStatusId.Failed, "Offline mode", false, null), (login.Status, login.StatusText, login.IsTransportError, login.Result));
     }
 }

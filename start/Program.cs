@@ -16,6 +16,8 @@ static class Program
     {
         var root = EngineLoop.CreatePlaceholder("GameRoot");
         root.AddComponent<GameRoot>();
+        // The ad SDK's own boot-scene component connects it.
+        TapjoyUnity.Tapjoy.Connect();
         EngineLoop.RunSeconds(10f);
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -86,13 +88,21 @@ static class Program
         return type.IsEnum ? Enum.Parse(type, value) : System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
     }
 
-    // The state stack and every active Text.
+    // The state stack, every active Text, and every active Button (by object name, for `click`) with the Texts on it.
     static void Screen()
     {
         var manager = EngineLoop.FindComponents<PrineFen.Foundation.IAppStateManager>(true).FirstOrDefault();
         Console.WriteLine("states: " + (manager == null ? "" : string.Join(" > ", manager.States.Select(s => s.Name))));
-        foreach (var text in EngineLoop.FindComponents<Text>(false))
-            if (!string.IsNullOrEmpty(text.text))
-                Console.WriteLine("  " + text.gameObject.name + ": " + text.text);
+        var texts = EngineLoop.FindComponents<Text>(false).Where(t => !string.IsNullOrEmpty(t.text)).Select(t => (t.transform, line: t.gameObject.name + ": " + t.text)).ToArray();
+        foreach (var text in texts)
+            Console.WriteLine("  " + text.line);
+        Console.WriteLine("buttons: " + string.Join(" ", EngineLoop.FindComponents<Button>(false).Select(b => "[" + b.gameObject.name
+            + (b.interactable ? "" : " (off)") + string.Concat(texts.Where(t => Under(t.transform, b.transform)).Select(t => " " + t.line)) + "]")));
+    }
+
+    static bool Under(Transform t, Transform ancestor)
+    {
+        for (; t != null; t = t.parent) if (t == ancestor) return true;
+        return false;
     }
 }

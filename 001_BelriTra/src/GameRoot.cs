@@ -381,6 +381,14 @@ namespace BelriTra
             {
                 ProcessException(e, "SetUserIdentity() unexpected exception");
             }
+            try
+            {
+                ((IGameEventHandler)_unityAnalytics).SetUserIdentity(userId);
+            }
+            catch (Exception e)
+            {
+                ProcessException(e, "SetUserIdentity() unexpected exception");
+            }
         }
 
         public void TrackEvent(GameEventId eventId, EventArgs args)
@@ -1057,6 +1065,8 @@ namespace BelriTra
             _gameInfo.Player.LevelChanged += OnPlayerLevelChanged;
             _gameInfo.Player.PiggyBankFull += OnPlayerPiggyFull;
             _gameInfo.Player.SpinsCountChanged += OnPlayerSpinsCountChanged;
+            _gameInfo.DailyBonus.Collected += OnBonusCollected;
+            _gameInfo.HourlyBonus.Collected += OnBonusCollected;
 
             _gameTools = this;
 
@@ -1190,6 +1200,7 @@ namespace BelriTra
                     switch (args.OperationId)
                     {
                         case PlayerOperationId.PromotionalRewards:
+                        case PlayerOperationId.DailyBonus:
                         case PlayerOperationId.HourlyBonus:
                             _upperHud.SetBalance(args.PlayerState.Balance, 2f, 2);
                             break;
@@ -1221,6 +1232,14 @@ namespace BelriTra
             {
                 ProcessException(e, string.Empty);
             }
+        }
+
+        /// <summary>
+        /// A collected daily or hourly bonus is credited to the player.
+        /// </summary>
+        private void OnBonusCollected(object sender, BonusCreditsEventArgs e)
+        {
+            _gameInfo.Player.AddBalance(e.BonusCredits, e.BonusType == BonusCreditsTypeId.Daily ? PlayerOperationId.DailyBonus : PlayerOperationId.HourlyBonus);
         }
 
         private void OnPlayerSpinsCountChanged(object sender, EventArgs e)

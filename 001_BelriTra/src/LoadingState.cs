@@ -73,6 +73,15 @@ namespace BelriTra
 
             if (serverApi.IsServerOnline)
             {
+                IServerRequest<string> assetsOp = serverApi.GetAssetConfig();
+                yield return assetsOp.WaitHandle;
+                if (!assetsOp.IsCompletedSuccessfully)
+                {
+                    AppTools.MessageBox(GameConstants.MsgAppLoadFailed);
+                    yield break;
+                }
+                info.AssetManager.FromJson(assetsOp.Result);
+
                 // Online the lobby graphics come as the shared asset bundles of the asset list.
                 LoadingLobbyAssetsOperation lobbyOp = new LoadingLobbyAssetsOperation(serverApi, info.AssetManager.GetSharedAssets(tools.AssetQuality));
                 lobbyOp.Start(this);

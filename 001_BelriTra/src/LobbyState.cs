@@ -73,6 +73,8 @@ namespace BelriTra
                 {
                     tools.TrackEvent(GameEventId.ReturnToLobby, EventArgs.Empty);
                 }
+                // A deep link held until the game was initialized is processed now.
+                tools.ProcessDeeplink(StateManager);
 
                 // The daily bonus is offered on entering the lobby while it can be collected.
                 if (GameRoot.Info.DailyBonus.IsAvailable)

@@ -23,6 +23,7 @@ namespace BelriTra
         private readonly GameObject _reelBgGo;
         private readonly GameObject _winLabelGo;
         private readonly GameObject _paylineCounterGo;
+        private readonly Transform _bonusWheelTransform;
 
         /// <summary>
         /// The data prefab must contain a "Slot" child with "Reels", and sharedResources must not
@@ -54,6 +55,9 @@ namespace BelriTra
 
             t = _go.transform.FindChild("Slot");
             var slotTransform = t;
+
+            // The bonus wheel is optional and sits beside "Slot", as the bundle's wheel asset does.
+            _bonusWheelTransform = _go.transform.FindChild("BonusWheel");
 
             t = slotTransform.FindChild("Reels");
             if (t != null)
@@ -105,7 +109,7 @@ namespace BelriTra
 
         public Transform BonusWheelTransform
         {
-            get { return null; }
+            get { return _bonusWheelTransform; }
         }
 
         public string Config

@@ -23,6 +23,7 @@ namespace BelriTra
         IServerRequest<string> GetGameConfig();
         IServerRequest<string> GetStoreConfig();
         IServerRequest<string> GetMiniGamesConfig();
+        IServerRequest<string> GetAssetConfig();
         IServerRequest<AssetBundle> GetGameResources(IAssetBundleInfo bundleInfo);
         IServerRequest<AssetBundle> GetSlotResources(IAssetBundleInfo bundleInfo);
         IServerRequest<AssetBundle> GetSlotResources(string slotName);

@@ -61,8 +61,9 @@ namespace GameServer
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; stop.Set(); }))
-            using (Start(port, resources, out int actual, seconds))
+            using (var host = Start(port, resources, out int actual, seconds))
             {
+                host.Log = Console.Out;
                 Console.WriteLine("GameServer listening on https://127.0.0.1:" + actual);
                 stop.Wait();
             }
@@ -84,7 +85,12 @@ namespace GameServer
             var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions());
             builder.WebHost.UseKestrelCore().UseKestrelHttpsConfiguration();
             var cert = MakeCertificate();
-            builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port, l => l.UseHttps(cert)));
+            builder.WebHost.ConfigureKestrel(k =>
+            {
+                // The client sends its params (stack traces, encrypted player state) in the query string.
+                k.Limits.MaxRequestLineSize = k.Limits.MaxRequestHeadersTotalSize = 1 << 20;
+                k.Listen(IPAddress.Loopback, port, l => l.UseHttps(cert));
+            });
             _app = builder.Build();
             _app.Run(_state.Handle);
             _app.StartAsync().GetAwaiter().GetResult();
@@ -96,6 +102,18 @@ namespace GameServer
         public void EndTournament(int miniGameId)
         {
             _state.EndTournament(miniGameId);
+        }
+
+        /// <summary>Where each request is written as "METHOD path -> status"; none when null.</summary>
+        public TextWriter Log
+        {
+            set { _state.Log = value; }
+        }
+
+        /// <summary>The paths requested so far, oldest first.</summary>
+        public string[] Requests
+        {
+            get { return _state.Requests; }
         }
 
         public void Dispose()
@@ -177,6 +195,7 @@ namespace GameServer
         private readonly Dictionary<string, Session> _sessions = new Dictionary<string, Session>();
         private readonly Dictionary<int, Round> _rounds = new Dictionary<int, Round>();
         private readonly List<Dictionary<string, string>> _errors = new List<Dictionary<string, string>>();
+        private readonly List<string> _requests = new List<string>();
         #endregion
 
         public GameState(string resourcesDir, int tournamentSeconds)
@@ -194,6 +213,8 @@ namespace GameServer
             }
         }
 
+        public TextWriter Log;
+
         public async Task Handle(HttpContext context)
         {
             var request = context.Request;
@@ -204,9 +225,11 @@ namespace GameServer
             Reply reply;
             lock (_lock)
             {
+                _requests.Add(request.Path.Value);
                 try { reply = Dispatch(request.Method, request.Path.Value ?? string.Empty, p); }
                 catch (Exception e) { reply = Fail(400, "BadRequest: " + e.Message); }
             }
+            Log?.WriteLine(request.Method + " " + request.Path.Value + " -> " + reply.Status);
             var bytes = Encoding.UTF8.GetBytes(reply.Body);
             context.Response.StatusCode = reply.Status;
             context.Response.ContentType = reply.Type;
@@ -217,6 +240,11 @@ namespace GameServer
         public void EndTournament(int miniGameId)
         {
             lock (_lock) GetRound(miniGameId).Ends = DateTime.UtcNow;
+        }
+
+        public string[] Requests
+        {
+            get { lock (_lock) return _requests.ToArray(); }
         }
 
         #region Endpoints

@@ -3,8 +3,8 @@
 // "$0.99", USD). Every purchase answers unpaid: OnPurchaseFailed(product, PurchasingUnavailable).
 // Nothing but a test's own call to StandInStore.PayNextPurchaseForTest() makes the next purchase pay;
 // no setting or environment variable does.
-// The answer to a purchase comes one frame later when the listener is a MonoBehaviour (as a store
-// answers after the caller has returned), else inside InitiatePurchase.
+// The answers to Initialize and to a purchase come half a second of game time later when the listener is a
+// MonoBehaviour (as a store answers after its own round trip, once the caller's frame is over), else at once.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -134,7 +134,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var products = builder.Products.ConvertAll(p => new Product(p.Key, p.Value));
-            listener.OnInitialized(new StandInStore.Controller(listener, new ProductCollection(products)), new StandInStore.Extensions());
+            StandInStore.Answer(listener, () => listener.OnInitialized(new StandInStore.Controller(listener, new ProductCollection(products)), new StandInStore.Extensions()));
         }
     }
 
@@ -170,6 +170,21 @@ namespace UnityEngine.Purchasing
 
         internal sealed class Extensions : IExtensionProvider { }
 
+        internal static void Answer(IStoreListener listener, Action answer)
+        {
+            var behaviour = listener as MonoBehaviour;
+            if (!ReferenceEquals(behaviour, null))
+                behaviour.StartCoroutine(Later(answer));
+            else
+                answer();
+        }
+
+        private static IEnumerator Later(Action answer)
+        {
+            yield return new WaitForSeconds(0.5f);
+            answer();
+        }
+
         internal sealed class Controller : IStoreController
         {
             private readonly IStoreListener _listener;
@@ -187,7 +202,7 @@ namespace UnityEngine.Purchasing
                 _initiated.Add(product.definition.storeSpecificId);
                 bool pay = _payNext;
                 _payNext = false;
-                Answer(() =>
+                Answer(_listener, () =>
                 {
                     if (pay)
                     {
@@ -204,21 +219,6 @@ namespace UnityEngine.Purchasing
             public void ConfirmPendingPurchase(Product product)
             {
                 _confirmed.Add(product);
-            }
-
-            private void Answer(Action answer)
-            {
-                var behaviour = _listener as MonoBehaviour;
-                if (!ReferenceEquals(behaviour, null))
-                    behaviour.StartCoroutine(NextFrame(answer));
-                else
-                    answer();
-            }
-
-            private static IEnumerator NextFrame(Action answer)
-            {
-                yield return null;
-                answer();
             }
 
             // Plain escapes (\" rather than \u0022), as a store's receipt reads.

@@ -1,5 +1,6 @@
 // Stand-in for the UnityEngine.SceneManagement engine API (host not rebuilt): scenes. No scenes are shipped:
-// loading a scene makes one that holds a blank placeholder root object named as the scene. A default
+// loading a scene makes one that holds a blank placeholder root object named as the scene (asked for a base
+// behaviour type, it holds the subclass named after the scene, as a scene holds its own view). A default
 // scene "Main" is the active one at start; objects made while a scene is active belong to it.
 using System;
 using System.Collections.Generic;

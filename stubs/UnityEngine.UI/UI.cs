@@ -22,7 +22,9 @@ namespace UnityEngine.UI
         [SerializeField] bool m_RaycastTarget = true;
 
         public Color color { get { return m_Color; } set { m_Color = value; } }
-        public virtual Material material { get { return m_Material; } set { m_Material = value; } }
+        static Material s_defaultMaterial;
+        /// <summary>The material set, else the shared default UI material.</summary>
+        public virtual Material material { get { return m_Material != null ? m_Material : s_defaultMaterial ?? (s_defaultMaterial = new Material { name = "Default UI Material" }); } set { m_Material = value; } }
         public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public virtual void SetNativeSize() { }

@@ -143,7 +143,8 @@ namespace UnityEngine
         internal static void ResetState() { s_store = null; }
     }
 
-    /// <summary>Downloaded bundles kept in the data folder's Cache/ by URL and version hash.</summary>
+    /// <summary>Downloaded bundles kept in the data folder's Cache/ by file name (the URL without domain, path and
+    /// query, as the engine identifies a cached bundle) and version hash.</summary>
     public sealed class Caching
     {
         public static int expirationDelay { get; set; } = 150 * 24 * 3600;
@@ -152,7 +153,8 @@ namespace UnityEngine
 
         internal static string PathFor(string url, Hash128 hash)
         {
-            var key = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(url + "#" + hash));
+            var name = url.Split('?')[0];
+            var key = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(name.Substring(name.LastIndexOf('/') + 1) + "#" + hash));
             return Path.Combine(Folder, Convert.ToHexString(key));
         }
 

@@ -236,6 +236,7 @@ namespace UnityEngine
                 || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
             var c = go.FindOwn(t);
             if (c != null) return c;
+            t = SceneType(go, t);
             Component old = null;
             foreach (var x in go._components) if (x._autoMade && !x._destroyed && t.IsSubclassOf(x.GetType())) { old = x; break; }
             c = CreateComponent(go, t);
@@ -256,6 +257,27 @@ namespace UnityEngine
             return c;
         }
 
+        static readonly Dictionary<(Type, string), Type> s_sceneTypes = new Dictionary<(Type, string), Type>();
+
+        /// <summary>
+        /// A scene's placeholder root holds the scene's own behaviour from the load: asked for a base type, it
+        /// gives the concrete subclass named after the scene (scene "X" gives the shortest "X..." type), else the type.
+        /// </summary>
+        static Type SceneType(GameObject go, Type t)
+        {
+            if (t.IsSealed || go._transform._parent != null || go._scene == null || go._scene.Name != go.name) return t;
+            if (s_sceneTypes.TryGetValue((t, go.name), out var r)) return r;
+            r = t;
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (var x in types)
+                    if (x != null && !x.IsAbstract && x.IsSubclassOf(t) && x.Name.StartsWith(go.name, StringComparison.Ordinal) && (r == t || x.Name.Length < r.Name.Length)) r = x;
+            }
+            return s_sceneTypes[(t, go.name)] = r;
+        }
+
         /// <summary>
         /// Gives the null serialized fields declared by game code the values the engine's serializer gives
         /// them (empty strings, arrays and lists, new serializable class instances); with objects, also blank
@@ -269,7 +291,7 @@ namespace UnityEngine
                 var ft = f.FieldType;
                 object v = null;
                 if (ft == typeof(string)) v = string.Empty;
-                else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                else if (ft.IsArray) v = objects && depth < MaxFillDepth && IsGameBehaviour(ft.GetElementType()) ? BlankRow(ft.GetElementType(), go, f.Name, depth) : Array.CreateInstance(ft.GetElementType(), 0);
                 else if (IsList(ft)) v = Activator.CreateInstance(ft);
                 else if (depth >= MaxFillDepth) continue;
                 else if (typeof(Object).IsAssignableFrom(ft)) { if (objects) v = BlankFor(ft, go, f.Name, depth); }
@@ -278,8 +300,23 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A scene's row of slots of a game behaviour (e.g. a store's product slots): six blank ones.</summary>
+        const int BlankRowLength = 6;
+
+        static bool IsGameBehaviour(Type t) { return typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && t.Assembly != typeof(Engine).Assembly; }
+
+        static Array BlankRow(Type t, GameObject owner, string name, int depth)
+        {
+            var a = Array.CreateInstance(t, BlankRowLength);
+            for (int i = 0; i < BlankRowLength; i++) a.SetValue(BlankFor(t, owner, name + i, depth), i);
+            return a;
+        }
+
         static object BlankFor(Type ft, GameObject owner, string name, int depth)
         {
+            // A scene keeps each part of a view in a container (panel) of its own that the game may hide
+            // or move: a blank part is made inside a blank container named like it.
+            if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract) owner = ChildFor(owner, name);
             if (ft == typeof(GameObject)) return ChildFor(owner, name);
             if (typeof(Component).IsAssignableFrom(ft))
             {
@@ -595,6 +632,8 @@ namespace UnityEngine
                 Frame++;
                 Now = Frame * StepSeconds;
                 ProcessOps();
+                // At launch the app comes to the foreground: awake behaviours get OnApplicationPause(false).
+                if (Frame == 1) SendAll(Msg.OnApplicationPause, false);
                 RunStarts();
                 Broadcast(Msg.Update);
                 ResumeCoroutines(false);

@@ -1,5 +1,6 @@
 // Stand-in for the UnityEngine engine API (host not rebuilt): Resources (text assets from the Resources/
-// folder beside the running program, blank placeholders for everything else), asset types (TextAsset,
+// folder beside the running program, blank placeholders for everything else; a prefab's placeholder holds a blank
+// child for each name of a JSON object at its path, as a bundle names its assets), asset types (TextAsset,
 // Sprite, Texture, Texture2D, Material, AudioClip) and AssetBundle.
 using System;
 using System.Collections.Generic;
@@ -38,7 +39,11 @@ namespace UnityEngine
             if (file != null && t.IsAssignableFrom(typeof(TextAsset)))
                 o = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
             else
+            {
                 o = Engine.PlaceholderAsset(t, Path.GetFileName(path));
+                // A prefab described in Resources/ by a JSON object (a bundle's format) holds a blank child per name.
+                if (file != null && o is GameObject g) foreach (var n in AssetBundle.FromBytes(File.ReadAllBytes(file))._entries.Keys) Engine.BlankChild(g, n);
+            }
             if (o != null) s_cache[(path, t)] = o;
             return o;
         }
@@ -145,7 +150,7 @@ namespace UnityEngine
     /// </summary>
     public sealed class AssetBundle : Object
     {
-        readonly Dictionary<string, string> _entries = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        internal readonly Dictionary<string, string> _entries = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         readonly Dictionary<(string, Type), Object> _loaded = new Dictionary<(string, Type), Object>();
         internal AssetBundle() { }
 

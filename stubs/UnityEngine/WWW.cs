@@ -1,6 +1,7 @@
 // Stand-in for the UnityEngine engine API (host not rebuilt): WWW, a real HTTP client on a background task
 // (GET, or POST with a body or a WWWForm), trusting any certificate only for loopback hosts; bundles cached
-// in the data folder. The frame loop waits briefly for requests in flight so game time does not race ahead.
+// in the data folder. The frame loop waits briefly for requests in flight so game time does not race ahead;
+// a finished request is done from the start of the next frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +25,7 @@ namespace UnityEngine
         readonly CancellationTokenSource _cts = new CancellationTokenSource();
         readonly string _url;
         Task _task;
-        volatile bool _done;
+        volatile bool _done, _finished;
         byte[] _bytes;
         string _error;
         Dictionary<string, string> _headers = new Dictionary<string, string>();
@@ -83,21 +84,12 @@ namespace UnityEngine
                             _headers = hd;
                             _bytes = bytes;
                             if (!resp.IsSuccessStatusCode) _error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
-                            else if (_cacheFile != null)
-                            {
-                                Directory.CreateDirectory(Path.GetDirectoryName(_cacheFile));
-                                File.WriteAllBytes(_cacheFile, bytes);
-                            }
                         }
                     }
                 }
                 catch (OperationCanceledException) when (token.IsCancellationRequested) { _error = "Aborted"; }
                 catch (Exception e) { _error = (e.InnerException ?? e).Message; }
-                finally
-                {
-                    _done = true;
-                    lock (s_pending) s_pending.Remove(this);
-                }
+                finally { _finished = true; }
             });
         }
 
@@ -148,11 +140,27 @@ namespace UnityEngine
                 for (int i = 0; i < tasks.Length; i++) tasks[i] = s_pending[i]._task ?? Task.CompletedTask;
             }
             try { Task.WaitAll(tasks, timeoutMs); } catch (AggregateException) { }
+            // A finished download reaches the game (and the bundle cache) at the start of the next frame.
+            lock (s_pending) s_pending.RemoveAll(w => w._finished && w.Finish());
+        }
+
+        bool Finish()
+        {
+            if (_error == null && _cacheFile != null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(_cacheFile));
+                File.WriteAllBytes(_cacheFile, _bytes);
+            }
+            return _done = true;
         }
 
         internal static void CancelAll()
         {
-            lock (s_pending) foreach (var w in s_pending) w._cts.Cancel();
+            lock (s_pending)
+            {
+                foreach (var w in s_pending) w._cts.Cancel();
+                s_pending.Clear();
+            }
         }
     }
 

@@ -1,0 +1,3 @@
+using Xunit;
+
+[CollectionDefinition("Engine", DisableParallelization = true)] public class EngineCollection {}

@@ -1,0 +1,290 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BelriTra;
+using PrineFen.Foundation;
+using TapjoyUnity;
+using UnityEngine;
+using UnityEngine.Analytics;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Settings, help, about, debug screens, force update, boxes, deep links, notifications, Tapjoy and analytics in
+/// the running game: booted as the start program does, pressed through the views' public On... methods as the
+/// typed input taps them, native messages sent as its send command does.
+/// </summary>
+[Collection("Engine")]
+public class ServicesTests : IDisposable
+{
+    private readonly string _dataDir = Path.Combine(Path.GetTempPath(), "belritra-svc-" + Guid.NewGuid().ToString("N"));
+    private readonly List<string> _log = new List<string>();
+
+    public ServicesTests()
+    {
+        Environment.SetEnvironmentVariable("BELRITRA_DATA_DIR", _dataDir);
+        EngineLoop.Reset();
+        // A new process starts with no lobby or slot open and with empty device and SDK records.
+        typeof(MiniGameState).GetField("_activeMiniGameId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+        foreach (Type state in new[] { typeof(LobbyState), typeof(StoreState), typeof(PiggyBankState) })
+            state.GetField("_statesCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+        Tapjoy.ResetStandIn();
+        Kochava.ResetRecords();
+        Analytics.ResetRecords();
+        StandInAndroid.Reset();
+        UniClipboard.SetText(string.Empty);
+        Application.logMessageReceived += (text, stack, type) => _log.Add(text);
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.FindComponents<IAppStateManager>(true).FirstOrDefault()?.PopAll();
+        EngineLoop.RunSeconds(1f);
+        EngineLoop.Quit();
+        EngineLoop.Reset();
+        Directory.Delete(_dataDir, true);
+    }
+
+    private static void Boot(params string[] earlyLinks)
+    {
+        EngineLoop.CreatePlaceholder("GameRoot").AddComponent<GameRoot>();
+        foreach (string link in earlyLinks) Send("GameRoot", "onDeeplink", link);
+        EngineLoop.RunSeconds(10f);
+    }
+
+    /// <summary>Boots, continues as a guest, collects the daily bonus; a player id as an online login gives one.</summary>
+    private static void Lobby()
+    {
+        Boot();
+        Tap<LoginStateView>(v => v.OnContinue());
+        Tap<DailyBonusStateView>(v => v.OnCollect());
+        GameRoot.Tools.InitPlayer("{\"id\":42}");
+    }
+
+    private static T View<T>() where T : class { return EngineLoop.FindComponents<T>(false).Last(); }
+
+    private static void Tap<T>(Action<T> press) where T : class
+    {
+        press(View<T>());
+        EngineLoop.RunSeconds(3f);
+    }
+
+    /// <summary>A button wired in code, as the start program's click command presses it.</summary>
+    private static void Click(string objectName)
+    {
+        EngineLoop.FindComponents<Button>(false).Last(b => b.gameObject.name == objectName).onClick.Invoke();
+        EngineLoop.RunSeconds(3f);
+    }
+
+    /// <summary>A native message to the behaviours of an object, as the start program's send command delivers it.</summary>
+    private static void Send(string objectName, string method, string arg)
+    {
+        foreach (var behaviour in EngineLoop.FindComponents<MonoBehaviour>(true).Where(b => b.gameObject.name == objectName))
+            behaviour.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(behaviour, new object[] { arg });
+    }
+
+    private static void Link(string link)
+    {
+        Send("GameRoot", "onDeeplink", link);
+        EngineLoop.RunSeconds(3f);
+    }
+
+    private static string States { get { return string.Join(" > ", EngineLoop.FindComponents<IAppStateManager>(true).First().States.Select(s => s.Name)); } }
+
+    private static string[] Texts { get { return EngineLoop.FindComponents<Text>(false).Select(t => t.gameObject.name + ": " + t.text).ToArray(); } }
+
+    private static long Balance { get { return GameRoot.Info.Player.Balance; } }
+
+    [Fact]
+    public void GearOpensSettingsWhoseSwitchesTurnSoundAndMusicOff()
+    {
+        Lobby();
+        Tap<UpperHudBehaviour>(v => v.OnGearPressed());
+        Assert.Equal("Lobby > Settings", States);
+        Assert.True(GameRoot.Tools.UpperHud.GearMenuVisible);
+        Tap<SettingsStateView>(v => v.OnSound());
+        Tap<SettingsStateView>(v => v.OnMusic());
+        Assert.Contains("_sound: SOUND OFF", Texts);
+        Assert.Contains("_music: MUSIC OFF", Texts);
+        Tap<SettingsStateView>(v => v.OnClose());
+        Assert.Equal("Lobby", States);
+        Assert.False(GameRoot.Tools.UpperHud.GearMenuVisible);
+    }
+
+    [Fact]
+    public void HelpAndAboutOpenTheirAddressesAndCopyThePlayerId()
+    {
+        Lobby();
+        Tap<UpperHudBehaviour>(v => v.OnGearPressed());
+        Tap<SettingsStateView>(v => v.OnHelp());
+        Assert.Equal("Lobby > Settings > Help", States);
+        Tap<HelpStateView>(v => v.OnReportProblemClick());
+        Tap<HelpStateView>(v => v.OnTapToCopyUserId());
+        Assert.Equal("42", UniClipboard.GetText());
+        Tap<HelpStateView>(v => v.OnExitPressed());
+        Tap<SettingsStateView>(v => v.OnAbout());
+        Assert.Equal("Lobby > Settings > About", States);
+        Tap<AboutStateView>(v => v.OnPrivacyPolicyClick());
+        Tap<AboutStateView>(v => v.OnTermsOfServiceClick());
+        UniClipboard.SetText(string.Empty);
+        Tap<AboutStateView>(v => v.OnTapToCopyUserId());
+        Assert.Equal("42", UniClipboard.GetText());
+        Tap<AboutStateView>(v => v.OnExit());
+        Assert.Equal("Lobby > Settings", States);
+        Assert.Equal(new[] { "https://support.example/forms/report/def/Field10=42", "https://www.slotsgame.example/corporate/privacy.html",
+            "https://www.slotsgame.example/corporate/terms.html" }, EngineLoop.OpenedUrls);
+    }
+
+    [Fact]
+    public void DebugPanelButtonsDoWhatTheySay()
+    {
+        Lobby();
+        GameRoot.Tools.OpenDebugPanel();
+        EngineLoop.RunSeconds(3f);
+        Assert.Equal("Lobby > DebugPanel", States);
+        Assert.Contains("_assetQualityText: Asset quality: High", Texts);
+        foreach (Toggle toggle in EngineLoop.FindComponents<Toggle>(false)) toggle.isOn = !toggle.isOn;
+        Tap<DebugPanelStateView>(v => v.OnUnlockMinigamesClick());
+        Tap<DebugPanelStateView>(v => v.OnDisablePlacementsClick());
+        Tap<DebugPanelStateView>(v => v.OnCachingEnabledClick());
+        Assert.Equal((true, false, false), (GameRoot.Info.MiniGames.MiniGamesUnlocked, GameRoot.Tools.TapjoyManager.IsTapjoyAvailable, GameRoot.Tools.ServerApi.CachingEnabled));
+        Tap<DebugPanelStateView>(v => v.OnClearCacheClick());
+        Assert.Contains("Cache is cleared.", _log);
+        Tap<DebugPanelStateView>(v => v.OnDlOpenurlClick());
+        Assert.Equal("http://www.google.com", EngineLoop.OpenedUrls.Single());
+        long balance = Balance;
+        Tap<DebugPanelStateView>(v => v.OnDlAddcreditsClick());
+        Assert.Equal(balance + 10000, Balance);
+        Tap<DebugPanelStateView>(v => v.OnResetClick());
+        Assert.Equal((50000L, 50000L), (Balance, GameRoot.Tools.UpperHud.CreditsBalance));
+        Tap<DebugPanelStateView>(v => v.OnClose());
+        Assert.Equal("Lobby", States);
+    }
+
+    [Fact]
+    public void DebugSettingsStoreTheChosenServerAndLoadAgain()
+    {
+        Boot();
+        EngineLoop.FindComponents<IAppStateManager>(true).First().SetState<DebugSettingsState>();
+        EngineLoop.RunSeconds(3f);
+        View<DebugSettingsStateView>().OnStagingServerClick();
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal((ServerId.Staging, "Loading"), (GameRoot.Info.Settings.ServerId, States));
+    }
+
+    [Fact]
+    public void AGameForANewerEngineAsksForAnUpdateThatOpensTheStore()
+    {
+        Lobby();
+        GameRoot.Info.MiniGames.FromJson("{\"miniGames\":[{\"id\":1,\"name\":\"ritzy_ruby\",\"displayName\":\"Ritzy Ruby\",\"playerLevel\":1,\"slotVersion\":7}]}");
+        Click("ritzy_ruby");
+        Assert.Equal("Lobby > ForceUpdate", States);
+        Assert.Contains("_text:  Please update to the latest version of BelriTra to play Ritzy Ruby.", Texts);
+        Tap<ForceUpdateStateView>(v => v.OnOk());
+        Assert.Equal("market://details?id=com.prinefen.belritra", EngineLoop.OpenedUrls.Single());
+        Tap<ForceUpdateStateView>(v => v.OnClose());
+        Assert.Equal("Lobby", States);
+    }
+
+    [Fact]
+    public void BoxesReturnTheirCommandsToTheirCallers()
+    {
+        Boot();
+        View<LoginStateView>().OnContinue();
+        EngineLoop.RunFrames(2);
+        Assert.Equal("Login > WaitBox", States);
+        EngineLoop.RunSeconds(3f);
+        Assert.Equal("Lobby > DailyBonus", States);
+        Tap<DailyBonusStateView>(v => v.OnCollect());
+        Click("wild_stars_and_7s");
+        Assert.Contains("_text: Wild Stars and 7s cannot be opened because player level is too low (current: 1, required: 2).", Texts);
+        Tap<MessageBoxStateView>(v => v.OnOk());
+        Click("ritzy_ruby");
+        Tap<UpperHudBehaviour>(v => v.OnLobbyPressed());
+        Assert.Equal("MiniGame > MessageBox", States);
+        Assert.Contains("_okButtonText: Yes", Texts);
+        Tap<MessageBoxStateView>(v => v.OnCancel());
+        Assert.Equal("MiniGame", States);
+        Tap<UpperHudBehaviour>(v => v.OnLobbyPressed());
+        Tap<MessageBoxStateView>(v => v.OnOk());
+        Assert.Equal("Lobby", States);
+    }
+
+    [Fact]
+    public void DeepLinksInTheLobbyDoTheirActions()
+    {
+        Lobby();
+        long balance = Balance;
+        Link("belritra://open?action=addcredits?credits=5000");
+        Link("x?action=openurl?url=https%3A%2F%2Fexample.com%2Fpromo%3Fa%3D1");
+        Link("x?action=buyproduct?productid=belritra.credits.small");
+        int lines = _log.Count;
+        Link("x?action=linkfacebook");
+        Assert.Contains(_log.Skip(lines), line => line.EndsWith("PushState 'WaitBox', PrineFen.Foundation.Unity.UnityPopupControllerArgs"));
+        Link("x?action=notificationprompt");
+        Assert.Equal((balance + 5000, "https://example.com/promo?a=1"), (Balance, EngineLoop.OpenedUrls.Single()));
+        Assert.Contains(_log, line => line.EndsWith("Cannot purchase belritra.credits.small because the application is running in off-line mode. Please check your internet connection and restart the game."));
+        Link("x?action=moveto?location=store");
+        Link("x?action=moveto?location=piggybank");
+        Assert.StartsWith("Lobby > Store", States);
+        Assert.EndsWith("> PiggyBank", States);
+        Link("x?action=moveto?location=ritzy_ruby");
+        Assert.Equal("MiniGame", States);
+    }
+
+    [Fact]
+    public void AnEarlyDeepLinkWaitsForTheGameToStartAndMalformedOnesAreIgnored()
+    {
+        Boot("x?action=moveto?location=lobby", "no-query", "x?action=moveto", "x?action=addcredits?credits=lots", "x?action=unknown");
+        Assert.Equal("Lobby > DailyBonus", States);
+    }
+
+    [Fact]
+    public void BackgroundSchedulesTheConfigNotificationsAndRewardsComeBackAsDeepLinks()
+    {
+        Lobby();
+        long balance = Balance;
+        EngineLoop.Pause(true);
+        Assert.Equal(new[] { "1 3600000 Hourly bonus: Your hourly bonus is ready!", "2 86400000 Daily bonus: Come back for your daily bonus!" },
+            StandInAndroid.ScheduledNotifications.Select(n => n.Id + " " + n.DelayMilliseconds + " " + n.Title + ": " + n.Message));
+        StandInAndroid.OpenNotification("1500");
+        EngineLoop.Pause(false);
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal((balance + 1500, 0), (Balance, StandInAndroid.ScheduledNotifications.Count));
+        Send("Services.BelriTra", "OnNotificationReceived", "gsnvds://?action=addcredits?credits=700");
+        Assert.Equal(balance + 2200, Balance);
+    }
+
+    [Fact]
+    public void TapjoyRequestsPlacementsAndAnswersRewardPurchaseAndDeepLinkRequests()
+    {
+        Boot();
+        Tapjoy.Connect();
+        Tap<LoginStateView>(v => v.OnContinue());
+        Assert.Equal(new[] { "StoreClose", "LobbyEnter" }, TJPlacement.CreatedPlacements);
+        Assert.Equal(new[] { "LobbyEnter" }, TJPlacement.ContentRequests);
+        Tap<DailyBonusStateView>(v => v.OnCollect());
+        GameRoot.Tools.InitPlayer("{\"id\":42}");
+        long balance = Balance;
+        TJPlacement.SimulateRewardRequest(null, "credits", 500);
+        TJPlacement.SimulatePurchaseRequest(null, "gsnvds://?action=addcredits?credits=250");
+        Assert.Equal(balance + 750, Balance);
+        TJPlacement.SimulatePurchaseRequest(null, "belritra.credits.small");
+        EngineLoop.RunSeconds(3f);
+        Assert.Equal("Lobby > MessageBox", States);
+        Assert.Contains("_text: Cannot purchase belritra.credits.small because the application is running in off-line mode. Please check your internet connection and restart the game.", Texts);
+    }
+
+    [Fact]
+    public void TrackedEventsReachTheAnalyticsServicesAndTheUserIdIsSetAfterLogin()
+    {
+        Boot();
+        Tap<LoginStateView>(v => v.OnContinue());
+        GameRoot.Tools.InitPlayer("{\"id\":42}");
+        Assert.Superset(new HashSet<string> { "FirstLaunch", "AppStart", "UserLogin", "UserLoginSuccess", "LobbyEnter" }, new HashSet<string>(Kochava.FiredEvents.Select(e => e.Key)));
+        Assert.Contains("First time/UserLoginSuccess [Guest] [] 0", Tapjoy.TrackedEvents.Select(e => e.ToString()));
+        Assert.Equal(("42", "42", "isguest"), (Analytics.UserId, Tapjoy.UserId, Tapjoy.UserTags.Single()));
+    }
+}

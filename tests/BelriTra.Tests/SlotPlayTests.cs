@@ -1,0 +1,292 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using BelriTra;
+using PrineFen.Foundation;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The offline slot in the running game, played through the views' public On... methods as the typed input
+/// taps them; fixed reel stops are given through the slot's debug console (ritzy_ruby: 0 0 0 three sevens,
+/// 1 3 5 no win, 8 8 8 free spins, 6 6 x ruby respin, 12 12 12 bonus wheel).
+/// </summary>
+[Collection("Engine")]
+public class SlotPlayTests : IDisposable
+{
+    private readonly string _dataDir = Path.Combine(Path.GetTempPath(), "belritra-slot-" + Guid.NewGuid().ToString("N"));
+    private readonly List<string> _log = new List<string>();
+
+    public SlotPlayTests()
+    {
+        Environment.SetEnvironmentVariable("BELRITRA_DATA_DIR", _dataDir);
+        EngineLoop.Reset();
+        // A new process starts with no slot open; the tests share one.
+        typeof(MiniGameState).GetField("_activeMiniGameId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+        Application.logMessageReceived += (text, stack, type) => _log.Add(text);
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Quit();
+        EngineLoop.Reset();
+        Directory.Delete(_dataDir, true);
+    }
+
+    /// <summary>Boots as the start program does, continues past login and clicks a game's cabinet in the lobby.</summary>
+    private static void Open(string name)
+    {
+        EngineLoop.CreatePlaceholder("GameRoot").AddComponent<GameRoot>();
+        EngineLoop.RunSeconds(10f);
+        View<LoginStateView>().OnContinue();
+        EngineLoop.RunSeconds(3f);
+        Click(name);
+    }
+
+    /// <summary>A tap on a button, as the start program's click command.</summary>
+    private static void Click(string name)
+    {
+        EngineLoop.FindComponents<Button>(false).Last(b => b.name == name).onClick.Invoke();
+        EngineLoop.RunSeconds(3f);
+    }
+
+    private static MiniGameState Slot(int betDownPresses = 0, string stops = null)
+    {
+        Open("ritzy_ruby");
+        for (int i = 0; i < betDownPresses; i++) Hud.OnBetDownPressed();
+        if (stops != null) View<DebugConsoleBehaviour>().OnStopsEntered(stops);
+        return View<MiniGameState>();
+    }
+
+    private static T View<T>() where T : class { return EngineLoop.FindComponents<T>(false).Last(); }
+
+    private static LowerHudBehaviour Hud { get { return View<LowerHudBehaviour>(); } }
+
+    private static IPlayerInfo Player { get { return GameRoot.Info.Player; } }
+
+    private static string States { get { return string.Join(" > ", EngineLoop.FindComponents<IAppStateManager>(true).First().States.Select(s => s.Name)); } }
+
+    /// <summary>The active texts as the start program's screen command shows them.</summary>
+    private static string[] Texts { get { return EngineLoop.FindComponents<Text>(false).Select(t => t.gameObject.name + ": " + t.text).ToArray(); } }
+
+    private static bool InPhase<T>() where T : class { return EngineLoop.FindComponents<T>(false).Any(); }
+
+    /// <summary>Runs until the slot waits for the next spin: no round or rollup pending, in the bet or information phase.</summary>
+    private static void Settle(MiniGameState slot, float maxSeconds = 120f)
+    {
+        EngineLoop.RunSeconds(0.5f);
+        Assert.True(EngineLoop.RunUntil(() => (InPhase<BetPhase>() || InPhase<InformationPhase>()) && !slot.IsNextRound && !slot.IsWinRollupPlaying, maxSeconds));
+    }
+
+    [Fact]
+    public void ACabinetOpensTheOfflineSlotWhileAGameAboveThePlayersLevelShowsTheLevelMessage()
+    {
+        Open("wild_stars_and_7s");
+        Assert.Contains("_text: Wild Stars and 7s cannot be opened because player level is too low (current: 1, required: 2).", Texts);
+
+        View<MessageBoxStateView>().OnOk();
+        Click("ritzy_ruby");
+        Assert.Equal("MiniGame", States);
+        Assert.True(InPhase<BetPhase>());
+        Assert.Contains("_betAmount: 2 500", Texts);
+    }
+
+    [Fact]
+    public void BetButtonsStepThroughTheSlotsBetsInTheHudAndStopAtTheEnds()
+    {
+        var slot = Slot();
+        var hud = Hud;
+        Assert.False(hud.BetUpButton.interactable);
+        foreach (long bet in slot.SlotConfig.Bets.Reverse().Skip(1))
+        {
+            hud.OnBetDownPressed();
+            Assert.Contains("_betAmount: " + bet.ToString("#,0").Replace(",", " "), Texts);
+        }
+        Assert.False(hud.BetDownButton.interactable);
+        Assert.True(hud.BetUpButton.interactable);
+
+        hud.OnBetUpPressed();
+        Assert.Contains("_betAmount: 100", Texts);
+    }
+
+    [Fact]
+    public void SpinTakesTheBetStopsTheReelsOnTheEnginesOutcomeAndGrowsXp()
+    {
+        var slot = Slot(betDownPresses: 1);
+        long before = Player.Balance;
+
+        Hud.OnSpinPressed();
+        var results = slot.SlotSpinResults;
+        Assert.Equal(before - 1000, Player.Balance);
+
+        Assert.True(EngineLoop.RunUntil(() => _log.Count(l => l.Contains("SlotView.StopReel")) == 3, 30f));
+        var stops = _log.Where(l => l.Contains("SlotView.StopReel")).Select(l => int.Parse(Regex.Match(l, @"at stop (\d+)").Groups[1].Value));
+        Assert.Equal(results.Outcome.ReelStopsInitial, stops);
+        EngineLoop.RunSeconds(3f);
+        Assert.Contains("_xp: 50%", Texts);
+    }
+
+    [Fact]
+    public void AWinOfTheEngineIsAddedToTheBalanceAndShownInTheHud()
+    {
+        var slot = Slot(betDownPresses: 1, stops: "0,0,0");
+        long before = Player.Balance;
+
+        Hud.OnSpinPressed();
+        var results = slot.SlotSpinResults;
+        Settle(slot);
+
+        Assert.Equal(7000, results.TotalWin);
+        Assert.Equal(before - 1000 + 7000, Player.Balance);
+        Assert.Contains("_winAmount: 7 000", Texts);
+    }
+
+    [Fact]
+    public void ASecondSpinPressWhileTheReelsSpinStopsThemAllAtOnce()
+    {
+        Slot(stops: "1,3,5");
+        Hud.OnSpinPressed();
+        EngineLoop.RunSeconds(0.3f);
+
+        Hud.OnSpinPressed();
+
+        Assert.True(EngineLoop.RunUntil(InPhase<BetPhase>, 1f));
+        Assert.Contains(_log, l => l.Contains("SlotView.StopAllReels"));
+        Assert.DoesNotContain(_log, l => l.Contains("SlotView.StopReel"));
+    }
+
+    [Fact]
+    public void AutoSpinPlaysTheCountShownInTheHudAndStopEndsIt()
+    {
+        var slot = Slot(betDownPresses: 5, stops: "1,3,5");
+
+        Hud.OnAutoSpinPressed(3);
+        Assert.Contains("_autoSpinCount: 2", Texts);
+        Settle(slot);
+        Assert.Equal(3UL, Player.SpinsCount);
+
+        Hud.OnAutoSpinPressed(10);
+        EngineLoop.RunSeconds(0.5f);
+        Hud.OnAutoSpinStopPressed();
+        Settle(slot);
+        Assert.Equal(4UL, Player.SpinsCount);
+        Assert.False(slot.IsAutoSpinMode);
+    }
+
+    [Fact]
+    public void ReachingALevelPushesLevelUpWhichCreditsItsRewardAndOkClosesIt()
+    {
+        Slot(stops: "1,3,5");
+        long before = Player.Balance;
+
+        Hud.OnSpinPressed();
+        Assert.True(EngineLoop.RunUntil(() => States == "MiniGame > LevelUp", 30f));
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(2, Player.Level);
+        Assert.Equal(before - 2500 + GameRoot.Info.Config.GetCreditsForLevel(2), Player.Balance);
+
+        View<LevelUpStateView>().OnButtonOkClick();
+        EngineLoop.RunSeconds(2f);
+        Assert.Equal("MiniGame", States);
+    }
+
+    [Fact]
+    public void FreeSpinsPlayWithoutABetAndPayTheirWins()
+    {
+        var slot = Slot(betDownPresses: 5, stops: "8,8,8");
+        long before = Player.Balance;
+
+        Hud.OnSpinPressed();
+        View<DebugConsoleBehaviour>().OnStopsEntered("0,0,0");
+        Settle(slot, 300f);
+
+        Assert.Equal(11UL, Player.SpinsCount);
+        Assert.Equal(SlotSpinModeId.FreeSpin, slot.SlotSpinResults.SpinMode);
+        Assert.Equal(before - 50 + 10 * 350, Player.Balance);
+    }
+
+    [Fact]
+    public void RespinsPlayWithoutABetAndPayTheirWins()
+    {
+        var slot = Slot(betDownPresses: 5, stops: "6,6,1");
+        long before = Player.Balance;
+
+        // A paying respin chains another one; the second lands a blank and ends the chain.
+        Hud.OnSpinPressed();
+        View<DebugConsoleBehaviour>().OnStopsEntered("6,6,6");
+        Assert.True(EngineLoop.RunUntil(() => Player.SpinsCount == 2, 30f));
+        View<DebugConsoleBehaviour>().OnStopsEntered("6,6,5");
+        Settle(slot);
+
+        Assert.Equal(3UL, Player.SpinsCount);
+        Assert.Equal(SlotSpinModeId.Respin, slot.SlotSpinResults.SpinMode);
+        Assert.Equal(before - 50 + 300, Player.Balance);
+    }
+
+    [Fact]
+    public void TheBonusWheelSpinsToTheEnginesStopAndPaysIt()
+    {
+        var slot = Slot(betDownPresses: 5, stops: "12,12,12");
+        long before = Player.Balance;
+
+        Hud.OnSpinPressed();
+        var results = slot.SlotSpinResults;
+        Assert.True(EngineLoop.RunUntil(InPhase<BonusWheelSubstate>, 30f));
+        Settle(slot);
+
+        Assert.Contains("_multiplier: " + results.BonusWheelResult.Payout, Texts);
+        Assert.Equal(50 * results.BonusWheelResult.Payout, results.TotalWin);
+        Assert.Equal(before - 50 + results.TotalWin, Player.Balance);
+    }
+
+    [Fact]
+    public void PayTableOpensOverTheSlotAndClosingReturnsToIt()
+    {
+        Slot();
+        Hud.OnPayTablePressed();
+        EngineLoop.RunSeconds(2f);
+        Assert.Equal("MiniGame > PayTable", States);
+        Assert.Contains(Texts, t => t.StartsWith("_payrules: Seven Seven Seven: 35\n"));
+
+        View<PayTableStateView>().OnClose();
+        EngineLoop.RunSeconds(2f);
+        Assert.Equal("MiniGame", States);
+    }
+
+    [Fact]
+    public void TheLobbyButtonAsksFirstAndOnlyYesLeavesTheSlot()
+    {
+        Slot();
+        View<UpperHudBehaviour>().OnLobbyPressed();
+        EngineLoop.RunSeconds(2f);
+        Assert.Contains("_text: Do you want to leave this slot and return to the lobby?", Texts);
+        View<MessageBoxStateView>().OnCancel();
+        EngineLoop.RunSeconds(2f);
+        Assert.Equal("MiniGame", States);
+
+        View<UpperHudBehaviour>().OnLobbyPressed();
+        EngineLoop.RunSeconds(2f);
+        View<MessageBoxStateView>().OnOk();
+        EngineLoop.RunSeconds(3f);
+        Assert.StartsWith("Lobby", States);
+    }
+
+    [Fact]
+    public void ABalanceBelowTheBetOpensTheStoreWithoutSpinning()
+    {
+        Slot();
+        Player.SetBalance(1000);
+
+        Hud.OnSpinPressed();
+        EngineLoop.RunSeconds(2f);
+
+        Assert.StartsWith("MiniGame > Store", States);
+        Assert.Equal(1000, Player.Balance);
+        Assert.Equal(0UL, Player.SpinsCount);
+        Assert.True(InPhase<BetPhase>());
+    }
+}

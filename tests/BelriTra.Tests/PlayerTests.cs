@@ -106,7 +106,7 @@ public class PlayerTests
         store.FromJson(File.ReadAllText(StoreConfigPath));
 
         IStoreItem medium = store["belritra.credits.medium"];
-        Assert.Equal((5, StoreItemTagId.Popular, 60000, 72000, true), (store.NumberOfItems, medium.Tag, medium.BaseCredits, medium.TotalCredits, medium.ShowInStore));
+        Assert.Equal((6, StoreItemTagId.Popular, 60000, 72000, true), (store.NumberOfItems, medium.Tag, medium.BaseCredits, medium.TotalCredits, medium.ShowInStore));
 
         IStoreItem bonus = store["belritra.credits.bonus"];
         IStorePostPurchaseInfo post = bonus.PostPurchaseInfo;

@@ -1240,6 +1240,7 @@ namespace BelriTra
         private void OnBonusCollected(object sender, BonusCreditsEventArgs e)
         {
             _gameInfo.Player.AddBalance(e.BonusCredits, e.BonusType == BonusCreditsTypeId.Daily ? PlayerOperationId.DailyBonus : PlayerOperationId.HourlyBonus);
+            _serverApi.CollectBonusCredits(e.BonusType);
         }
 
         private void OnPlayerSpinsCountChanged(object sender, EventArgs e)

@@ -373,10 +373,10 @@ namespace BelriTra
         private Sprite GetAvatar(ILeaderboardItem item)
         {
             Sprite sprite = null;
-            if (item.IsBot && _botProfilePictures.Length > 0)
+            if (item.IsBot)
             {
                 // Bots get a fixed picture chosen by user id, e.g. id 7 with 5 pictures takes
-                // index 2; without the scene's pictures (not shipped) they get none.
+                // index 2.
                 sprite = _botProfilePictures[item.UserId % _botProfilePictures.Length];
             }
             else if (!string.IsNullOrEmpty(item.FacebookId) && _fbProfilePictures.ContainsKey(item.FacebookId))

@@ -24,6 +24,7 @@ namespace BelriTra
         IServerRequest<string> GetStoreConfig();
         IServerRequest<string> GetMiniGamesConfig();
         IServerRequest<string> GetAssetConfig();
+        IServerRequest<string> CollectBonusCredits(BonusCreditsTypeId bonusType);
         IServerRequest<AssetBundle> GetGameResources(IAssetBundleInfo bundleInfo);
         IServerRequest<AssetBundle> GetSlotResources(IAssetBundleInfo bundleInfo);
         IServerRequest<AssetBundle> GetSlotResources(string slotName);

@@ -291,7 +291,7 @@ namespace UnityEngine
                 var ft = f.FieldType;
                 object v = null;
                 if (ft == typeof(string)) v = string.Empty;
-                else if (ft.IsArray) v = objects && depth < MaxFillDepth && IsGameBehaviour(ft.GetElementType()) ? BlankRow(ft.GetElementType(), go, f.Name, depth) : Array.CreateInstance(ft.GetElementType(), 0);
+                else if (ft.IsArray) v = objects && depth < MaxFillDepth && (IsGameBehaviour(ft.GetElementType()) || ft.GetElementType() == typeof(Sprite)) ? BlankRow(ft.GetElementType(), go, f.Name, depth) : Array.CreateInstance(ft.GetElementType(), 0);
                 else if (IsList(ft)) v = Activator.CreateInstance(ft);
                 else if (depth >= MaxFillDepth) continue;
                 else if (typeof(Object).IsAssignableFrom(ft)) { if (objects) v = BlankFor(ft, go, f.Name, depth); }
@@ -300,7 +300,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A scene's row of slots of a game behaviour (e.g. a store's product slots): six blank ones.</summary>
+        /// <summary>A scene's row of slots of a game behaviour (e.g. a store's product slots) or of pictures: six blank ones.</summary>
         const int BlankRowLength = 6;
 
         static bool IsGameBehaviour(Type t) { return typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && t.Assembly != typeof(Engine).Assembly; }

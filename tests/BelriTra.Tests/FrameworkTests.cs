@@ -1,54 +1,30 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using BelriTra;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
 using TinyIoC;
 using UnityEngine;
 using Xunit;
+using static GameProcess;
 
 /// <summary>The app framework (003) on the engine stand-in; each test has a data folder of its own.</summary>
 [Collection("Engine")]
 public class FrameworkTests : IDisposable
 {
-    private readonly string _dataDir = Path.Combine(Path.GetTempPath(), "belritra-fw-" + Guid.NewGuid().ToString("N"));
+    public FrameworkTests() { Start(); }
 
-    public FrameworkTests()
-    {
-        Environment.SetEnvironmentVariable("BELRITRA_DATA_DIR", _dataDir);
-        EngineLoop.Reset();
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Quit();
-        EngineLoop.Reset();
-        Directory.Delete(_dataDir, true);
-    }
-
-    private static GameObject Boot()
-    {
-        var go = new GameObject("App");
-        go.AddComponent<UnityAppRoot>();
-        EngineLoop.RunFrame();
-        return go;
-    }
+    public void Dispose() { End(); }
 
     /// <summary>The app quits and starts again: only what was saved in the data folder is left.</summary>
-    private static GameObject Restart()
-    {
-        EngineLoop.Quit();
-        EngineLoop.Reset();
-        return Boot();
-    }
+    private static void RestartApp() { Restart(); AppRoot(); }
 
     private static T Get<T>() where T : class { return TinyIoCContainer.Current.Resolve<T>(); }
 
     [Fact]
     public void RootBootsWithItsServicesRegisteredAndAStateManagerThatPushes()
     {
-        var root = Boot();
+        var root = AppRoot();
 
         var services = new[] { typeof(IConsole), typeof(IUserSettings), typeof(IFileSystem), typeof(IInputManager), typeof(ILocalizationManager), typeof(IUnityAudioManager), typeof(IUnityResourceManager), typeof(IUnitySceneManager), typeof(IThreadManager), typeof(IAppStateManager) };
         foreach (var service in services)
@@ -66,12 +42,12 @@ public class FrameworkTests : IDisposable
     [Fact]
     public void UserSettingsWrittenBeforeARestartReadBackAfterIt()
     {
-        Boot();
+        AppRoot();
         Get<IUserSettings>().SetValue("Name", "Ann");
         Get<IUserSettings>().SetValue("Coins", 12345678901L);
         Get<IUserSettings>().SetValue("Volume", 0.25f);
 
-        Restart();
+        RestartApp();
         var settings = Get<IUserSettings>();
         string name; long coins; float volume; int wrongType;
         var found = (settings.GetValue("Name", out name), settings.GetValue("Coins", out coins), settings.GetValue("Volume", out volume));
@@ -82,7 +58,7 @@ public class FrameworkTests : IDisposable
     [Fact]
     public void AudioSoundAndMusicSwitchesPersist()
     {
-        Boot();
+        AppRoot();
         var audio = Get<IUnityAudioManager>();
         int changes = 0;
         audio.SoundSettingsChanged += (s, e) => changes++;
@@ -91,12 +67,12 @@ public class FrameworkTests : IDisposable
         audio.SoundOn = false;
         Assert.Equal((false, false, 1), (audio.SoundOn, audio.MusicOn, changes));
 
-        Restart();
+        RestartApp();
         audio = Get<IUnityAudioManager>();
         Assert.Equal((false, false), (audio.SoundOn, audio.MusicOn));
         audio.MusicOn = true;
 
-        Restart();
+        RestartApp();
         Assert.Equal((false, true), (Get<IUnityAudioManager>().SoundOn, Get<IUnityAudioManager>().MusicOn));
     }
 
@@ -146,7 +122,7 @@ public class FrameworkTests : IDisposable
     [Fact]
     public void ResourceManagerPoolsReleasedResourcesAndReusesThem()
     {
-        var root = Boot();
+        var root = AppRoot();
         var resources = Get<IUnityResourceManager>();
         int made = 0;
         resources.ResourceFactory = new Factory(() => { made++; return new GameObject("Coin"); });
@@ -165,7 +141,7 @@ public class FrameworkTests : IDisposable
     [Fact]
     public void DailyBonusGivesTableCreditsAndOpensAgainAtTheNextUtcMidnight()
     {
-        Boot();
+        AppRoot();
         var info = GameCommonRoot.CreateGameInfo(Get<IUserSettings>(), false);
         info.Config.FromJson("{\"dailyBonusTable\":[{\"credits\":2500,\"weight\":1}]}");
         var daily = info.DailyBonus;
@@ -182,12 +158,12 @@ public class FrameworkTests : IDisposable
     [Fact]
     public void HourlyBonusCollectedTooSoonAfterARestartGivesNothingAndRaisesNoEvent()
     {
-        Boot();
+        AppRoot();
         var hourly = GameCommonRoot.CreateGameInfo(Get<IUserSettings>(), false).HourlyBonus;
         Assert.True(hourly.IsAvailable);
         hourly.Collect();
 
-        Restart();
+        RestartApp();
         hourly = GameCommonRoot.CreateGameInfo(Get<IUserSettings>(), false).HourlyBonus;
         bool raised = false;
         hourly.Collected += (s, e) => raised = true;

@@ -1,39 +1,22 @@
 using System;
 using System.IO;
-using BelriTra;
 using PrineFen.Foundation;
-using PrineFen.Foundation.Unity;
-using TinyIoC;
 using UnityEngine;
 using Xunit;
+using static GameProcess;
 
 /// <summary>The offline game-server client (008) on the engine stand-in's frame loop.</summary>
 [Collection("Engine")]
 public class ServerOfflineTests : IDisposable
 {
-    private readonly string _dataDir = Path.Combine(Path.GetTempPath(), "belritra-srv-" + Guid.NewGuid().ToString("N"));
+    public ServerOfflineTests() { Start(); }
 
-    public ServerOfflineTests()
-    {
-        Environment.SetEnvironmentVariable("BELRITRA_DATA_DIR", _dataDir);
-        EngineLoop.Reset();
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Quit();
-        EngineLoop.Reset();
-        Directory.Delete(_dataDir, true);
-    }
+    public void Dispose() { End(); }
 
     [Fact]
     public void OfflineServerAnswersTheGameConfigFromResourcesAndFailsALogin()
     {
-        new GameObject("App").AddComponent<UnityAppRoot>();
-        EngineLoop.RunFrame();
-        var gameInfo = GameCommonRoot.CreateGameInfo(TinyIoCContainer.Current.Resolve<IUserSettings>(), true);
-        var serverApi = ServerApiRoot.InitializeServerApi(new GameObject("Services.Game"));
-        serverApi.Initialize(gameInfo.Settings, "device", "device2", "vendor", "ad", "store");
+        var serverApi = ServerClient();
 
         var config = serverApi.GetGameConfig();
         var login = serverApi.Login();

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using BelriTra;
 using PrineFen.Foundation;
 using TapjoyUnity;
@@ -10,6 +8,7 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
 using Xunit;
+using static GameProcess;
 
 /// <summary>
 /// Settings, help, about, debug screens, force update, boxes, deep links, notifications, Tapjoy and analytics in
@@ -19,70 +18,21 @@ using Xunit;
 [Collection("Engine")]
 public class ServicesTests : IDisposable
 {
-    private readonly string _dataDir = Path.Combine(Path.GetTempPath(), "belritra-svc-" + Guid.NewGuid().ToString("N"));
-    private readonly List<string> _log = new List<string>();
-
-    public ServicesTests()
-    {
-        Environment.SetEnvironmentVariable("BELRITRA_DATA_DIR", _dataDir);
-        EngineLoop.Reset();
-        // A new process starts with no lobby or slot open and with empty device and SDK records.
-        typeof(MiniGameState).GetField("_activeMiniGameId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
-        foreach (Type state in new[] { typeof(LobbyState), typeof(StoreState), typeof(PiggyBankState) })
-            state.GetField("_statesCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-        Tapjoy.ResetStandIn();
-        Kochava.ResetRecords();
-        Analytics.ResetRecords();
-        StandInAndroid.Reset();
-        UniClipboard.SetText(string.Empty);
-        Application.logMessageReceived += (text, stack, type) => _log.Add(text);
-    }
+    public ServicesTests() { Start(); }
 
     public void Dispose()
     {
         EngineLoop.FindComponents<IAppStateManager>(true).FirstOrDefault()?.PopAll();
         EngineLoop.RunSeconds(1f);
-        EngineLoop.Quit();
-        EngineLoop.Reset();
-        Directory.Delete(_dataDir, true);
-    }
-
-    private static void Boot(params string[] earlyLinks)
-    {
-        EngineLoop.CreatePlaceholder("GameRoot").AddComponent<GameRoot>();
-        foreach (string link in earlyLinks) Send("GameRoot", "onDeeplink", link);
-        EngineLoop.RunSeconds(10f);
+        End();
     }
 
     /// <summary>Boots, continues as a guest, collects the daily bonus; a player id as an online login gives one.</summary>
     private static void Lobby()
     {
-        Boot();
-        Tap<LoginStateView>(v => v.OnContinue());
+        Login();
         Tap<DailyBonusStateView>(v => v.OnCollect());
         GameRoot.Tools.InitPlayer("{\"id\":42}");
-    }
-
-    private static T View<T>() where T : class { return EngineLoop.FindComponents<T>(false).Last(); }
-
-    private static void Tap<T>(Action<T> press) where T : class
-    {
-        press(View<T>());
-        EngineLoop.RunSeconds(3f);
-    }
-
-    /// <summary>A button wired in code, as the start program's click command presses it.</summary>
-    private static void Click(string objectName)
-    {
-        EngineLoop.FindComponents<Button>(false).Last(b => b.gameObject.name == objectName).onClick.Invoke();
-        EngineLoop.RunSeconds(3f);
-    }
-
-    /// <summary>A native message to the behaviours of an object, as the start program's send command delivers it.</summary>
-    private static void Send(string objectName, string method, string arg)
-    {
-        foreach (var behaviour in EngineLoop.FindComponents<MonoBehaviour>(true).Where(b => b.gameObject.name == objectName))
-            behaviour.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(behaviour, new object[] { arg });
     }
 
     private static void Link(string link)
@@ -90,12 +40,6 @@ public class ServicesTests : IDisposable
         Send("GameRoot", "onDeeplink", link);
         EngineLoop.RunSeconds(3f);
     }
-
-    private static string States { get { return string.Join(" > ", EngineLoop.FindComponents<IAppStateManager>(true).First().States.Select(s => s.Name)); } }
-
-    private static string[] Texts { get { return EngineLoop.FindComponents<Text>(false).Select(t => t.gameObject.name + ": " + t.text).ToArray(); } }
-
-    private static long Balance { get { return GameRoot.Info.Player.Balance; } }
 
     [Fact]
     public void GearOpensSettingsWhoseSwitchesTurnSoundAndMusicOff()
@@ -151,14 +95,14 @@ public class ServicesTests : IDisposable
         Tap<DebugPanelStateView>(v => v.OnCachingEnabledClick());
         Assert.Equal((true, false, false), (GameRoot.Info.MiniGames.MiniGamesUnlocked, GameRoot.Tools.TapjoyManager.IsTapjoyAvailable, GameRoot.Tools.ServerApi.CachingEnabled));
         Tap<DebugPanelStateView>(v => v.OnClearCacheClick());
-        Assert.Contains("Cache is cleared.", _log);
+        Assert.Contains("Cache is cleared.", Log);
         Tap<DebugPanelStateView>(v => v.OnDlOpenurlClick());
         Assert.Equal("http://www.google.com", EngineLoop.OpenedUrls.Single());
-        long balance = Balance;
+        long balance = Player.Balance;
         Tap<DebugPanelStateView>(v => v.OnDlAddcreditsClick());
-        Assert.Equal(balance + 10000, Balance);
+        Assert.Equal(balance + 10000, Player.Balance);
         Tap<DebugPanelStateView>(v => v.OnResetClick());
-        Assert.Equal((50000L, 50000L), (Balance, GameRoot.Tools.UpperHud.CreditsBalance));
+        Assert.Equal((50000L, 50000L), (Player.Balance, GameRoot.Tools.UpperHud.CreditsBalance));
         Tap<DebugPanelStateView>(v => v.OnClose());
         Assert.Equal("Lobby", States);
     }
@@ -167,7 +111,7 @@ public class ServicesTests : IDisposable
     public void DebugSettingsStoreTheChosenServerAndLoadAgain()
     {
         Boot();
-        EngineLoop.FindComponents<IAppStateManager>(true).First().SetState<DebugSettingsState>();
+        StateManager.SetState<DebugSettingsState>();
         EngineLoop.RunSeconds(3f);
         View<DebugSettingsStateView>().OnStagingServerClick();
         EngineLoop.RunSeconds(1f);
@@ -216,16 +160,16 @@ public class ServicesTests : IDisposable
     public void DeepLinksInTheLobbyDoTheirActions()
     {
         Lobby();
-        long balance = Balance;
+        long balance = Player.Balance;
         Link("belritra://open?action=addcredits?credits=5000");
         Link("x?action=openurl?url=https%3A%2F%2Fexample.com%2Fpromo%3Fa%3D1");
         Link("x?action=buyproduct?productid=belritra.credits.small");
-        int lines = _log.Count;
+        int lines = Log.Count;
         Link("x?action=linkfacebook");
-        Assert.Contains(_log.Skip(lines), line => line.EndsWith("PushState 'WaitBox', PrineFen.Foundation.Unity.UnityPopupControllerArgs"));
+        Assert.Contains(Log.Skip(lines), line => line.EndsWith("PushState 'WaitBox', PrineFen.Foundation.Unity.UnityPopupControllerArgs"));
         Link("x?action=notificationprompt");
-        Assert.Equal((balance + 5000, "https://example.com/promo?a=1"), (Balance, EngineLoop.OpenedUrls.Single()));
-        Assert.Contains(_log, line => line.EndsWith("Cannot purchase belritra.credits.small because the application is running in off-line mode. Please check your internet connection and restart the game."));
+        Assert.Equal((balance + 5000, "https://example.com/promo?a=1"), (Player.Balance, EngineLoop.OpenedUrls.Single()));
+        Assert.Contains(Log, line => line.EndsWith("Cannot purchase belritra.credits.small because the application is running in off-line mode. Please check your internet connection and restart the game."));
         Link("x?action=moveto?location=store");
         Link("x?action=moveto?location=piggybank");
         Assert.StartsWith("Lobby > Store", States);
@@ -237,7 +181,10 @@ public class ServicesTests : IDisposable
     [Fact]
     public void AnEarlyDeepLinkWaitsForTheGameToStartAndMalformedOnesAreIgnored()
     {
-        Boot("x?action=moveto?location=lobby", "no-query", "x?action=moveto", "x?action=addcredits?credits=lots", "x?action=unknown");
+        Launch();
+        foreach (string link in new[] { "x?action=moveto?location=lobby", "no-query", "x?action=moveto", "x?action=addcredits?credits=lots", "x?action=unknown" })
+            Send("GameRoot", "onDeeplink", link);
+        EngineLoop.RunSeconds(10f);
         Assert.Equal("Lobby > DailyBonus", States);
     }
 
@@ -245,32 +192,30 @@ public class ServicesTests : IDisposable
     public void BackgroundSchedulesTheConfigNotificationsAndRewardsComeBackAsDeepLinks()
     {
         Lobby();
-        long balance = Balance;
+        long balance = Player.Balance;
         EngineLoop.Pause(true);
         Assert.Equal(new[] { "1 3600000 Hourly bonus: Your hourly bonus is ready!", "2 86400000 Daily bonus: Come back for your daily bonus!" },
             StandInAndroid.ScheduledNotifications.Select(n => n.Id + " " + n.DelayMilliseconds + " " + n.Title + ": " + n.Message));
         StandInAndroid.OpenNotification("1500");
         EngineLoop.Pause(false);
         EngineLoop.RunSeconds(1f);
-        Assert.Equal((balance + 1500, 0), (Balance, StandInAndroid.ScheduledNotifications.Count));
+        Assert.Equal((balance + 1500, 0), (Player.Balance, StandInAndroid.ScheduledNotifications.Count));
         Send("Services.BelriTra", "OnNotificationReceived", "gsnvds://?action=addcredits?credits=700");
-        Assert.Equal(balance + 2200, Balance);
+        Assert.Equal(balance + 2200, Player.Balance);
     }
 
     [Fact]
     public void TapjoyRequestsPlacementsAndAnswersRewardPurchaseAndDeepLinkRequests()
     {
-        Boot();
-        Tapjoy.Connect();
-        Tap<LoginStateView>(v => v.OnContinue());
+        Login();
         Assert.Equal(new[] { "StoreClose", "LobbyEnter" }, TJPlacement.CreatedPlacements);
         Assert.Equal(new[] { "LobbyEnter" }, TJPlacement.ContentRequests);
         Tap<DailyBonusStateView>(v => v.OnCollect());
         GameRoot.Tools.InitPlayer("{\"id\":42}");
-        long balance = Balance;
+        long balance = Player.Balance;
         TJPlacement.SimulateRewardRequest(null, "credits", 500);
         TJPlacement.SimulatePurchaseRequest(null, "gsnvds://?action=addcredits?credits=250");
-        Assert.Equal(balance + 750, Balance);
+        Assert.Equal(balance + 750, Player.Balance);
         TJPlacement.SimulatePurchaseRequest(null, "belritra.credits.small");
         EngineLoop.RunSeconds(3f);
         Assert.Equal("Lobby > MessageBox", States);
@@ -280,8 +225,7 @@ public class ServicesTests : IDisposable
     [Fact]
     public void TrackedEventsReachTheAnalyticsServicesAndTheUserIdIsSetAfterLogin()
     {
-        Boot();
-        Tap<LoginStateView>(v => v.OnContinue());
+        Login();
         GameRoot.Tools.InitPlayer("{\"id\":42}");
         Assert.Superset(new HashSet<string> { "FirstLaunch", "AppStart", "UserLogin", "UserLoginSuccess", "LobbyEnter" }, new HashSet<string>(Kochava.FiredEvents.Select(e => e.Key)));
         Assert.Contains("First time/UserLoginSuccess [Guest] [] 0", Tapjoy.TrackedEvents.Select(e => e.ToString()));

@@ -1,14 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using BelriTra;
-using PrineFen.Foundation;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static GameProcess;
 
 /// <summary>
 /// The offline slot in the running game, played through the views' public On... methods as the typed input
@@ -18,62 +14,21 @@ using Xunit;
 [Collection("Engine")]
 public class SlotPlayTests : IDisposable
 {
-    private readonly string _dataDir = Path.Combine(Path.GetTempPath(), "belritra-slot-" + Guid.NewGuid().ToString("N"));
-    private readonly List<string> _log = new List<string>();
+    public SlotPlayTests() { Start(); }
 
-    public SlotPlayTests()
-    {
-        Environment.SetEnvironmentVariable("BELRITRA_DATA_DIR", _dataDir);
-        EngineLoop.Reset();
-        // A new process starts with no slot open; the tests share one.
-        typeof(MiniGameState).GetField("_activeMiniGameId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
-        Application.logMessageReceived += (text, stack, type) => _log.Add(text);
-    }
+    public void Dispose() { End(); }
 
-    public void Dispose()
-    {
-        EngineLoop.Quit();
-        EngineLoop.Reset();
-        Directory.Delete(_dataDir, true);
-    }
-
-    /// <summary>Boots as the start program does, continues past login and clicks a game's cabinet in the lobby.</summary>
-    private static void Open(string name)
-    {
-        EngineLoop.CreatePlaceholder("GameRoot").AddComponent<GameRoot>();
-        EngineLoop.RunSeconds(10f);
-        View<LoginStateView>().OnContinue();
-        EngineLoop.RunSeconds(3f);
-        Click(name);
-    }
-
-    /// <summary>A tap on a button, as the start program's click command.</summary>
-    private static void Click(string name)
-    {
-        EngineLoop.FindComponents<Button>(false).Last(b => b.name == name).onClick.Invoke();
-        EngineLoop.RunSeconds(3f);
-    }
-
+    /// <summary>Boots as the start program does, continues past login and opens ritzy_ruby through its cabinet in the lobby.</summary>
     private static MiniGameState Slot(int betDownPresses = 0, string stops = null)
     {
-        Open("ritzy_ruby");
+        Login();
+        Click("ritzy_ruby");
         for (int i = 0; i < betDownPresses; i++) Hud.OnBetDownPressed();
         if (stops != null) View<DebugConsoleBehaviour>().OnStopsEntered(stops);
         return View<MiniGameState>();
     }
 
-    private static T View<T>() where T : class { return EngineLoop.FindComponents<T>(false).Last(); }
-
     private static LowerHudBehaviour Hud { get { return View<LowerHudBehaviour>(); } }
-
-    private static IPlayerInfo Player { get { return GameRoot.Info.Player; } }
-
-    private static string States { get { return string.Join(" > ", EngineLoop.FindComponents<IAppStateManager>(true).First().States.Select(s => s.Name)); } }
-
-    /// <summary>The active texts as the start program's screen command shows them.</summary>
-    private static string[] Texts { get { return EngineLoop.FindComponents<Text>(false).Select(t => t.gameObject.name + ": " + t.text).ToArray(); } }
-
-    private static bool InPhase<T>() where T : class { return EngineLoop.FindComponents<T>(false).Any(); }
 
     /// <summary>Runs until the slot waits for the next spin: no round or rollup pending, in the bet or information phase.</summary>
     private static void Settle(MiniGameState slot, float maxSeconds = 120f)
@@ -85,7 +40,8 @@ public class SlotPlayTests : IDisposable
     [Fact]
     public void ACabinetOpensTheOfflineSlotWhileAGameAboveThePlayersLevelShowsTheLevelMessage()
     {
-        Open("wild_stars_and_7s");
+        Login();
+        Click("wild_stars_and_7s");
         Assert.Contains("_text: Wild Stars and 7s cannot be opened because player level is too low (current: 1, required: 2).", Texts);
 
         View<MessageBoxStateView>().OnOk();
@@ -123,8 +79,8 @@ public class SlotPlayTests : IDisposable
         var results = slot.SlotSpinResults;
         Assert.Equal(before - 1000, Player.Balance);
 
-        Assert.True(EngineLoop.RunUntil(() => _log.Count(l => l.Contains("SlotView.StopReel")) == 3, 30f));
-        var stops = _log.Where(l => l.Contains("SlotView.StopReel")).Select(l => int.Parse(Regex.Match(l, @"at stop (\d+)").Groups[1].Value));
+        Assert.True(EngineLoop.RunUntil(() => Log.Count(l => l.Contains("SlotView.StopReel")) == 3, 30f));
+        var stops = Log.Where(l => l.Contains("SlotView.StopReel")).Select(l => int.Parse(Regex.Match(l, @"at stop (\d+)").Groups[1].Value));
         Assert.Equal(results.Outcome.ReelStopsInitial, stops);
         EngineLoop.RunSeconds(3f);
         Assert.Contains("_xp: 50%", Texts);
@@ -155,8 +111,8 @@ public class SlotPlayTests : IDisposable
         Hud.OnSpinPressed();
 
         Assert.True(EngineLoop.RunUntil(InPhase<BetPhase>, 1f));
-        Assert.Contains(_log, l => l.Contains("SlotView.StopAllReels"));
-        Assert.DoesNotContain(_log, l => l.Contains("SlotView.StopReel"));
+        Assert.Contains(Log, l => l.Contains("SlotView.StopAllReels"));
+        Assert.DoesNotContain(Log, l => l.Contains("SlotView.StopReel"));
     }
 
     [Fact]

@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using BelriTra;
-using GameServer;
 using PrineFen.Foundation;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.UI;
 using Xunit;
+using static GameProcess;
 
 /// <summary>
 /// Store, hourly and daily bonus, piggy bank and post-purchase game in the running game, tapped as the start
@@ -19,76 +16,14 @@ using Xunit;
 [Collection("Engine")]
 public class StoreTests : IDisposable
 {
-    private static readonly string[] _vars = { "BELRITRA_DATA_DIR", "BELRITRA_SERVER_URL", "BELRITRA_INTERNET" };
-    private readonly string[] _saved = _vars.Select(Environment.GetEnvironmentVariable).ToArray();
-    private readonly string _dataDir = Path.Combine(Path.GetTempPath(), "belritra-store-" + Guid.NewGuid().ToString("N"));
-    private readonly List<string> _log = new List<string>();
-    private GameServerHost _host;
+    public StoreTests() { Start(); }
 
-    public StoreTests()
-    {
-        Environment.SetEnvironmentVariable("BELRITRA_DATA_DIR", _dataDir);
-        Environment.SetEnvironmentVariable("BELRITRA_SERVER_URL", null);
-        Environment.SetEnvironmentVariable("BELRITRA_INTERNET", null);
-        Restart();
-        StandInStore.Reset();
-        Application.logMessageReceived += (text, stack, type) => _log.Add(text);
-    }
-
-    public void Dispose()
-    {
-        Restart();
-        _host?.Dispose();
-        for (int i = 0; i < _vars.Length; i++) Environment.SetEnvironmentVariable(_vars[i], _saved[i]);
-        Directory.Delete(_dataDir, true);
-    }
-
-    /// <summary>The game quits and starts again as a new process: no slot open, no lobby, store or piggy bank counted.</summary>
-    private static void Restart()
-    {
-        EngineLoop.Quit();
-        EngineLoop.Reset();
-        typeof(MiniGameState).GetField("_activeMiniGameId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
-        foreach (var state in new[] { typeof(LobbyState), typeof(StoreState), typeof(PiggyBankState) })
-            state.GetField("_statesCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-    }
-
-    private void Online()
-    {
-        _host = StandInGameServer.Start(0, null, out int port);
-        Environment.SetEnvironmentVariable("BELRITRA_SERVER_URL", "127.0.0.1:" + port);
-        Environment.SetEnvironmentVariable("BELRITRA_INTERNET", "1");
-    }
-
-    private static T View<T>() where T : class { return EngineLoop.FindComponents<T>(false).Last(); }
-
-    /// <summary>A tap as the start program's tap command gives it, then the game seconds it lets pass.</summary>
-    private static void Tap<T>(Action<T> tap) where T : class
-    {
-        tap(View<T>());
-        EngineLoop.RunSeconds(3f);
-    }
-
-    private static IAppStateManager StateManager { get { return EngineLoop.FindComponents<IAppStateManager>(true).First(); } }
-
-    private static string States { get { return string.Join(" > ", StateManager.States.Select(s => s.Name)); } }
-
-    private static string[] Texts { get { return EngineLoop.FindComponents<Text>(false).Select(t => t.gameObject.name + ": " + t.text).ToArray(); } }
-
-    private static IPlayerInfo Player { get { return GameRoot.Info.Player; } }
-
-    /// <summary>Boots as the start program does and stops at the login screen.</summary>
-    private static void Boot()
-    {
-        EngineLoop.CreatePlaceholder("GameRoot").AddComponent<GameRoot>();
-        EngineLoop.RunSeconds(10f);
-    }
+    public void Dispose() { End(); }
 
     /// <summary>Continues past login and collects the daily bonus the lobby offers.</summary>
     private static void Lobby()
     {
-        Boot();
-        Tap<LoginStateView>(v => v.OnContinue());
+        Login();
         Tap<DailyBonusStateView>(v => v.OnCollect());
         Assert.Equal("Lobby", States);
     }
@@ -116,8 +51,7 @@ public class StoreTests : IDisposable
         Assert.Equal(0L, GameRoot.Info.DailyBonus.Collect());
 
         Restart();
-        Boot();
-        Tap<LoginStateView>(v => v.OnContinue());
+        Login();
         Assert.Equal("Lobby", States);
     }
 
@@ -178,15 +112,16 @@ public class StoreTests : IDisposable
 
         Tap<StoreStateView>(v => v.OnBuyPressed(2));
         Assert.Equal("belritra.credits.medium", StandInStore.InitiatedPurchases.Single());
-        Assert.Contains("Purchase failed: product='belritra.credits.medium', reason='PurchasingUnavailable'", _log.Last(l => l.Contains("Purchase failed")));
+        Assert.Contains("Purchase failed: product='belritra.credits.medium', reason='PurchasingUnavailable'", Log.Last(l => l.Contains("Purchase failed")));
         Assert.Equal(("Lobby > Store", balance), (States, Player.Balance));
 
         Tap<StoreStateView>(v => v.OnClosePressed());
         Assert.Equal("Lobby", States);
 
         // The store deep link, as the platform sends it to the root object, once the server has given the player an id.
-        Assert.True(EngineLoop.RunUntil(() => GameRoot.Tools.IsInitialized, 60f));
-        Tap<GameRoot>(g => typeof(GameRoot).GetMethod("onDeeplink", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g, new object[] { "x?action=moveto?location=store" }));
+        Assert.True(RunWithThreads(() => GameRoot.Tools.IsInitialized, 60f));
+        Send("GameRoot", "onDeeplink", "x?action=moveto?location=store");
+        EngineLoop.RunSeconds(3f);
         Assert.Equal("Lobby > Store", States);
     }
 
@@ -203,7 +138,7 @@ public class StoreTests : IDisposable
         Assert.Equal(("Lobby > Store > MessageBox", balance), (States, Player.Balance));
         Assert.Contains("_text: " + GameConstants.MsgStoreInvalidReceipt, Texts);
         // The refused receipt still goes to the server, which refuses it too; nothing waits for its answer.
-        Assert.Contains("/user/verify-purchase", _host.Requests);
+        Assert.Contains("/user/verify-purchase", Host.Requests);
         Assert.Empty(StandInStore.ConfirmedPurchases);
     }
 

@@ -189,6 +189,18 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
+    public void AHeldDeepLinkIsCarriedOutWhenTheLobbyOpens()
+    {
+        Launch();
+        Send("GameRoot", "onDeeplink", "x?action=addcredits?credits=5000");
+        EngineLoop.RunSeconds(10f);
+        Assert.Equal("Login", States);
+        Tap<LoginStateView>(v => v.OnContinue());
+        EngineLoop.RunSeconds(10f);
+        Assert.Equal(50000 + 5000, Player.Balance);
+    }
+
+    [Fact]
     public void BackgroundSchedulesTheConfigNotificationsAndRewardsComeBackAsDeepLinks()
     {
         Lobby();

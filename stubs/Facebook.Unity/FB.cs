@@ -84,13 +84,10 @@ namespace Facebook.Unity
         /// <summary>Signs the local user in (no dialog, no network) and reports success.</summary>
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            var token = Setting("BELRITRA_FB_TOKEN", null) ?? Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N");
-            AccessToken.CurrentAccessToken = new AccessToken(Setting("BELRITRA_FB_USER_ID", LocalUserId), token);
-            var result = new LocalResult();
-            result.ResultDictionary["user_id"] = AccessToken.CurrentAccessToken.UserId;
-            result.ResultDictionary["access_token"] = token;
+            var token = StandInAndroid.Setting("BELRITRA_FB_TOKEN", null) ?? Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N");
+            AccessToken.CurrentAccessToken = new AccessToken(StandInAndroid.Setting("BELRITRA_FB_USER_ID", LocalUserId), token);
             if (callback != null)
-                callback(result);
+                callback(new LocalResult());
         }
 
         public static void LogOut()
@@ -110,7 +107,7 @@ namespace Facebook.Unity
             {
                 if (IsLoggedIn)
                 {
-                    var name = Setting("BELRITRA_FB_NAME", LocalUserName).Trim();
+                    var name = StandInAndroid.Setting("BELRITRA_FB_NAME", LocalUserName).Trim();
                     int space = name.IndexOf(' ');
                     result.ResultDictionary["id"] = AccessToken.CurrentAccessToken.UserId;
                     result.ResultDictionary["name"] = name;
@@ -133,12 +130,6 @@ namespace Facebook.Unity
 
             if (callback != null)
                 callback(result);
-        }
-
-        private static string Setting(string name, string fallback)
-        {
-            var value = Environment.GetEnvironmentVariable(name);
-            return string.IsNullOrEmpty(value) ? fallback : value;
         }
     }
 }

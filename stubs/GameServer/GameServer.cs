@@ -151,7 +151,7 @@ namespace GameServer
             public int Level = 1, Xp;
             public ulong SpinsCount;
             public DateTime DailyAt = DateTime.MinValue, HourlyAt = DateTime.MinValue;
-            public int DailyMultiplier = 1, HourlyMultiplier = 1;
+            public int DailyMultiplier = 1;
         }
         private sealed class Session
         {
@@ -259,7 +259,7 @@ namespace GameServer
                     return Ok(new { status = "ok" });
                 case "/auth/login":
                 {
-                    var player = _players.Find(x => x.DeviceId == Get(p, "deviceId")) ?? NewPlayer(Get(p, "deviceId"));
+                    var player = DevicePlayer(p);
                     return Ok(PlayerJson(player, NewSession(player, p)));
                 }
                 case "/auth/auth-by-fb":
@@ -267,16 +267,14 @@ namespace GameServer
                     var facebookId = Get(p, "facebookId");
                     if (facebookId.Length == 0) return Fail(400, "InvalidFacebookId");
                     // The Facebook account's player if it has one, else this device's player gets the link.
-                    var player = _players.Find(x => x.FacebookId == facebookId)
-                        ?? _players.Find(x => x.DeviceId == Get(p, "deviceId")) ?? NewPlayer(Get(p, "deviceId"));
+                    var player = _players.Find(x => x.FacebookId == facebookId) ?? DevicePlayer(p);
                     player.FacebookId = facebookId;
                     return Ok(PlayerJson(player, NewSession(player, p)));
                 }
-                case "/game/get-game-config": return Config("AppConfigs/GameConfig.json");
-                case "/game/get-store-config": return Config("AppConfigs/StoreConfig.json");
-                case "/game/get-mini-games-config": return Config("AppConfigs/MiniGamesConfig.json");
-                case "/game/get-slot-config":
-                    return _safeName.IsMatch(Get(p, "slotName")) ? Config("MiniGameConfigs/" + Get(p, "slotName") + ".json") : Fail(404, "NotFound");
+                case "/game/get-game-config": return Config(ReadResource("AppConfigs/GameConfig.json"));
+                case "/game/get-store-config": return Config(ReadResource("AppConfigs/StoreConfig.json"));
+                case "/game/get-mini-games-config": return Config(ReadResource("AppConfigs/MiniGamesConfig.json"));
+                case "/game/get-slot-config": return Config(SlotConfig(Get(p, "slotName")));
                 case "/analytics/log-error":
                     var error = new Dictionary<string, string>(p) { ["time"] = DateTime.UtcNow.ToString("o") };
                     error.Remove("token");
@@ -417,7 +415,7 @@ namespace GameServer
                 {
                     ["placeholder"] = 0, ["placeholder_logo"] = 0, ["placeholder_preview"] = 0, ["lock"] = 0
                 });
-            var config = _safeName.IsMatch(name) ? ReadResource("MiniGameConfigs/" + name + ".json") : null;
+            var config = SlotConfig(name);
             return config == null ? null : JsonSerializer.Serialize(new Dictionary<string, object> { ["Slot"] = 0, ["Config"] = config });
         }
         #endregion
@@ -482,6 +480,13 @@ namespace GameServer
             return player;
         }
 
+        /// <summary>The player of the request's deviceId, made new if the device has none.</summary>
+        private Player DevicePlayer(Dictionary<string, string> p)
+        {
+            var deviceId = Get(p, "deviceId");
+            return _players.Find(x => x.DeviceId == deviceId) ?? NewPlayer(deviceId);
+        }
+
         /// <summary>A new session token; its key is what the client's InitEncryptKey builds from the login params.</summary>
         private string NewSession(Player player, Dictionary<string, string> p)
         {
@@ -510,7 +515,7 @@ namespace GameServer
                 xp = me.Xp,
                 spinsCount = me.SpinsCount,
                 dailyBonus = new { timeLeft = left(me.DailyAt, TimeSpan.FromDays(1)), multiplier = me.DailyMultiplier },
-                hourlyBonus = new { timeLeft = left(me.HourlyAt, TimeSpan.FromHours(1)), multiplier = me.HourlyMultiplier }
+                hourlyBonus = new { timeLeft = left(me.HourlyAt, TimeSpan.FromHours(1)), multiplier = 1 }
             };
         }
 
@@ -519,10 +524,15 @@ namespace GameServer
             return (me.FacebookId.Length > 0 ? "Player " : "Guest ") + me.Id;
         }
 
-        private Reply Config(string relativePath)
+        private static Reply Config(string text)
         {
-            var text = ReadResource(relativePath);
             return text == null ? Fail(404, "NotFound") : new Reply { Status = 200, Body = text, Type = "application/json" };
+        }
+
+        /// <summary>A slot's config text, or null (also for a name that is not a plain file name).</summary>
+        private string SlotConfig(string name)
+        {
+            return _safeName.IsMatch(name) ? ReadResource("MiniGameConfigs/" + name + ".json") : null;
         }
 
         private string ReadResource(string relativePath)

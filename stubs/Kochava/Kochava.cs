@@ -1,7 +1,6 @@
 // Stand-in for the Kochava attribution SDK (global namespace): the attribution service is not
 // rebuilt. It hands out a stable device id (BELRITRA_KOCHAVA_DEVICE_ID, else a fixed local id) and
 // records fired events in memory (FiredEvents, read by tests).
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,8 +10,7 @@ public class Kochava : MonoBehaviour
 
     public static string GetKochavaDeviceId()
     {
-        var value = Environment.GetEnvironmentVariable("BELRITRA_KOCHAVA_DEVICE_ID");
-        return string.IsNullOrEmpty(value) ? LocalDeviceId : value;
+        return StandInAndroid.Setting("BELRITRA_KOCHAVA_DEVICE_ID", LocalDeviceId);
     }
 
     private static readonly List<KeyValuePair<string, string>> _events = new List<KeyValuePair<string, string>>();

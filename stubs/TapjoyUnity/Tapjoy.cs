@@ -1,5 +1,6 @@
 // Stand-in for the Tapjoy SDK for Unity (namespace TapjoyUnity): the ad/offer service is not rebuilt.
-// Tapjoy records what it is told (public read-only records for tests) and connects when Connect() is
+// Tapjoy records the events, user id and tags it is told (public read-only records for tests; debug mode,
+// user level, cohort variables and Google Play purchases are accepted and dropped) and connects when Connect() is
 // called (the real SDK connects from its own scene component; here the start program or a test does
 // it). Placements have no content: RequestContent records the request and raises OnRequestFailure at
 // once; IsContentReady stays false; ShowContent does nothing. The offer wall's answers are sent with
@@ -37,20 +38,13 @@ namespace TapjoyUnity
 
         private static readonly List<TapjoyTrackedEvent> _events = new List<TapjoyTrackedEvent>();
         private static readonly List<string> _tags = new List<string>();
-        private static readonly Dictionary<int, string> _cohorts = new Dictionary<int, string>();
-        private static readonly List<string[]> _googlePlayPurchases = new List<string[]>();
 
         public static string Version { get { return "stand-in"; } }
         public static bool IsConnected { get; private set; }
 
         public static IReadOnlyList<TapjoyTrackedEvent> TrackedEvents { get { return _events; } }
         public static IReadOnlyList<string> UserTags { get { return _tags; } }
-        public static IReadOnlyDictionary<int, string> UserCohortVariables { get { return _cohorts; } }
-        /// <summary>Each TrackPurchaseInGooglePlayStore call: skuDetails, purchaseData, dataSignature, campaignId.</summary>
-        public static IReadOnlyList<string[]> GooglePlayPurchases { get { return _googlePlayPurchases; } }
         public static string UserId { get; private set; }
-        public static int UserLevel { get; private set; }
-        public static bool DebugEnabled { get; private set; }
 
         /// <summary>Connects (no network) and raises OnConnectSuccess.</summary>
         public static void Connect()
@@ -61,15 +55,15 @@ namespace TapjoyUnity
                 handler();
         }
 
-        public static void SetDebugEnabled(bool enable) { DebugEnabled = enable; }
+        public static void SetDebugEnabled(bool enable) { }
         public static void SetUserID(string userId) { UserId = userId; }
-        public static void SetUserLevel(int userLevel) { UserLevel = userLevel; }
+        public static void SetUserLevel(int userLevel) { }
         public static void AddUserTag(string tag) { _tags.Add(tag); }
-        public static void SetUserCohortVariable(int variableIndex, string value) { _cohorts[variableIndex] = value; }
+        public static void SetUserCohortVariable(int variableIndex, string value) { }
 
         public static void TrackEvent(string category, string name, long value)
         {
-            _events.Add(new TapjoyTrackedEvent(category, name, null, null, value));
+            TrackEvent(category, name, null, null, value);
         }
 
         public static void TrackEvent(string category, string name, string parameter1 = null, string parameter2 = null, long value = 0)
@@ -79,7 +73,6 @@ namespace TapjoyUnity
 
         public static void TrackPurchaseInGooglePlayStore(string skuDetails, string purchaseData, string dataSignature, string campaignId = null)
         {
-            _googlePlayPurchases.Add(new[] { skuDetails, purchaseData, dataSignature, campaignId });
         }
 
         /// <summary>Disconnects and clears every record, placements' included (for tests).</summary>
@@ -87,12 +80,8 @@ namespace TapjoyUnity
         {
             IsConnected = false;
             UserId = null;
-            UserLevel = 0;
-            DebugEnabled = false;
             _events.Clear();
             _tags.Clear();
-            _cohorts.Clear();
-            _googlePlayPurchases.Clear();
             TJPlacement.ClearRecords();
         }
     }

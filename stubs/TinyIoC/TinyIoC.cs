@@ -1,6 +1,6 @@
 // Stand-in for TinyIoC (served by no registry here): a small working dependency container — register a
 // type to an instance, or a type to an implementation type (singleton or a new one each time), resolve with
-// constructor injection of resolvable types, unregister.
+// constructor injection of resolvable types.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -77,17 +77,6 @@ namespace TinyIoC
             return new RegisterOptions(r);
         }
 
-        public bool Unregister<RegisterType>() { return Unregister(typeof(RegisterType)); }
-        public bool Unregister(Type registerType)
-        {
-            lock (_lock)
-            {
-                if (!_map.TryGetValue(registerType, out var r)) return false;
-                _map.Remove(registerType);
-                DisposeOwned(r);
-                return true;
-            }
-        }
         #endregion
 
         #region Resolve
@@ -99,33 +88,9 @@ namespace TinyIoC
             return o;
         }
 
-        public bool TryResolve<ResolveType>(out ResolveType resolvedType) where ResolveType : class
-        {
-            var ok = TryResolve(typeof(ResolveType), out var o);
-            resolvedType = ok ? (ResolveType)o : null;
-            return ok;
-        }
-        public bool TryResolve(Type resolveType, out object resolvedType)
-        {
-            return TryResolve(resolveType, new HashSet<Type>(), out resolvedType, out _);
-        }
-
-        public bool CanResolve<ResolveType>() where ResolveType : class { return CanResolve(typeof(ResolveType)); }
-        public bool CanResolve(Type resolveType) { return CanBuild(resolveType, new HashSet<Type>()); }
-
         Registration Find(Type t)
         {
             lock (_lock) return _map.TryGetValue(t, out var r) ? r : null;
-        }
-
-        bool CanBuild(Type t, HashSet<Type> busy)
-        {
-            var r = Find(t);
-            if (r != null && r.Instance != null) return true;
-            var impl = r?.Implementation ?? t;
-            if (impl.IsAbstract || impl.IsInterface || impl.IsPrimitive || impl == typeof(string) || impl.ContainsGenericParameters || !busy.Add(impl)) return false;
-            try { return Constructors(impl).Any(c => c.GetParameters().All(p => CanBuild(p.ParameterType, busy) || p.HasDefaultValue)); }
-            finally { busy.Remove(impl); }
         }
 
         bool TryResolve(Type t, HashSet<Type> busy, out object result, out string why)

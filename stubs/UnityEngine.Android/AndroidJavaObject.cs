@@ -11,38 +11,36 @@ namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
-        internal AndroidJavaObject(string className, bool isClass)
+        internal AndroidJavaObject(string className)
         {
             ClassName = className;
-            IsClass = isClass;
         }
 
         internal string ClassName { get; private set; }
-        internal bool IsClass { get; private set; }
 
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
-            return As<ReturnType>(StandInAndroid.Answer(this, methodName, args ?? new object[0], false));
+            return As<ReturnType>(StandInAndroid.Answer(this, methodName, args));
         }
 
         public void Call(string methodName, params object[] args)
         {
-            StandInAndroid.Answer(this, methodName, args ?? new object[0], false);
+            StandInAndroid.Answer(this, methodName, args);
         }
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
-            return As<ReturnType>(StandInAndroid.Answer(this, methodName, args ?? new object[0], true));
+            return As<ReturnType>(StandInAndroid.Answer(this, methodName, args));
         }
 
         public void CallStatic(string methodName, params object[] args)
         {
-            StandInAndroid.Answer(this, methodName, args ?? new object[0], true);
+            StandInAndroid.Answer(this, methodName, args);
         }
 
         public FieldType GetStatic<FieldType>(string fieldName)
         {
-            return As<FieldType>(StandInAndroid.Answer(this, fieldName, null, true));
+            return As<FieldType>(StandInAndroid.Answer(this, fieldName, null));
         }
 
         public void Dispose()
@@ -58,7 +56,7 @@ namespace UnityEngine
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className)
-            : base(className, true)
+            : base(className)
         {
         }
     }
@@ -69,17 +67,8 @@ namespace UnityEngine
         public int Id { get; internal set; }
         /// <summary>Delay in milliseconds, as passed.</summary>
         public long DelayMilliseconds { get; internal set; }
-        public DateTime ScheduledAtUtc { get; internal set; }
-        public DateTime FireTimeUtc { get { return ScheduledAtUtc.AddMilliseconds(DelayMilliseconds); } }
         public string Title { get; internal set; }
         public string Message { get; internal set; }
-        /// <summary>The payload handed back to the game when the notification is opened (null for repeating ones).</summary>
-        public string Payload { get; internal set; }
-        public bool Repeating { get; internal set; }
-        /// <summary>Repeat interval in milliseconds (repeating notifications only).</summary>
-        public long IntervalMilliseconds { get; internal set; }
-        /// <summary>Every argument of the plugin call after the method name.</summary>
-        public IReadOnlyList<object> Arguments { get; internal set; }
     }
 
     /// <summary>The device's records and answers behind AndroidJavaObject.</summary>
@@ -108,16 +97,6 @@ namespace UnityEngine
             _pendingReward = payload;
         }
 
-        /// <summary>Opens the scheduled notification with this id (its payload); false if none is scheduled.</summary>
-        public static bool OpenNotification(int id)
-        {
-            var found = _scheduled.Find(n => n.Id == id);
-            if (found == null)
-                return false;
-            _pendingReward = found.Payload;
-            return true;
-        }
-
         /// <summary>Clears the records (for tests).</summary>
         public static void Reset()
         {
@@ -125,18 +104,18 @@ namespace UnityEngine
             _pendingReward = null;
         }
 
-        internal static object Answer(AndroidJavaObject target, string member, object[] args, bool isStatic)
+        internal static object Answer(AndroidJavaObject target, string member, object[] args)
         {
             switch (target.ClassName + "#" + member)
             {
                 case UnityPlayerClass + "#currentActivity":
-                    return new AndroidJavaObject("android.app.Activity", false);
+                    return new AndroidJavaObject("android.app.Activity");
                 case "android.app.Activity#getContentResolver":
-                    return new AndroidJavaObject("android.content.ContentResolver", false);
+                    return new AndroidJavaObject("android.content.ContentResolver");
                 case SecureSettingsClass + "#getString":
                     return Arg(args, 1) as string == "android_id" ? Setting("BELRITRA_ANDROID_ID", LocalAndroidId) : null;
                 case AdvertisingIdClientClass + "#getAdvertisingIdInfo":
-                    return new AndroidJavaObject(AdvertisingIdClientClass + "$Info", false);
+                    return new AndroidJavaObject(AdvertisingIdClientClass + "$Info");
                 case AdvertisingIdClientClass + "$Info#getId":
                     return Setting("BELRITRA_ADVERTISING_ID", LocalAdvertisingId);
                 case AdvertisingIdClientClass + "$Info#isLimitAdTrackingEnabled":
@@ -145,10 +124,8 @@ namespace UnityEngine
                 case NotificationPluginClass + "#GetUtmParams":
                     return Setting("BELRITRA_UTM_PARAMS", string.Empty);
                 case NotificationPluginClass + "#SetNotification":
-                    Schedule(args, false);
-                    return null;
                 case NotificationPluginClass + "#SetRepeatingNotification":
-                    Schedule(args, true);
+                    Schedule(args);
                     return null;
                 case NotificationPluginClass + "#CancelNotification":
                     _scheduled.RemoveAll(n => Equals(n.Id, Arg(args, 0)));
@@ -165,7 +142,7 @@ namespace UnityEngine
             }
         }
 
-        private static void Schedule(object[] args, bool repeating)
+        private static void Schedule(object[] args)
         {
             if (!(Arg(args, 0) is int id))
                 return;
@@ -174,13 +151,8 @@ namespace UnityEngine
             {
                 Id = id,
                 DelayMilliseconds = Convert.ToInt64(Arg(args, 1) ?? 0L),
-                ScheduledAtUtc = DateTime.UtcNow,
                 Title = Arg(args, 2) as string,
                 Message = Arg(args, 3) as string,
-                Payload = repeating ? null : Arg(args, 5) as string,
-                Repeating = repeating,
-                IntervalMilliseconds = repeating ? Convert.ToInt64(Arg(args, 5) ?? 0L) : 0L,
-                Arguments = (object[])args.Clone(),
             });
         }
 
@@ -189,7 +161,8 @@ namespace UnityEngine
             return args != null && index < args.Length ? args[index] : null;
         }
 
-        private static string Setting(string name, string fallback)
+        /// <summary>The environment variable's value, or fallback when it is unset or empty (shared by the SDK stand-ins).</summary>
+        internal static string Setting(string name, string fallback)
         {
             var value = Environment.GetEnvironmentVariable(name);
             return string.IsNullOrEmpty(value) ? fallback : value;

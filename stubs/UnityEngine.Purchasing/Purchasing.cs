@@ -53,7 +53,7 @@ namespace UnityEngine.Purchasing
 
     public class ConfigurationBuilder
     {
-        internal readonly List<KeyValuePair<string, ProductType>> Products = new List<KeyValuePair<string, ProductType>>();
+        internal readonly List<string> Products = new List<string>();
 
         private ConfigurationBuilder() { }
 
@@ -64,17 +64,16 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            Products.RemoveAll(p => p.Key == id);
-            Products.Add(new KeyValuePair<string, ProductType>(id, type));
+            Products.Remove(id);
+            Products.Add(id);
             return this;
         }
     }
 
     public class ProductDefinition
     {
-        internal ProductDefinition(string id, ProductType type) { storeSpecificId = id; this.type = type; }
+        internal ProductDefinition(string id) { storeSpecificId = id; }
         public string storeSpecificId { get; private set; }
-        internal ProductType type { get; private set; }
     }
 
     public class ProductMetadata
@@ -97,9 +96,9 @@ namespace UnityEngine.Purchasing
 
     public class Product
     {
-        internal Product(string id, ProductType type)
+        internal Product(string id)
         {
-            definition = new ProductDefinition(id, type);
+            definition = new ProductDefinition(id);
             metadata = new ProductMetadata(id);
             availableToPurchase = true;
         }
@@ -133,7 +132,7 @@ namespace UnityEngine.Purchasing
     {
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            var products = builder.Products.ConvertAll(p => new Product(p.Key, p.Value));
+            var products = builder.Products.ConvertAll(id => new Product(id));
             StandInStore.Answer(listener, () => listener.OnInitialized(new StandInStore.Controller(listener, new ProductCollection(products)), new StandInStore.Extensions()));
         }
     }

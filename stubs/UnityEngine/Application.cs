@@ -48,7 +48,6 @@ namespace UnityEngine
         public static void Quit()
         {
             Debug.Log("Application.Quit");
-            EngineLoop.QuitRequested = true;
         }
 
         [ThreadStatic] static bool s_raising;

@@ -127,22 +127,20 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Records its curves; nothing is animated.</summary>
+    /// <summary>A clip; nothing is animated.</summary>
     public sealed class AnimationClip : Object
     {
-        internal readonly List<(string path, Type type, string property, AnimationCurve curve)> Curves = new List<(string, Type, string, AnimationCurve)>();
         public AnimationClip() { }
         public bool legacy { get; set; }
-        public void ClearCurves() { Curves.Clear(); }
-        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { Curves.Add((relativePath, type, propertyName, curve)); }
+        public void ClearCurves() { }
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { }
     }
 
-    /// <summary>Legacy animation: keeps clips by name and records what was played.</summary>
+    /// <summary>Legacy animation: keeps clips by name; playing one animates nothing.</summary>
     public sealed class Animation : Behaviour, IEnumerable
     {
         [SerializeField] List<AnimationClip> m_Clips = new List<AnimationClip>();
         [SerializeField] List<string> m_Names = new List<string>();
-        internal string LastPlayed;
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -152,20 +150,17 @@ namespace UnityEngine
         public AnimationClip GetClip(string name) { int i = m_Names.IndexOf(name); return i >= 0 ? m_Clips[i] : null; }
         public bool Play(string animation)
         {
-            if (m_Names.IndexOf(animation) < 0) return false;
-            LastPlayed = animation;
-            return true;
+            return m_Names.IndexOf(animation) >= 0;
         }
         public IEnumerator GetEnumerator() { return m_Clips.ToArray().GetEnumerator(); }
     }
 
-    /// <summary>Records the last state played; nothing is animated.</summary>
+    /// <summary>Nothing is animated.</summary>
     public sealed class Animator : Behaviour
     {
         [SerializeField] float m_Speed = 1f;
-        internal string LastState;
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
-        public void Play(string stateName, int layer, float normalizedTime) { LastState = stateName; }
+        public void Play(string stateName, int layer, float normalizedTime) { }
     }
 
     public sealed class ParticleSystem : Component

@@ -489,6 +489,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>An unloaded asset: a prefab's tree is destroyed, any other asset only marked destroyed.</summary>
+        internal static void ReleaseAsset(Object o) { if (o is GameObject g) DestroyNow(g); else o._destroyed = true; }
+
         internal static void DestroyNow(Object o)
         {
             if (o._destroyed) return;
@@ -534,7 +537,7 @@ namespace UnityEngine
 
         internal static void StopCoroutine(Coroutine co) { if (co != null) Finish(co); }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
+        internal static void StopCoroutine(IEnumerator routine)
         {
             if (routine == null) return;
             foreach (var co in s_coroutines)
@@ -546,7 +549,7 @@ namespace UnityEngine
                 {
                     // A nested routine stops alone; the one that waited on it goes on next frame.
                     co.Stack.RemoveRange(i, co.Stack.Count - i);
-                    co.Ready = null; co.EndOfFrame = false; co.ResumeFrame = Frame + 1;
+                    NextFrame(co);
                 }
             }
         }
@@ -557,6 +560,8 @@ namespace UnityEngine
         }
 
         static void Finish(Coroutine co) { co.Done = true; co.Stack.Clear(); }
+
+        static void NextFrame(Coroutine co) { co.Ready = null; co.EndOfFrame = false; co.ResumeFrame = Frame + 1; }
 
         /// <summary>Runs a coroutine until it yields something to wait for, or ends.</summary>
         static void Step(Coroutine co)
@@ -570,7 +575,7 @@ namespace UnityEngine
                 try { moved = top.MoveNext(); if (moved) cur = top.Current; }
                 catch (Exception e) { Debug.LogException(e); Finish(co); return; }
                 if (co.Done) return;
-                if (co.Stack.Count == 0 || co.Stack[co.Stack.Count - 1] != top) { co.Ready = null; co.EndOfFrame = false; co.ResumeFrame = Frame + 1; return; }
+                if (co.Stack.Count == 0 || co.Stack[co.Stack.Count - 1] != top) { NextFrame(co); return; }
                 if (!moved) { co.Stack.RemoveAt(co.Stack.Count - 1); continue; }
                 if (!Wait(co, cur)) return;
             }
@@ -579,7 +584,7 @@ namespace UnityEngine
         /// <summary>Sets what a coroutine waits for; true when a nested routine was pushed to run at once.</summary>
         static bool Wait(Coroutine co, object cur)
         {
-            co.Ready = null; co.EndOfFrame = false; co.ResumeFrame = Frame + 1;
+            NextFrame(co);
             switch (cur)
             {
                 case WaitForSeconds w: { double until = Now + w.Seconds; co.Ready = () => Now >= until - 1e-6; return false; }

@@ -19,12 +19,6 @@ namespace UnityEngine
         /// <summary>URLs passed to Application.OpenURL, oldest first.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
 
-        /// <summary>True once the game called Application.Quit.</summary>
-        public static bool QuitRequested { get; internal set; }
-
-        /// <summary>True between Pause(true) and Pause(false).</summary>
-        public static bool IsPaused { get; private set; }
-
         public static void RunFrame() { Engine.RunFrame(); }
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) Engine.RunFrame(); }
@@ -46,7 +40,6 @@ namespace UnityEngine
         /// <summary>The app goes to the background (true) or comes back (false): OnApplicationFocus/OnApplicationPause.</summary>
         public static void Pause(bool paused)
         {
-            IsPaused = paused;
             if (paused) { Engine.SendAll(Msg.OnApplicationFocus, false); Engine.SendAll(Msg.OnApplicationPause, true); }
             else { Engine.SendAll(Msg.OnApplicationPause, false); Engine.SendAll(Msg.OnApplicationFocus, true); }
         }
@@ -78,12 +71,7 @@ namespace UnityEngine
             WWW.CancelAll();
             TinyIoC.TinyIoCContainer.ResetCurrent();
             OpenedUrls.Clear();
-            QuitRequested = false;
-            IsPaused = false;
         }
-
-        /// <summary>Live objects in the world (not prefab assets), in creation order.</summary>
-        public static GameObject[] GameObjects { get { return Engine.Objects.ToArray(); } }
 
         /// <summary>Every component of type T (a class or interface) on live objects.</summary>
         public static T[] FindComponents<T>(bool includeInactive) where T : class
@@ -102,9 +90,6 @@ namespace UnityEngine
         /// children looked up by name and concrete components asked for are made blank on first request.
         /// </summary>
         public static GameObject CreatePlaceholder(string name) { return Engine.Placeholder(name, false); }
-
-        /// <summary>True for blank stand-ins of objects that are not shipped (scenes, prefabs, looked-up children).</summary>
-        public static bool IsPlaceholder(GameObject go) { return (object)go != null && go._placeholder; }
     }
 
     public sealed class Time

@@ -40,10 +40,8 @@ namespace UnityEngine
         {
             var o = (Object)MemberwiseClone();
             o._id = System.Threading.Interlocked.Increment(ref s_nextId);
-            o.OnCloned();
             return o;
         }
-        internal virtual void OnCloned() { }
     }
 
     public sealed class GameObject : Object
@@ -81,7 +79,6 @@ namespace UnityEngine
         }
         public int layer { get; set; }
         public string tag { get { return _tag; } set { _tag = value; } }
-        internal Scene scene { get { var s = Root._scene; return s == null ? default(Scene) : new Scene(s.Handle); } }
         internal GameObject Root { get { var t = _transform; while (t._parent != null) t = t._parent; return t._go; } }
 
         public void SetActive(bool value)
@@ -205,7 +202,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
+        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(routine); }
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(routine); }
         public void StopAllCoroutines() { Engine.StopAll(this); }
     }

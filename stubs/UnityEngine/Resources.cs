@@ -62,7 +62,7 @@ namespace UnityEngine
 
         internal static void ResetState()
         {
-            foreach (var o in s_cache.Values) if (o is GameObject g) Engine.DestroyNow(g); else o._destroyed = true;
+            foreach (var o in s_cache.Values) Engine.ReleaseAsset(o);
             s_cache.Clear();
         }
     }
@@ -81,13 +81,15 @@ namespace UnityEngine
         internal TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? string.Empty)) { }
         public string text
         {
-            get
-            {
-                var s = Encoding.UTF8.GetString(_bytes);
-                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
-            }
+            get { return Decode(_bytes); }
         }
-        internal byte[] bytes { get { return _bytes; } }
+
+        /// <summary>UTF-8 text without a leading byte-order mark.</summary>
+        internal static string Decode(byte[] bytes)
+        {
+            var s = Encoding.UTF8.GetString(bytes);
+            return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
+        }
     }
 
     public class Texture : Object
@@ -101,38 +103,29 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        Color[] _pixels;
         internal Texture2D() : this(1, 1) { }
-        public Texture2D(int width, int height) : base(width, height) { _pixels = new Color[Math.Max(0, width * height)]; }
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = color;
-        }
-        internal Color GetPixel(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height ? _pixels[y * width + x] : default(Color); }
+        public Texture2D(int width, int height) : base(width, height) { }
+        // Nothing is drawn, so pixels are not kept.
+        public void SetPixel(int x, int y, Color color) { }
         public void Apply() { }
-        internal override void OnCloned() { _pixels = (Color[])_pixels.Clone(); }
     }
 
     public sealed class Sprite : Object
     {
-        internal Texture2D _texture;
         internal Rect _rect = new Rect(0, 0, 100, 100);
-        internal Vector2 _pivot;
         internal Sprite() { }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { _texture = texture, _rect = rect, _pivot = pivot, name = texture != null ? texture.name : string.Empty };
+            return new Sprite { _rect = rect, name = texture != null ? texture.name : string.Empty };
         }
         internal Rect rect { get { return _rect; } }
     }
 
     public sealed class Material : Object
     {
-        Dictionary<string, float> _floats = new Dictionary<string, float>();
         internal Material() { }
-        public void SetFloat(string name, float value) { _floats[name] = value; }
-        internal float GetFloat(string name) { return _floats.TryGetValue(name, out var v) ? v : 0f; }
-        internal override void OnCloned() { _floats = new Dictionary<string, float>(_floats); }
+        // Nothing is drawn, so shader values are not kept.
+        public void SetFloat(string name, float value) { }
     }
 
     /// <summary>A silent clip: blank clips last one second.</summary>
@@ -185,7 +178,7 @@ namespace UnityEngine
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects)
-                foreach (var o in _loaded.Values) if (o is GameObject g) Engine.DestroyNow(g); else o._destroyed = true;
+                foreach (var o in _loaded.Values) Engine.ReleaseAsset(o);
             _loaded.Clear();
             _destroyed = true;
         }

@@ -59,7 +59,7 @@ namespace UnityEngine
             AttachRaw(parent);
             if (parent == null) _go._scene = oldScene;
             if (worldPositionStays) { position = pos; rotation = rot; }
-            Engine.SetAssetTree(_go, parent != null ? parent._go.Root._asset : _go._asset);
+            Engine.SetAssetTree(_go, parent != null ? parent._go._asset : _go._asset);
             Engine.RefreshTree(_go);
         }
         internal void AttachRaw(Transform parent)
@@ -164,7 +164,8 @@ namespace UnityEngine
         {
             get
             {
-                Vector2 parentSize = _parent is RectTransform p ? new Vector2(p.rect.width, p.rect.height) : new Vector2(Screen.width, Screen.height);
+                Rect pr = _parent is RectTransform p ? p.rect : new Rect(0, 0, Screen.width, Screen.height);
+                Vector2 parentSize = new Vector2(pr.width, pr.height);
                 float w = m_SizeDelta.x + (m_AnchorMax.x - m_AnchorMin.x) * parentSize.x;
                 float h = m_SizeDelta.y + (m_AnchorMax.y - m_AnchorMin.y) * parentSize.y;
                 return new Rect(-m_Pivot.x * w, -m_Pivot.y * h, w, h);

@@ -108,11 +108,7 @@ namespace UnityEngine
         public byte[] bytes { get { return _done && _bytes != null ? _bytes : new byte[0]; } }
         public string text
         {
-            get
-            {
-                var s = Encoding.UTF8.GetString(bytes);
-                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
-            }
+            get { return TextAsset.Decode(bytes); }
         }
         public Dictionary<string, string> responseHeaders { get { return _done ? _headers : new Dictionary<string, string>(); } }
         public AssetBundle assetBundle

@@ -5,15 +5,10 @@ namespace PrineFen.Foundation.Unity
     /// <summary>
     /// The view behaviour of a state's scene; Owner is the state that loaded the scene.
     /// </summary>
-    public class UnityAppView : MonoBehaviour, IAppView
+    public class UnityAppView : UnityMonoBehaviour, IAppView
     {
         /// <summary>The owner of the scene, normally its UnityAppState.</summary>
         public object Owner { get; set; }
-
-        protected IUnityAppViewContext AppTools
-        {
-            get { return UnityAppRoot.GetAppViewContext(); }
-        }
 
         /// <summary>Called by the owning state's content manager once the scene is set up.</summary>
         internal void Initialize()

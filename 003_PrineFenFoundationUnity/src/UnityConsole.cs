@@ -57,7 +57,7 @@ namespace PrineFen.Foundation.Unity
 
         public void LogDebug(string format, params object[] args)
         {
-            Debug.Log(Format(null, format, args));
+            Log(format, args);
         }
 
         /// <summary>A message without arguments is taken as it is, braces included.</summary>

@@ -49,7 +49,7 @@ namespace PrineFen.Foundation.Unity
         {
             // Recognizers whose owner object has been destroyed are dropped.
             _recognizers.RemoveAll(r => r.Owner is GameObject && (GameObject)r.Owner == null);
-            if (!_enabled || !_info.Read())
+            if (_recognizers.Count == 0 || !_enabled || !_info.Read())
                 return;
             foreach (var recognizer in _recognizers.ToArray())
             {

@@ -77,8 +77,10 @@ namespace BelriTra
         /// </summary>
         private void ReadBonuses(IDataNode root)
         {
-            ReadBonus(root != null ? root["dailyBonus"] : null, _dailyBonus);
-            ReadBonus(root != null ? root["hourlyBonus"] : null, _hourlyBonus);
+            if (root == null)
+                return;
+            ReadBonus(root["dailyBonus"], _dailyBonus);
+            ReadBonus(root["hourlyBonus"], _hourlyBonus);
         }
 
         private static void ReadBonus(IDataNode node, BonusCredits bonus)

@@ -606,10 +606,7 @@ namespace BelriTra
         #region IServerRequest implementation
         public AsyncOperationStatusId Status { get; protected set; }
         public string StatusText { get; protected set; }
-        public virtual float Progress
-        {
-            get { return IsCompleted ? 1 : 0; }
-        }
+        public abstract float Progress { get; }
         public bool IsCompleted
         {
             get { return Status == AsyncOperationStatusId.Success || Status == AsyncOperationStatusId.Failed; }

@@ -26,7 +26,7 @@ namespace BelriTra
         }
         public override string ServerUrl
         {
-            get { return ConfiguredServerUrl ?? string.Empty; }
+            get { return _serverUrl; }
         }
         public override string SessionToken
         {
@@ -79,6 +79,7 @@ namespace BelriTra
         }
         #endregion
         #region Private members
+        private readonly string _serverUrl = ConfiguredServerUrl ?? string.Empty;
         private string _sessionToken = string.Empty;
         private bool _isOnline;
         private bool _isOfflineMode;

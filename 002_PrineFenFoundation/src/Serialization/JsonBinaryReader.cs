@@ -12,7 +12,7 @@ namespace PrineFen.Foundation.Serialization
         // The bytes are the document's UTF-8 text.
         public IDataNode Read(System.IO.BinaryReader stream)
         {
-            return new JsonTextReader().Read(new System.IO.StreamReader(stream.BaseStream, System.Text.Encoding.UTF8));
+            return Json.DeserializeNode(new System.IO.StreamReader(stream.BaseStream, System.Text.Encoding.UTF8));
         }
     }
 }

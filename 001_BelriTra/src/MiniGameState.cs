@@ -230,7 +230,7 @@ namespace BelriTra
 
             if (_slotTournament != null && _slotTournament.IsEnabled && _view != null)
             {
-                var tournamentController = _view.TournamentRoot.gameObject.GetComponent<TournamentController>();
+                var tournamentController = _view.TournamentRoot.gameObject.GetComponent<ITournamentController>();
                 if (tournamentController != null)
                 {
                     tournamentController.UpdateTournament(_spinResults.TotalWin);
@@ -746,7 +746,7 @@ namespace BelriTra
                     _slotView.SetEnableTournament(true);
                     var go = _view.TournamentRoot.gameObject;
                     go.SetActive(true);
-                    var tournamentController = go.GetComponent<TournamentController>();
+                    var tournamentController = go.GetComponent<ITournamentController>();
                     _slotTournament.Finished += OnTournamentFinished;
                     tournamentController.Initialize(_slotTournament, GameRoot.Tools.ServerApi, GameRoot.Tools.FacebookApi, GameRoot.Info.Player.Id);
                 }

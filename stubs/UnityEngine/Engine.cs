@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine.SceneManagement;
@@ -232,6 +233,7 @@ namespace UnityEngine
         /// </summary>
         internal static Component AutoAdd(GameObject go, Type t, int depth)
         {
+            if (t.IsInterface && (t = SoleImplementer(t)) == null) return null;
             if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.ContainsGenericParameters
                 || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
             var c = go.FindOwn(t);
@@ -257,6 +259,27 @@ namespace UnityEngine
             return c;
         }
 
+        static readonly Dictionary<Type, Type> s_implementers = new Dictionary<Type, Type>();
+
+        /// <summary>A scene holds the behaviour behind an interface it is asked for when the game has exactly one.</summary>
+        static Type SoleImplementer(Type iface)
+        {
+            if (s_implementers.TryGetValue(iface, out var r)) return r;
+            var found = GameTypes().Where(x => !x.IsAbstract && typeof(Component).IsAssignableFrom(x) && iface.IsAssignableFrom(x)).Take(2).ToArray();
+            return s_implementers[iface] = found.Length == 1 ? found[0] : null;
+        }
+
+        static IEnumerable<Type> GameTypes()
+        {
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (a == typeof(Engine).Assembly) continue;
+                Type[] types;
+                try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (var x in types) if (x != null) yield return x;
+            }
+        }
+
         static readonly Dictionary<(Type, string), Type> s_sceneTypes = new Dictionary<(Type, string), Type>();
 
         /// <summary>
@@ -268,13 +291,8 @@ namespace UnityEngine
             if (t.IsSealed || go._transform._parent != null || go._scene == null || go._scene.Name != go.name) return t;
             if (s_sceneTypes.TryGetValue((t, go.name), out var r)) return r;
             r = t;
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
-                foreach (var x in types)
-                    if (x != null && !x.IsAbstract && x.IsSubclassOf(t) && x.Name.StartsWith(go.name, StringComparison.Ordinal) && (r == t || x.Name.Length < r.Name.Length)) r = x;
-            }
+            foreach (var x in GameTypes())
+                if (!x.IsAbstract && x.IsSubclassOf(t) && x.Name.StartsWith(go.name, StringComparison.Ordinal) && (r == t || x.Name.Length < r.Name.Length)) r = x;
             return s_sceneTypes[(t, go.name)] = r;
         }
 

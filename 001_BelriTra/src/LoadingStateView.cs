@@ -6,7 +6,7 @@ namespace BelriTra
     /// <summary>
     /// Splash screen view: shows how far the loading has come.
     /// </summary>
-    public sealed class LoadingStateView : RalteroStateView
+    public class LoadingStateView : RalteroStateView
     {
         [SerializeField]
         private Text _progress;

@@ -1,22 +1,9 @@
-using UnityEngine;
-using UnityEngine.UI;
-
 namespace BelriTra
 {
     /// <summary>
-    /// Slot loading screen view: shows how far the slot's download has come.
+    /// Slot loading screen view: shows how far the slot's download has come, as the splash screen does.
     /// </summary>
-    public sealed class MiniGameLoadStateView : RalteroStateView
+    public sealed class MiniGameLoadStateView : LoadingStateView
     {
-        [SerializeField]
-        private Text _progress;
-
-        /// <summary>
-        /// Shows the progress (0..1) in whole percent, e.g. 0.5 as "50%".
-        /// </summary>
-        public void SetProgress(float progress)
-        {
-            _progress.text = string.Format("{0}%", Mathf.FloorToInt(progress * 100));
-        }
     }
 }

@@ -57,7 +57,7 @@ namespace BelriTra
             var slotTransform = t;
 
             // The bonus wheel is optional and sits beside "Slot", as the bundle's wheel asset does.
-            _bonusWheelTransform = _go.transform.FindChild("BonusWheel");
+            _bonusWheelTransform = _go.transform.FindChild(GameSlotResources.BonusWheelGoName);
 
             t = slotTransform.FindChild("Reels");
             if (t != null)

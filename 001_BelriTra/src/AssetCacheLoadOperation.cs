@@ -49,12 +49,10 @@ namespace BelriTra
             // needs the bundle can still clear it while loading.
             yield return _op.WaitHandle;
 
+            _assetManager.OpFinished(Name);
             if (_op.IsCompletedSuccessfully)
             {
                 Success();
-                // Removed from the manager's table only on success; a failed operation stays
-                // registered under its name.
-                _assetManager.OpFinished(Name);
                 if (UnloadAssetBundle)
                 {
                     // Unload(true) also frees loaded objects; Result stays null in this case.

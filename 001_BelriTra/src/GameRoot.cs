@@ -636,7 +636,7 @@ namespace BelriTra
         public bool IsNetworkReachable { get { return Application.internetReachability != NetworkReachability.NotReachable; } }
         public bool IsServerOnline { get { return _serverApi.IsServerOnline; } }
         public bool IsLoggedIn { get { return _gameInfo.Player.Id > 0; } }
-        public bool IsInitialized { get { return _gameInitialized && _gameInfo.Player.Id > 0 && LobbyState.IsStateActive; } }
+        public bool IsInitialized { get { return _gameInitialized && _gameInfo.Player.Id > 0 && LobbyState.IsActivated; } }
 
         public IAsyncWaitHandle SyncPlayerState()
         {

@@ -1,5 +1,6 @@
 using System;
 using PrineFen.Foundation;
+using UnityEngine;
 
 namespace BelriTra
 {
@@ -15,7 +16,11 @@ namespace BelriTra
         /// </summary>
         private static int _statesCount;
 
+        private static bool _isActivated;
+
         private bool _isReturnToLobby;
+
+        private float _pushTime;
 
         private LobbyStateView _view;
 
@@ -31,10 +36,19 @@ namespace BelriTra
             get { return _statesCount > 0; }
         }
 
+        /// <summary>
+        /// Gets a value indicating whether a lobby has been activated: the game has reached its lobby.
+        /// </summary>
+        public static bool IsActivated
+        {
+            get { return _isActivated; }
+        }
+
         protected override void OnPush(StateArgs args)
         {
             base.OnPush(args);
             ++_statesCount;
+            _pushTime = Time.realtimeSinceStartup;
 
             LobbyStateArgs lobbyArgs = args as LobbyStateArgs;
             _isReturnToLobby = lobbyArgs != null && lobbyArgs.IsReturnToLobby;
@@ -68,12 +82,13 @@ namespace BelriTra
             if (firstActivate)
             {
                 IGameTools tools = GameRoot.Tools;
-                tools.TrackEvent(GameEventId.LobbyEnter, EventArgs.Empty);
+                tools.TrackEvent(GameEventId.LobbyEnter, new DataEventArgs<float>(Time.realtimeSinceStartup - _pushTime));
                 if (_isReturnToLobby)
                 {
                     tools.TrackEvent(GameEventId.ReturnToLobby, EventArgs.Empty);
                 }
                 // A deep link held until the game was initialized is processed now.
+                _isActivated = true;
                 tools.ProcessDeeplink(StateManager);
 
                 // The daily bonus is offered on entering the lobby while it can be collected.

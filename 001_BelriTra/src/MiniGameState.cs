@@ -519,7 +519,7 @@ namespace BelriTra
 
         public override UnityAppStateFlags GetFlags()
         {
-            return UnityAppStateFlags.PushingHud;
+            return UnityAppStateFlags.PushingHud | UnityAppStateFlags.EnableMultipleInstances;
         }
 
         /// <inheritdoc />

@@ -33,6 +33,7 @@ namespace BelriTra
             if (!_owner.IsInitialized)
             {
                 yield return _owner.LoadStoreProducts().WaitHandle;
+                _store = _owner.StoreController;
             }
 
             // Checked again because loading products may have failed.

@@ -44,6 +44,14 @@ namespace BelriTra
         public event EventHandler<PurchaseEventArgs> PurchaseSuccessWithLocalValidation;
 
 
+        /// <summary>
+        /// The store's controller once its products are loaded; null until then.
+        /// </summary>
+        internal IStoreController StoreController
+        {
+            get { return _storeController; }
+        }
+
         public bool IsInitialized
         {
             get { return _storeController != null; }

@@ -70,7 +70,9 @@ namespace BelriTra
             e.StoreId       = storeId;
             e.IsSandbox     = isSandboxStore;
             e.IsSilentMode  = silent;
-            Apply(e, _balance + credits, _piggyBalance, _level, _xp, _spinsCount);
+            // Breaking the piggy bank moves its credits to the balance and starts it again at its default.
+            bool piggyBreak = productId == _config.PiggyBank.ProductId;
+            Apply(e, _balance + credits + (piggyBreak ? _piggyBalance : 0), piggyBreak ? _config.PiggyBank.DefaultBalance : _piggyBalance, _level, _xp, _spinsCount);
         }
 
         public void AddBalance(long balance, PlayerOperationId op = PlayerOperationId.Unknown, string comment = null)

@@ -53,6 +53,7 @@ public static class GameProcess
         typeof(MiniGameState).GetField("_activeMiniGameId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
         foreach (Type state in new[] { typeof(LobbyState), typeof(StoreState), typeof(PiggyBankState) })
             state.GetField("_statesCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+        typeof(LobbyState).GetField("_isActivated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Tapjoy.ResetStandIn();
         Kochava.ResetRecords();
         Analytics.ResetRecords();
@@ -77,10 +78,10 @@ public static class GameProcess
     /// <summary>The stand-in game server hosted in-process while a test is online.</summary>
     public static GameServerHost Host { get; private set; }
 
-    /// <summary>Hosts the stand-in game server and points the game at it, with the internet reachable.</summary>
-    public static void Online()
+    /// <summary>Hosts the stand-in game server (on the given port, else a free one) and points the game at it, with the internet reachable.</summary>
+    public static void Online(int port = 0)
     {
-        Host = StandInGameServer.Start(0, null, out int port);
+        Host = StandInGameServer.Start(port, null, out port);
         Environment.SetEnvironmentVariable("BELRITRA_SERVER_URL", "127.0.0.1:" + port);
         Environment.SetEnvironmentVariable("BELRITRA_INTERNET", "1");
     }

@@ -37,8 +37,8 @@ public class OnlineTests : IDisposable
         BootTo("Login");
         View<LoginStateView>().OnContinue();
         Assert.True(EngineLoop.RunUntil(() => States.StartsWith("Lobby"), 30f), States);
-        // A guest's id comes with the reply to the first player update.
-        Assert.True(RunWithThreads(() => Player.Id > 0, 10f));
+        // A guest's id comes with the reply to the first player update; the lobby has opened.
+        Assert.True(RunWithThreads(() => GameRoot.Tools.IsInitialized, 10f));
     }
 
     /// <summary>A request of the game's client run to its end.</summary>
@@ -166,6 +166,25 @@ public class OnlineTests : IDisposable
         Assert.True(EngineLoop.RunUntil(() => States == "MiniGame", 10f), States);
         Assert.Equal(2, Requests("/v2/android/assetbundles/ritzy_ruby"));
         Assert.NotNull(View<MiniGameState>().SlotResources);
+    }
+
+    [Fact]
+    public void ASlotWhoseDownloadFailedIsDownloadedWhenOpenedAgain()
+    {
+        LoginAsGuest();
+        Caching.CleanCache();
+        int port = Host.Port;
+        StopServer();
+        Click("ritzy_ruby");
+        Assert.True(EngineLoop.RunUntil(() => States == "MiniGame > MessageBox", 10f), States);
+        EngineLoop.RunSeconds(1f);
+        Assert.Contains("_text: Ritzy Ruby can not be loaded. Please check your internet connection and try again.", Texts);
+        Tap<MessageBoxStateView>(v => v.OnOk());
+
+        Online(port);
+        Click("ritzy_ruby");
+        Assert.True(EngineLoop.RunUntil(() => States == "MiniGame", 10f), States);
+        Assert.Equal(1, Requests("/v2/android/assetbundles/ritzy_ruby"));
     }
 
     [Fact]

@@ -84,6 +84,21 @@ public class PlayerTests
         Assert.Equal((1000L, 1), (player.PiggyBalance, full));
     }
 
+    /// <summary>The purchase as a paid piggy break credits it, with the store item's credits (none).</summary>
+    [Fact]
+    public void APaidPiggyBreakMovesItsCreditsToTheBalanceAndStartsItAgainAtItsDefault()
+    {
+        IGameInfo info = NewGame("{\"piggyBank\":{\"enabled\":true,\"productId\":\"belritra.piggybank\",\"maxCredits\":1000,\"defaultCredits\":100,\"creditsPerBet\":0.5}}");
+        info.Store.FromJson(File.ReadAllText(StoreConfigPath));
+        IStoreItem item = info.Store["belritra.piggybank"];
+        info.Player.ResetToDefaults();
+        info.Player.SetBalance(1000);
+        info.Player.Spin(200);
+
+        info.Player.Purchase(item.ProductId, item.TotalCredits, 4.99m, "USD", "tx1", "GooglePlay", false);
+        Assert.Equal((1000L, 100L), (info.Player.Balance, info.Player.PiggyBalance));
+    }
+
     [Fact]
     public void InitializeSetsPlayerAndUpdateAppliesLaterStateWithoutRecordingIt()
     {

@@ -201,6 +201,18 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
+    public void DeepLinksInASlotAreCarriedOutAtOnceAndMoveToTheLobby()
+    {
+        Lobby();
+        Click("ritzy_ruby");
+        long balance = Player.Balance;
+        Link("x?action=addcredits?credits=7000");
+        Assert.Equal(balance + 7000, Player.Balance);
+        Link("x?action=moveto?location=lobby");
+        Assert.Equal("Lobby", States);
+    }
+
+    [Fact]
     public void BackgroundSchedulesTheConfigNotificationsAndRewardsComeBackAsDeepLinks()
     {
         Lobby();

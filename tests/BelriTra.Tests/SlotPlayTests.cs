@@ -151,6 +151,18 @@ public class SlotPlayTests : IDisposable
     }
 
     [Fact]
+    public void PlayNowOnTheLevelUpOpensTheUnlockedSlotInPlaceOfTheOpenOne()
+    {
+        Slot(stops: "1,3,5");
+        Hud.OnSpinPressed();
+        Assert.True(EngineLoop.RunUntil(() => States == "MiniGame > LevelUp", 30f));
+        EngineLoop.RunSeconds(1f);
+
+        Click("_buttonPlayNow");
+        Assert.Equal(("MiniGame", "wild_stars_and_7s"), (States, MiniGameState.ActiveMiniGameId));
+    }
+
+    [Fact]
     public void FreeSpinsPlayWithoutABetAndPayTheirWins()
     {
         var slot = Slot(betDownPresses: 5, stops: "8,8,8");

@@ -126,6 +126,22 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
+    public void OnlineABuyLinkBeforeTheStoreWasOpenedLoadsItsProductsAndEndsUnpaidAndTheNextBuyWorks()
+    {
+        Online();
+        Lobby();
+        Assert.True(RunWithThreads(() => GameRoot.Tools.IsInitialized, 60f));
+        Send("GameRoot", "onDeeplink", "x?action=buyproduct?productid=belritra.credits.bonus");
+        EngineLoop.RunSeconds(3f);
+        Assert.Contains(Log, l => l.EndsWith("Purchase failed: product='belritra.credits.bonus', reason='PurchasingUnavailable'"));
+        Assert.Equal("Lobby", States);
+
+        Send("GameRoot", "onDeeplink", "x?action=buyproduct?productid=belritra.credits.small");
+        EngineLoop.RunSeconds(3f);
+        Assert.Equal(new[] { "belritra.credits.bonus", "belritra.credits.small" }, StandInStore.InitiatedPurchases);
+    }
+
+    [Fact]
     public void APaidPurchaseWhoseReceiptIsRefusedAddsNothingAndTheGameSaysSo()
     {
         Online();

@@ -514,7 +514,8 @@ namespace GameServer
                 level = me.Level,
                 xp = me.Xp,
                 spinsCount = me.SpinsCount,
-                dailyBonus = new { timeLeft = left(me.DailyAt, TimeSpan.FromDays(1)), multiplier = me.DailyMultiplier },
+                // The client offers the day after the one sent, so a streak CollectBonus starts over (none yet, or lapsed) is sent as 0.
+                dailyBonus = new { timeLeft = left(me.DailyAt, TimeSpan.FromDays(1)), multiplier = now < me.DailyAt.AddDays(2) ? me.DailyMultiplier : 0 },
                 hourlyBonus = new { timeLeft = left(me.HourlyAt, TimeSpan.FromHours(1)), multiplier = 1 }
             };
         }

@@ -112,6 +112,17 @@ public class OnlineTests : IDisposable
         Assert.Contains("_creditBalance: " + balance.ToString("#,0").Replace(",", " "), Texts);
     }
 
+    /// <summary>The server's reply gives the streak its collect starts: day 1 is today, the next day is tomorrow.</summary>
+    [Fact]
+    public void ANewFacebookPlayersFirstDailyBonusIsDayOne()
+    {
+        BootTo("Login");
+        View<LoginStateView>().OnLoginFacebook();
+        Assert.True(EngineLoop.RunUntil(() => States == "Lobby > DailyBonus", 30f), States);
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(new[] { "_day: ", "_day: Tomorrow", "_day: Day 3" }, Texts.Where(t => t.StartsWith("_day: ")).Take(3));
+    }
+
     [Fact]
     public void TournamentShowsTheLeaderboardUpdatesAfterAWinAndPaysAFinishedRound()
     {

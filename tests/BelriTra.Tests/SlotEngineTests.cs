@@ -56,10 +56,10 @@ public class SlotEngineTests
         ISlotSpinResults respin = game.Spin(new SpinParams { Bet = Bet, RespinReelsLocked = results.RespinReelIndexes }, SlotSpinModeId.Respin);
         Assert.Equal(new[] { 6, 6 }, respin.Outcome.ReelStops.Take(2));
 
-        // Three wheels spin the bonus wheel; the scatter pays the wheel stop's payout times the bet.
+        // Three wheels on a line spin the bonus wheel; the line pays the wheel stop's payout times the line bet.
         results = Spin(game, 12, 12, 12);
         Assert.Contains(results.BonusWheelResult, config.BonusWheel);
-        Assert.Equal(trigger("Bonus Wheel").Payout * results.BonusWheelResult.Payout * Bet, results.TotalWin);
+        Assert.Equal(trigger("Bonus Wheel").Payout * results.BonusWheelResult.Payout * Bet / config.NumberOfPaylines, results.TotalWin);
     }
 
     [Fact]

@@ -184,7 +184,7 @@ public class SlotPlayTests : IDisposable
     }
 
     [Fact]
-    public void TheBonusWheelSpinsToTheEnginesStopAndPaysIt()
+    public void TheBonusWheelSpinsToTheEnginesStopAndCreditsTheWinItShows()
     {
         var slot = Slot(betDownPresses: 5, stops: "12,12,12");
         long before = Player.Balance;
@@ -195,7 +195,7 @@ public class SlotPlayTests : IDisposable
         Settle(slot);
 
         Assert.Contains("_multiplier: " + results.BonusWheelResult.Payout, Texts);
-        Assert.Equal(50 * results.BonusWheelResult.Payout, results.TotalWin);
+        Assert.Contains("_totalWin: " + results.TotalWin, Texts);
         Assert.Equal(before - 50 + results.TotalWin, Player.Balance);
     }
 

@@ -22,9 +22,9 @@ public class GameDataTests
     {
         IGameConfig config = ShippedConfig();
 
-        Assert.Equal((1000, 50000, 2500, 5000), (config.GetXpForLevel(1), config.GetCreditsForLevel(1), config.GetXpForLevel(2), config.GetCreditsForLevel(2)));
+        Assert.Equal((1000, 50000, 2500, 1000), (config.GetXpForLevel(1), config.GetCreditsForLevel(1), config.GetXpForLevel(2), config.GetCreditsForLevel(2)));
         // Levels past the table keep its last row.
-        Assert.Equal((20000, 50000), (config.GetXpForLevel(99), config.GetCreditsForLevel(99)));
+        Assert.Equal((20000, 10000), (config.GetXpForLevel(99), config.GetCreditsForLevel(99)));
         // Half an XP per credit bet, cut to a whole number.
         Assert.Equal(75, config.GetXpForBet(151));
         Assert.Null(config.GetBets(9));

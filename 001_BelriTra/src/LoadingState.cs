@@ -11,6 +11,11 @@ namespace BelriTra
     /// </summary>
     public sealed class LoadingState : RalteroState
     {
+        /// <summary>
+        /// The status a server refuses the session request with when this client's version is below the lowest it accepts.
+        /// </summary>
+        private const string _statusUpdateRequired = "UpdateRequired";
+
         private LoadingStateView _view;
 
         /// <summary>
@@ -50,10 +55,17 @@ namespace BelriTra
             IServerApi serverApi = tools.ServerApi;
 
             // A server that does not answer the session request leaves the game in off-line mode.
-            yield return serverApi.InitSession().WaitHandle;
+            IServerRequest<string> sessionOp = serverApi.InitSession();
+            yield return sessionOp.WaitHandle;
             if (!serverApi.IsServerOnline)
             {
                 serverApi.SetOfflineMode();
+            }
+            // A server that no longer accepts this client orders an update: the game goes no further.
+            else if (sessionOp.StatusText == _statusUpdateRequired)
+            {
+                StateManager.PushState<ForceUpdateState>();
+                yield break;
             }
             SetProgress(0.25f);
 

@@ -30,9 +30,9 @@ namespace GameServer
     public static class StandInGameServer
     {
         /// <summary>Port 0 picks a free one; a null resourcesDir is looked up with FindResources.</summary>
-        public static GameServerHost Start(int port, string resourcesDir, out int actualPort, int tournamentSeconds = 3600)
+        public static GameServerHost Start(int port, string resourcesDir, out int actualPort, int tournamentSeconds = 3600, int lowestClientVersion = 0)
         {
-            var host = new GameServerHost(port, resourcesDir ?? FindResources(), tournamentSeconds);
+            var host = new GameServerHost(port, resourcesDir ?? FindResources(), tournamentSeconds, lowestClientVersion);
             actualPort = host.Port;
             return host;
         }
@@ -47,21 +47,25 @@ namespace GameServer
             throw new DirectoryNotFoundException("Resources/AppConfigs not found; pass --resources DIR");
         }
 
-        /// <summary>Args: --port N (default 5443, 0 = free port), --resources DIR, --tournament-seconds N (default 3600).</summary>
+        /// <summary>
+        /// Args: --port N (default 5443, 0 = free port), --resources DIR, --tournament-seconds N (default 3600),
+        /// --lowest-client-version N (default 0: every client is accepted).
+        /// </summary>
         public static int Main(string[] args)
         {
-            int port = 5443, seconds = 3600;
+            int port = 5443, seconds = 3600, lowestVersion = 0;
             string resources = null;
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--port") port = int.Parse(args[++i]);
                 else if (args[i] == "--resources") resources = args[++i];
                 else if (args[i] == "--tournament-seconds") seconds = int.Parse(args[++i]);
+                else if (args[i] == "--lowest-client-version") lowestVersion = int.Parse(args[++i]);
             }
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; stop.Set(); }))
-            using (var host = Start(port, resources, out int actual, seconds))
+            using (var host = Start(port, resources, out int actual, seconds, lowestVersion))
             {
                 host.Log = Console.Out;
                 Console.WriteLine("GameServer listening on https://127.0.0.1:" + actual);
@@ -79,9 +83,9 @@ namespace GameServer
 
         public int Port { get; private set; }
 
-        internal GameServerHost(int port, string resourcesDir, int tournamentSeconds)
+        internal GameServerHost(int port, string resourcesDir, int tournamentSeconds, int lowestClientVersion)
         {
-            _state = new GameState(resourcesDir, tournamentSeconds);
+            _state = new GameState(resourcesDir, tournamentSeconds, lowestClientVersion);
             var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions());
             builder.WebHost.UseKestrelCore().UseKestrelHttpsConfiguration();
             var cert = MakeCertificate();
@@ -190,6 +194,7 @@ namespace GameServer
         private readonly object _lock = new object();
         private readonly string _resources;
         private readonly TimeSpan _tournamentLength;
+        private readonly int _lowestClientVersion;
         private readonly long _newBalance, _newPiggyBalance;
         private readonly List<Player> _players = new List<Player>();
         private readonly Dictionary<string, Session> _sessions = new Dictionary<string, Session>();
@@ -198,10 +203,11 @@ namespace GameServer
         private readonly List<string> _requests = new List<string>();
         #endregion
 
-        public GameState(string resourcesDir, int tournamentSeconds)
+        public GameState(string resourcesDir, int tournamentSeconds, int lowestClientVersion)
         {
             _resources = resourcesDir;
             _tournamentLength = TimeSpan.FromSeconds(tournamentSeconds);
+            _lowestClientVersion = lowestClientVersion;
             // A new player starts as the client's ResetToDefaults does: level-1 credits and the default piggy bank.
             using (var config = JsonDocument.Parse(ReadResource("AppConfigs/GameConfig.json") ?? "{}"))
             {
@@ -253,8 +259,11 @@ namespace GameServer
             Session session;
             switch (path)
             {
-                case "/auth/server-ping":
                 case "/auth/get-version":
+                    // A client below the lowest version accepted is refused: it must update.
+                    if (int.TryParse(Get(p, "clientVersion"), out int version) && version < _lowestClientVersion) return Fail(426, "UpdateRequired");
+                    return Ok(new { status = "ok" });
+                case "/auth/server-ping":
                 case "/v1/sevs":
                     return Ok(new { status = "ok" });
                 case "/auth/login":

@@ -78,9 +78,9 @@ public static class GameProcess
     public static GameServerHost Host { get; private set; }
 
     /// <summary>Hosts the stand-in game server and points the game at it, with the internet reachable.</summary>
-    public static void Online()
+    public static void Online(int lowestClientVersion = 0)
     {
-        Host = StandInGameServer.Start(0, null, out int port);
+        Host = StandInGameServer.Start(0, null, out int port, lowestClientVersion: lowestClientVersion);
         Environment.SetEnvironmentVariable("BELRITRA_SERVER_URL", "127.0.0.1:" + port);
         Environment.SetEnvironmentVariable("BELRITRA_INTERNET", "1");
     }

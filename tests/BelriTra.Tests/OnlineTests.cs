@@ -60,6 +60,20 @@ public class OnlineTests : IDisposable
         Assert.Equal(1, Requests("/v2/android/assetbundles/lobby_main"));
     }
 
+    /// <summary>This client sends version 11 with its session request.</summary>
+    [Fact]
+    public void AServerThatNoLongerAcceptsThisClientStopsItAtForceUpdateAfterLoading()
+    {
+        StopServer();
+        Online(lowestClientVersion: 12);
+        BootTo("Loading > ForceUpdate");
+        EngineLoop.RunSeconds(10f);
+
+        Assert.Equal("Loading > ForceUpdate", States);
+        Assert.Contains("_text: Please update to the latest version of " + Application.productName + ".", Texts);
+        Assert.DoesNotContain("/game/get-game-config", Host.Requests);
+    }
+
     [Fact]
     public void WithTheServerDownTheGameFallsBackToOfflinePlay()
     {

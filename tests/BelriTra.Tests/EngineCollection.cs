@@ -78,10 +78,13 @@ public static class GameProcess
     /// <summary>The stand-in game server hosted in-process while a test is online.</summary>
     public static GameServerHost Host { get; private set; }
 
-    /// <summary>Hosts the stand-in game server (on the given port, else a free one) and points the game at it, with the internet reachable.</summary>
-    public static void Online(int port = 0)
+    /// <summary>
+    /// Hosts the stand-in game server (on the given port, else a free one; refusing clients below the lowest version)
+    /// and points the game at it, with the internet reachable.
+    /// </summary>
+    public static void Online(int port = 0, int lowestClientVersion = 0)
     {
-        Host = StandInGameServer.Start(port, null, out port);
+        Host = StandInGameServer.Start(port, null, out port, lowestClientVersion: lowestClientVersion);
         Environment.SetEnvironmentVariable("BELRITRA_SERVER_URL", "127.0.0.1:" + port);
         Environment.SetEnvironmentVariable("BELRITRA_INTERNET", "1");
     }

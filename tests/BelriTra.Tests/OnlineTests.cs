@@ -60,6 +60,20 @@ public class OnlineTests : IDisposable
         Assert.Equal(1, Requests("/v2/android/assetbundles/lobby_main"));
     }
 
+    /// <summary>This client sends version 11 with its session request.</summary>
+    [Fact]
+    public void AServerThatNoLongerAcceptsThisClientStopsItAtForceUpdateAfterLoading()
+    {
+        StopServer();
+        Online(lowestClientVersion: 12);
+        BootTo("Loading > ForceUpdate");
+        EngineLoop.RunSeconds(10f);
+
+        Assert.Equal("Loading > ForceUpdate", States);
+        Assert.Contains("_text: Please update to the latest version of " + Application.productName + ".", Texts);
+        Assert.DoesNotContain("/game/get-game-config", Host.Requests);
+    }
+
     [Fact]
     public void WithTheServerDownTheGameFallsBackToOfflinePlay()
     {
@@ -110,6 +124,17 @@ public class OnlineTests : IDisposable
         Assert.True(EngineLoop.RunUntil(() => States.StartsWith("Lobby"), 30f), States);
         Assert.Equal(FB.LocalUserId, Player.FacebookId);
         Assert.Contains("_creditBalance: " + balance.ToString("#,0").Replace(",", " "), Texts);
+    }
+
+    /// <summary>The server's reply gives the streak its collect starts: day 1 is today, the next day is tomorrow.</summary>
+    [Fact]
+    public void ANewFacebookPlayersFirstDailyBonusIsDayOne()
+    {
+        BootTo("Login");
+        View<LoginStateView>().OnLoginFacebook();
+        Assert.True(EngineLoop.RunUntil(() => States == "Lobby > DailyBonus", 30f), States);
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(new[] { "_day: ", "_day: Tomorrow", "_day: Day 3" }, Texts.Where(t => t.StartsWith("_day: ")).Take(3));
     }
 
     [Fact]

@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -26,6 +27,9 @@ namespace UnityEngine
         static readonly List<Object> s_pendingDestroy = new List<Object>();
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         static readonly List<(AsyncOperation op, int frame, Action done)> s_ops = new List<(AsyncOperation, int, Action)>();
+        // Marks work handed to the thread pool during a frame; s_busy counts pool threads running such work.
+        static readonly AsyncLocal<object> s_frameWork = new AsyncLocal<object>(args => { if (args.ThreadContextChanged) Interlocked.Add(ref s_busy, args.CurrentValue != null ? 1 : -1); });
+        static int s_busy;
         static string s_dataDir;
 
         /// <summary>The data folder: BELRITRA_DATA_DIR, else ~/.belritra; created on first use.</summary>
@@ -649,8 +653,11 @@ namespace UnityEngine
         {
             if (InFrame) throw new InvalidOperationException("EngineLoop.RunFrame called from inside a frame");
             InFrame = true;
+            s_frameWork.Value = s_frameWork;
             try
             {
+                // On a phone, background work ends within a frame or two: wait for it as for requests in flight.
+                SpinWait.SpinUntil(() => Volatile.Read(ref s_busy) <= 0 && ThreadPool.PendingWorkItemCount == 0, 1000);
                 WWW.WaitPending(1000);
                 Frame++;
                 Now = Frame * StepSeconds;
@@ -666,7 +673,7 @@ namespace UnityEngine
                 InEof = false;
                 ProcessDestroys();
             }
-            finally { InFrame = false; InEof = false; }
+            finally { InFrame = false; InEof = false; s_frameWork.Value = null; }
         }
 
         internal static void DestroyAll()

@@ -7,9 +7,10 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     /// <summary>
-    /// Drives the engine stand-in. Each frame advances game time by <see cref="FrameTime"/> without sleeping:
-    /// pending async operations complete, Start for new behaviours, Update, coroutines, LateUpdate,
-    /// end-of-frame coroutines, then pending Destroys. Not part of the engine's own API.
+    /// Drives the engine stand-in. Each frame advances game time by <see cref="FrameTime"/> without sleeping
+    /// (it only waits, up to a second of real time each, for web requests in flight and for work the game handed
+    /// to background threads): pending async operations complete, Start for new behaviours, Update, coroutines,
+    /// LateUpdate, end-of-frame coroutines, then pending Destroys. Not part of the engine's own API.
     /// </summary>
     public static class EngineLoop
     {

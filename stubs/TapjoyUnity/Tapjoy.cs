@@ -3,9 +3,10 @@
 // user level, cohort variables and Google Play purchases are accepted and dropped) and connects when Connect() is
 // called (the real SDK connects from its own scene component; here the start program or a test does
 // it). Placements have no content: RequestContent records the request and raises OnRequestFailure at
-// once; IsContentReady stays false; ShowContent does nothing. The offer wall's answers are sent with
-// TJPlacement.SimulateRewardRequest / SimulatePurchaseRequest / SimulateContentDismiss (a deep link
-// is a purchase request or a reward whose id is a URL, as the offer wall sends it).
+// the start of the next frame (the SDK answers later); IsContentReady stays false; ShowContent does
+// nothing. The offer wall's answers are sent with TJPlacement.SimulateRewardRequest /
+// SimulatePurchaseRequest / SimulateContentDismiss (a deep link is a purchase request or a reward whose
+// id is a URL, as the offer wall sends it).
 using System.Collections.Generic;
 
 namespace TapjoyUnity
@@ -127,9 +128,12 @@ namespace TapjoyUnity
         public void RequestContent()
         {
             _requested.Add(Name);
-            var handler = OnRequestFailure;
-            if (handler != null)
-                handler(this, "No content available");
+            UnityEngine.Engine.AddOp(new UnityEngine.AsyncOperation(), () =>
+            {
+                var handler = OnRequestFailure;
+                if (handler != null)
+                    handler(this, "No content available");
+            });
         }
 
         public bool IsContentReady() { return false; }

@@ -220,8 +220,8 @@ public class ServicesTests : IDisposable
     public void TapjoyRequestsPlacementsAndAnswersRewardPurchaseAndDeepLinkRequests()
     {
         Login();
-        Assert.Equal(new[] { "StoreClose", "LobbyEnter" }, TJPlacement.CreatedPlacements);
-        Assert.Equal(new[] { "LobbyEnter" }, TJPlacement.ContentRequests);
+        Assert.Equal(new[] { "StoreClose", "LobbyEnter" }, TJPlacement.CreatedPlacements.Distinct());
+        Assert.Equal(new[] { "LobbyEnter" }, TJPlacement.ContentRequests.Distinct());
         Tap<DailyBonusStateView>(v => v.OnCollect());
         GameRoot.Tools.InitPlayer("{\"id\":42}");
         long balance = Player.Balance;

@@ -58,6 +58,9 @@ static class Program
         string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
         var view = EngineLoop.FindComponents<MonoBehaviour>(false).LastOrDefault(c => c.GetType().Name == typeName && c.isActiveAndEnabled);
         if (view == null) { Console.WriteLine("no active " + typeName); return; }
+        // A state's input is off while it is not active (a dialog lies above it): its views take no taps.
+        var state = (view.GetComponentInParent<PrineFen.Foundation.IAppView>() as PrineFen.Foundation.Unity.UnityAppView)?.Owner as PrineFen.Foundation.IAppState;
+        if (state != null && !state.IsActive) { Console.WriteLine(typeName + ": input is off"); return; }
         var args = rest.Length > 0 ? rest[0].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
         var method = view.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .First(m => m.Name == methodName && m.GetParameters().Length == args.Length);
@@ -68,6 +71,7 @@ static class Program
     {
         var button = EngineLoop.FindComponents<Button>(false).LastOrDefault(b => b.gameObject.name == objectName);
         if (button == null) { Console.WriteLine("no active button " + objectName); return; }
+        if (!button.interactable) { Console.WriteLine("button " + objectName + " is off"); return; }
         button.onClick.Invoke();
     }
 

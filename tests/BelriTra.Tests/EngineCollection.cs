@@ -134,12 +134,6 @@ public static class GameProcess
         return serverApi;
     }
 
-    /// <summary>Runs frames until cond holds, each taking some real time: a player update encrypts on the thread pool.</summary>
-    public static bool RunWithThreads(Func<bool> cond, float maxSeconds)
-    {
-        return EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(5); return cond(); }, maxSeconds);
-    }
-
     public static T View<T>() where T : class { return EngineLoop.FindComponents<T>(false).Last(); }
 
     public static bool InPhase<T>() where T : class { return EngineLoop.FindComponents<T>(false).Any(); }

@@ -38,7 +38,7 @@ public class OnlineTests : IDisposable
         View<LoginStateView>().OnContinue();
         Assert.True(EngineLoop.RunUntil(() => States.StartsWith("Lobby"), 30f), States);
         // A guest's id comes with the reply to the first player update; the lobby has opened.
-        Assert.True(RunWithThreads(() => GameRoot.Tools.IsInitialized, 10f));
+        Assert.True(EngineLoop.RunUntil(() => GameRoot.Tools.IsInitialized, 10f));
     }
 
     /// <summary>A request of the game's client run to its end.</summary>
@@ -103,7 +103,7 @@ public class OnlineTests : IDisposable
     {
         LoginAsGuest();
         Player.AddBalance(1234, PlayerOperationId.PromotionalRewards);
-        Assert.True(RunWithThreads(() => Requests("/user/update-user-state") == 2, 10f));
+        Assert.True(EngineLoop.RunUntil(() => Requests("/user/update-user-state") == 2, 10f));
 
         var reply = Run(Server.GetPlayerInfo());
         Assert.Equal(Player.Balance, Json.DeserializeNode(reply.Result).Attributes.GetInt64("balance", 0));
@@ -115,7 +115,7 @@ public class OnlineTests : IDisposable
     {
         LoginAsGuest();
         Player.AddBalance(1234, PlayerOperationId.PromotionalRewards);
-        Assert.True(RunWithThreads(() => Requests("/user/update-user-state") == 2, 10f));
+        Assert.True(EngineLoop.RunUntil(() => Requests("/user/update-user-state") == 2, 10f));
         long balance = Player.Balance;
         Restart();
 

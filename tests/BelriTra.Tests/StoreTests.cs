@@ -119,7 +119,7 @@ public class StoreTests : IDisposable
         Assert.Equal("Lobby", States);
 
         // The store deep link, as the platform sends it to the root object, once the server has given the player an id.
-        Assert.True(RunWithThreads(() => GameRoot.Tools.IsInitialized, 60f));
+        Assert.True(EngineLoop.RunUntil(() => GameRoot.Tools.IsInitialized, 60f));
         Send("GameRoot", "onDeeplink", "x?action=moveto?location=store");
         EngineLoop.RunSeconds(3f);
         Assert.Equal("Lobby > Store", States);
@@ -130,7 +130,7 @@ public class StoreTests : IDisposable
     {
         Online();
         Lobby();
-        Assert.True(RunWithThreads(() => GameRoot.Tools.IsInitialized, 60f));
+        Assert.True(EngineLoop.RunUntil(() => GameRoot.Tools.IsInitialized, 60f));
         Send("GameRoot", "onDeeplink", "x?action=buyproduct?productid=belritra.credits.bonus");
         EngineLoop.RunSeconds(3f);
         Assert.Contains(Log, l => l.EndsWith("Purchase failed: product='belritra.credits.bonus', reason='PurchasingUnavailable'"));

@@ -123,6 +123,7 @@ namespace UnityEngine.SceneManagement
                 if (mode == LoadSceneMode.Single || s_active == null) s_active = d;
                 var root = Engine.Placeholder(sceneName, false);
                 root._scene = d;
+                root._sceneRoot = true;
             });
             return op;
         }

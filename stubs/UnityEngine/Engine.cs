@@ -287,12 +287,13 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), Type> s_sceneTypes = new Dictionary<(Type, string), Type>();
 
         /// <summary>
-        /// A scene's placeholder root holds the scene's own behaviour from the load: asked for a base type, it
-        /// gives the concrete subclass named after the scene (scene "X" gives the shortest "X..." type), else the type.
+        /// A scene's placeholder root holds the scene's own behaviour from the load, also once merged into a scene of
+        /// another name: asked for a base type, it gives the concrete subclass named after the scene it was loaded as
+        /// (scene "X" gives the shortest "X..." type), else the type.
         /// </summary>
         static Type SceneType(GameObject go, Type t)
         {
-            if (t.IsSealed || go._transform._parent != null || go._scene == null || go._scene.Name != go.name) return t;
+            if (t.IsSealed || go._transform._parent != null || !go._sceneRoot) return t;
             if (s_sceneTypes.TryGetValue((t, go.name), out var r)) return r;
             r = t;
             foreach (var x in GameTypes())

@@ -48,7 +48,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> _components = new List<Component>();
         internal Transform _transform;
-        internal bool _activeSelf = true, _placeholder, _asset;
+        internal bool _activeSelf = true, _placeholder, _asset, _sceneRoot; // _sceneRoot: a loaded scene's placeholder root
         internal SceneData _scene; // meaningful on roots: the scene holding the tree (null: DontDestroyOnLoad)
         string _tag = "Untagged";
 

@@ -160,6 +160,15 @@ public class SlotPlayTests : IDisposable
 
         Click("_buttonPlayNow");
         Assert.Equal(("MiniGame", "wild_stars_and_7s"), (States, MiniGameState.ActiveMiniGameId));
+
+        // The new slot's own view takes the input: one HUD, a spin charged its bet, the lobby button leaves.
+        Assert.Single(EngineLoop.FindComponents<LowerHudBehaviour>(false));
+        long before = Player.Balance;
+        Hud.OnSpinPressed();
+        Assert.Equal(before - Hud.BetAmount, Player.Balance);
+        Tap<UpperHudBehaviour>(v => v.OnLobbyPressed());
+        Tap<MessageBoxStateView>(v => v.OnOk());
+        Assert.StartsWith("Lobby", States);
     }
 
     [Fact]

@@ -50,6 +50,8 @@ namespace BelriTra
         /// </summary>
         public SlotConfig(string jsonData)
         {
+            _reelsVisualConfig = new SlotReelVisualConfig();
+            _bonusWheelVisualConfig = new SlotWheelVisualConfig();
             FromJson(jsonData);
         }
 
@@ -180,6 +182,8 @@ namespace BelriTra
             _messageShowTime = DefaultMessageShowTime;
             _paylinesShowAllTime = DefaultPaylineShowAllTime;
             _paylinesShowSingleTime = DefaultPaylineShowSingleTime;
+            _symbolsHighlightTime = DefaultSymbolHighlightTime;
+            _symbolsBlackoutTime = DefaultSymbolBlackoutTime;
             _maxRespinCount = DefaultRespinCount;
             _minAnticipationPayout = DefaultAnticipationPayout;
             _variableWildTime = DefaultVariableWildAnimationTime;
@@ -287,8 +291,9 @@ namespace BelriTra
 
             // Text
             IDataNode textNode = node["text"];
-            // Text entries are never cleared here, so the first value read for an id wins, even
-            // across repeated loads.
+            // Text entries are cleared on each load; within one load the first value read for an
+            // id wins.
+            _text.Clear();
             if (textNode != null)
             {
                 foreach (IDataNode textChildNode in textNode)
@@ -307,7 +312,7 @@ namespace BelriTra
             _summary = attr.GetString("summary", string.Empty);
             _numberOfRows = attr.GetInt32("numberOfRows", DefaultNumberOfRows);
             _defaultBetPercent = attr.GetSingle("defaultBetPercent", 0);
-            _messageShowTime = attr.GetSingle("shoqMessageTime", DefaultMessageShowTime);
+            _messageShowTime = attr.GetSingle("showMessageTime", DefaultMessageShowTime);
             _paylinesShowAllTime = attr.GetSingle("showAllPaylinesTime", DefaultPaylineShowAllTime);
             _paylinesShowSingleTime = attr.GetSingle("showSinglePaylineTime", DefaultPaylineShowSingleTime);
             _symbolsHighlightTime = attr.GetSingle("symbolsBlinkHighlightTime", DefaultSymbolHighlightTime);
@@ -354,7 +359,7 @@ namespace BelriTra
             {
                 IDataNodeAttributes attrs = node.Attributes;
                 // The visual config objects are updated in place, so they must already exist from
-                // ResetToDefaults. Here, the root node is passed in, so the attributes come from
+                // ResetToDefaults or the constructor. Here, the root node is passed in, so the attributes come from
                 // the top level.
                 _reelsVisualConfig.CompositionMode = (ReelCompositionModeId)attrs.GetEnum("reelCompositionMode", typeof(ReelCompositionModeId), ReelCompositionModeId.Default);
                 _reelsVisualConfig.AccelerationTime = attrs.GetSingle("reelAccelerationTime", SlotReelVisualConfig.DefaultAccelerationTime);
@@ -671,10 +676,9 @@ namespace BelriTra
                     stops = attrs.GetInt32Array("outcome", 0);
                 }
 
-                // Index 0 is rejected, which also drops entries with a missing spinId or a spinId
-                // of 1. The stop count must equal the reel count, and the first entry for an index
-                // wins.
-                if (spinIndex > 0 && stops != null && stops.Length == _reels.Length && !_scriptedOutcomes.ContainsKey(spinIndex))
+                // Entries with a missing spinId are dropped. The stop count must equal the reel
+                // count, and the first entry for an index wins.
+                if (attrs.Contains("spinId") && stops != null && stops.Length == _reels.Length && !_scriptedOutcomes.ContainsKey(spinIndex))
                 {
                     _scriptedOutcomes.Add(spinIndex, stops);
                 }

@@ -235,7 +235,10 @@ namespace BelriTra
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			int hash = 0;
+			for (int x = 0; x < _finalSpinResultsNormalized.Length; x++)
+				hash = hash * 31 + _finalSpinResultsNormalized[x];
+			return hash;
 		}
 
 		public override string ToString()

@@ -187,7 +187,7 @@ namespace BelriTra {
 
         public override bool Equals(object obj) { return obj is ISlotSymbolInstance ? Equals(obj as ISlotSymbolInstance) : base.Equals(obj); }
 
-        public override int GetHashCode() { return base.GetHashCode() ^ Index + (ReelIndex << 16); }
+        public override int GetHashCode() { return base.GetHashCode(); }
 
         readonly ISlotSymbol _symbol;
     }

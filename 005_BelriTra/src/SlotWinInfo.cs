@@ -162,16 +162,18 @@ namespace BelriTra {
 			}
 			if (WinSymbols != null) {
 				builder.Append("Symbols:");
-				// Prints the full line symbols, not WinSymbols, whenever WinSymbols is set.
-				for (int i = 0; i < Symbols.Length; i++) {
+				// Prints the symbols that make up the win, which need no spin context.
+				for (int i = 0; i < WinSymbols.Length; i++) {
 					if (i > 0) {
 						builder.Append('|');
 					}
-					builder.Append(Symbols[i].Name);
+					builder.Append(WinSymbols[i].Name);
 				}
 				builder.Append(',');
 			}
-			builder.Append("Payrule:"); builder.Append(Payrule.Name);
+			if (Payrule != null) {
+				builder.Append("Payrule:"); builder.Append(Payrule.Name);
+			}
 			if (Payout > 0) {
 				builder.Append(", Payout:"); builder.Append(Payout);
 			}

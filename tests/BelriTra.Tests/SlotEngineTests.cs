@@ -39,6 +39,18 @@ public class SlotEngineTests
     }
 
     [Fact]
+    public void BareSymbolRowsAreScoredAndDescribed()
+    {
+        ISlotConfig config = RitzyRuby();
+        ISlotSymbol seven = config.Symbols["Seven"], bar = config.Symbols["Bar"];
+
+        // A bare row has no spin context, so its win names the symbols that make it up.
+        Assert.Equal("{Symbols:Seven|Seven|Seven,Payrule:Three Sevens, Payout:35}", config.Paytable.LineWins.GetLineWin(new[] { seven, seven, seven }).ToString());
+        // A row that wins nothing gives the shared no-win, which has no payrule.
+        Assert.Equal("{}", config.Paytable.LineWins.GetLineWin(new[] { seven, bar, seven }).ToString());
+    }
+
+    [Fact]
     public void EachBonusTriggerYieldsItsBonus()
     {
         ISlotConfig config = RitzyRuby();

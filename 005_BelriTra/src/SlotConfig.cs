@@ -676,9 +676,9 @@ namespace BelriTra
                     stops = attrs.GetInt32Array("outcome", 0);
                 }
 
-                // Entries with a missing spinId are dropped. The stop count must equal the reel
+                // A missing spinId counts as the first spin. The stop count must equal the reel
                 // count, and the first entry for an index wins.
-                if (attrs.Contains("spinId") && stops != null && stops.Length == _reels.Length && !_scriptedOutcomes.ContainsKey(spinIndex))
+                if (stops != null && stops.Length == _reels.Length && !_scriptedOutcomes.ContainsKey(spinIndex))
                 {
                     _scriptedOutcomes.Add(spinIndex, stops);
                 }

@@ -16,8 +16,7 @@ namespace PrineFen.Foundation
 
         public override string ToString()
         {
-            // Throws a NullReferenceException when Value is null.
-            return "EventArgs: " + Value.ToString();
+            return "EventArgs: " + Value;
         }
     }
 }

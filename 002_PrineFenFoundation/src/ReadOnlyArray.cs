@@ -35,10 +35,8 @@ namespace PrineFen.Foundation
 
         public bool Contains( T item )
         {
-            // Equals is called on the stored element, so a null element in a reference-type array
-            // throws.
             for (var i = 0; i < _data.Length; i++)
-                if (_data[i].Equals( item ))
+                if (EqualityComparer<T>.Default.Equals( _data[i], item ))
                     return true;
             return false;
         }

@@ -467,7 +467,7 @@ namespace BelriTra
                     sb.Append(',');
                 }
                 sb.Append('{');
-                sb.AppendFormat("\"timestamp\":\"{0}\",", op.Timestamp.ToString("yyyy-MM-dd HH:mm:ss"));
+                sb.AppendFormat("\"timestamp\":\"{0}\",", op.Timestamp.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                 sb.AppendFormat("\"operation\":\"{0}\",", op.OperationId.ToString());
                 sb.AppendFormat("\"addBalance\":{0},", op.BalanceChange.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                 sb.AppendFormat("\"comment\":\"{0}\",", ToJsonString(op.Comment));

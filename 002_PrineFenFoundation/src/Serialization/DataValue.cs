@@ -13,8 +13,9 @@ namespace PrineFen.Foundation.Serialization
     internal sealed class DataValue : DataNode, IDataNode, IDataNodeValue, IConvertible
     {
         /// <summary>
-        /// This constructor is used by the text reader. DBNull drops the value, and Boolean parses
-        /// the text. Everything else, numbers included, keeps the raw string under the given code.
+        /// This constructor is used by the text reader. DBNull drops the value; Boolean, Char,
+        /// numbers and dates parse the text invariantly, and text that does not parse throws.
+        /// Everything else keeps the raw string under the given code.
         /// </summary>
         public DataValue(string name, string value, TypeCode typeCode)
             : base(name)
@@ -28,6 +29,10 @@ namespace PrineFen.Foundation.Serialization
                 // The text reader only passes "true" or "false" here; any other text would throw
                 // from the constructor rather than fall back.
                 this._value = Convert.ToBoolean(value, NumberFormatInfo.InvariantInfo);
+            }
+            else if (typeCode >= TypeCode.Char && typeCode <= TypeCode.DateTime)
+            {
+                this._value = Convert.ChangeType(value, typeCode, CultureInfo.InvariantCulture);
             }
             else
             {

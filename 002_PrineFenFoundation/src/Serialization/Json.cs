@@ -388,8 +388,8 @@ namespace PrineFen.Foundation.Serialization
         private void AddValue()
         {
             // An empty token adds nothing. That happens after a closed object, or with a trailing
-            // comma. It also means an empty quoted string "" produces no value node.
-            if (_token.Length > 0)
+            // comma. An empty quoted string "" still produces a value node.
+            if (_token.Length > 0 || this._tokenIsString)
             {
                 string name = _tokenName.ToString().Trim();
                 string value = _token.ToString();

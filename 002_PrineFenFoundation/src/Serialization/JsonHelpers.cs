@@ -17,9 +17,9 @@ namespace PrineFen.Foundation.Serialization
             if (node.IsNull) { stream.Write("null"); }
             else if (node.IsValue)
             {
-                // Only string-typed values are quoted and escaped; every other type is written
-                // bare using the writer's format provider, so numbers follow that culture's
-                // separators.
+                // Only string-typed values are quoted and escaped; booleans are written as true or
+                // false, and every other type is written bare with invariant formatting, so numbers
+                // use '.' whatever the writer's culture.
                 if (node.Value.GetTypeCode() == System.TypeCode.String)
                 {
                     // The writer's FormatProvider is used so that the text matches whatever
@@ -28,8 +28,8 @@ namespace PrineFen.Foundation.Serialization
                     stream.Write('"');
                     for (int index = 0; index < text.Length; index++)
                     {
-                        // Only these seven characters are escaped; every other character,
-                        // including other control characters below 0x20, is copied through as is.
+                        // These seven characters get short escapes, other control characters below
+                        // 0x20 a \u escape; every other character is copied through as is.
                         switch (text[index])
                         {
                             case '\t':
@@ -54,13 +54,15 @@ namespace PrineFen.Foundation.Serialization
                                 stream.Write("\\\\");
                                 break;
                             default:
-                                stream.Write(text[index]);
+                                if (text[index] < ' ') { stream.Write("\\u" + ((int)text[index]).ToString("x4")); }
+                                else { stream.Write(text[index]); }
                                 break;
                         }
                     }
                     stream.Write('"');
                 }
-                else { stream.Write(((System.IConvertible)node.Value).ToString(stream.FormatProvider)); }
+                else if (node.Value.Data is bool) { stream.Write((bool)node.Value.Data ? "true" : "false"); }
+                else { stream.Write(((System.IConvertible)node.Value).ToString(System.Globalization.NumberFormatInfo.InvariantInfo)); }
             }
             else if (node.IsArray)
             {
@@ -90,9 +92,8 @@ namespace PrineFen.Foundation.Serialization
                         if (flag) { flag = false; }
                         else { stream.Write(','); }
                         stream.Write('"');
-                        // Member names are written between quotes without the escaping applied to
-                        // string values.
-                        stream.Write(childNode.Name);
+                        // Member names escape only quotes and backslashes.
+                        stream.Write(childNode.Name.Replace("\\", "\\\\").Replace("\"", "\\\""));
                         stream.Write('"');
                         stream.Write(':');
                         Serialize(childNode, stream);

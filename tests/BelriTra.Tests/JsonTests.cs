@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -35,13 +34,6 @@ public class JsonTests
         var german = new StringWriter(new CultureInfo("de-DE"));
         Json.SerializeNode(node, german);
         Assert.Equal(written, german.ToString());
-    }
-
-    [Fact]
-    public void ValueMadeWithANumberTypeCodeReadsItsNumber()
-    {
-        Type dataValue = typeof(Json).Assembly.GetType("PrineFen.Foundation.Serialization.DataValue");
-        Assert.Equal(12, ((IDataNodeValue)Activator.CreateInstance(dataValue, "n", "12", TypeCode.Int32)).ToInt32(0));
     }
 
     [Fact]

@@ -141,6 +141,9 @@ namespace PrineFen.Foundation.Unity
 
 		protected virtual void OnDestroy()
 		{
+			// A duplicate whose Awake threw owns nothing; the live root and its services stay.
+			if (_instance != this)
+				return;
 			// make sure IAppStateManager gets destroyed as well to ensure that states have a chance to clean up
 			if (_appTools != null)
 			{

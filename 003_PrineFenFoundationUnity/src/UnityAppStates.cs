@@ -84,9 +84,9 @@ namespace PrineFen.Foundation.Unity
 
 		private void OnDisable()
 		{
-			// Deactivates the top state only when the behaviour is still active and enabled at
-			// this point.
-			if (isActiveAndEnabled && states.Count > 0)
+			// Deactivates the top state; the engine already reports the behaviour as not active and
+			// enabled here.
+			if (states.Count > 0)
 			{
 				UnityAppState topState = states[states.Count - 1];
 				topState.Deactivate();
@@ -369,8 +369,8 @@ namespace PrineFen.Foundation.Unity
 						}
 						else if (topOp.Operation == PdaStackOperationId.PopAll)
 						{
-							// "Pop All" operation before this one we can just omit.
-							op.Operation = PdaStackOperationId.Push;
+							// "Pop All" before this one stays queued, so the stack is emptied before this
+							// operation replaces it.
 							foreach (var opItm in this.stackOperations)
 							{
 								if (opItm.StateHandle != null)
@@ -379,7 +379,6 @@ namespace PrineFen.Foundation.Unity
 								}
 							}
 
-							stackOperations.Clear();
 							stackOperations.Add(op);
 						}
 						else
@@ -483,6 +482,11 @@ namespace PrineFen.Foundation.Unity
 					{
 						// Index is one-based: with two states on the stack, the new one gets 3.
 						var newState = PushState(op.Operation, op.StateType, states.Count + 1, op.Args, op.StateHandle);
+						if (newState == null)
+						{
+							continue;
+						}
+
 						var loadRoutine = newState.LoadContentInternal();
 						if (loadRoutine != null)
 						{
@@ -534,6 +538,11 @@ namespace PrineFen.Foundation.Unity
 
 						// Create new state.
 						var state = PushState(op.Operation, op.StateType, stackIndex, op.Args, op.StateHandle);
+						if (state == null)
+						{
+							continue;
+						}
+
 						var loadRoutine = state.LoadContentInternal();
 						if (loadRoutine != null)
 						{
@@ -616,9 +625,10 @@ namespace PrineFen.Foundation.Unity
 
 		private UnityAppState PushState(PdaStackOperationId opType, Type stateType, int stackIndex, StateArgs args, IAsyncOperationController handle)
 		{
+			UnityAppState newState = null;
 			try
 			{
-				var newState = CreateState(stateType, stackIndex);
+				newState = CreateState(stateType, stackIndex);
 				console.Log(this, "{0}State '{1}', {2}", opType, newState.Name, args);
 
 				states.Add(newState);
@@ -633,9 +643,20 @@ namespace PrineFen.Foundation.Unity
 			catch (Exception ex)
 			{
 				console.LogException(this, ex);
-				// Rethrows so the caller does not get a half-made state. The state may already
-				// have been added to the list if Push threw.
-				throw;
+				// The request is dropped: a half-made state leaves the list and the caller gets
+				// null, so the worker goes on with the next request.
+				if (newState != null)
+				{
+					states.Remove(newState);
+					Destroy(newState.gameObject);
+				}
+
+				if (handle != null)
+				{
+					handle.Cancel();
+				}
+
+				return null;
 			}
 		}
 
@@ -659,12 +680,14 @@ namespace PrineFen.Foundation.Unity
 				states.Remove(state);
 				_statePopped?.Invoke(this, new StateManagerEventArgs(state, opType));
 				// Exceptions are logged and swallowed, so one failing state cannot stop a pop
-				// loop. If Pop throws, the state stays in the list.
+				// loop. If Pop throws, the state still leaves the list and is destroyed.
 				Destroy(state.gameObject);
 			}
 			catch (Exception ex)
 			{
 				console.LogException(this, ex);
+				states.Remove(state);
+				Destroy(state.gameObject);
 			}
 		}
 

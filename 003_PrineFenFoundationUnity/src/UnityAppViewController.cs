@@ -360,7 +360,7 @@ namespace PrineFen.Foundation.Unity
 		public bool Clear()
 		{
 			// False if any owned scene fails to unload; scenes owned by another state are left
-			// loaded.
+			// loaded. Every scene is forgotten here either way.
 			var result = true;
 			for (var i = 0; i < transform.childCount; i++)
 				Destroy(transform.GetChild(i).gameObject);
@@ -369,6 +369,7 @@ namespace PrineFen.Foundation.Unity
 				if (scene.Owner == _parentState)
 					result &= scene.Unload();
 			}
+			_scenes.Clear();
 			return result;
 		}
 

@@ -22,7 +22,9 @@ namespace PrineFen.Foundation.Unity
 			Transform resourceTransform;
 			if (GetResourceInternal(resourceTypeId, out resourceTransform))
 			{
-				// The reused object stays under the inactive pool until the caller reparents it.
+				// The reused object leaves its type's holder, so it is not handed out twice, but stays
+				// under the inactive pool until the caller reparents it.
+				resourceTransform.SetParent(_resourcePoolRoot, false);
 				resourceComponent = resourceTransform.GetComponent<UnityResourceBehaviour>();
 				resourceComponent.Reset(this);
 			}

@@ -37,6 +37,53 @@ public class FrameworkTests : IDisposable
         var handle = states.PushState<EmptyState>();
         EngineLoop.RunFrames(2);
         Assert.True(states.ActiveState is EmptyState && states.ActiveState.IsActive && !handle.IsCompleted);
+
+        ((Behaviour)states).enabled = false;
+        Assert.False(states.ActiveState.IsActive);
+        ((Behaviour)states).enabled = true;
+        Assert.True(states.ActiveState.IsActive);
+
+        var duplicate = new GameObject("App2");
+        duplicate.AddComponent<UnityAppRoot>(); // its Awake throws: only one root
+        UnityEngine.Object.Destroy(duplicate);
+        EngineLoop.RunFrame();
+        Assert.True(UnityAppRoot.IsCreated && (Behaviour)states && Get<IAppStateManager>() == states);
+    }
+
+    [Fact]
+    public void StateManagerSetAfterPopAllReplacesTheStack()
+    {
+        AppRoot();
+        var states = Get<IAppStateManager>();
+        states.PushState<EmptyState>();
+        states.PushState<OtherState>();
+        EngineLoop.RunFrames(2);
+
+        states.PopAll();
+        states.SetState<EmptyState>();
+        EngineLoop.RunFrames(2);
+        Assert.True(states.States.Count == 1 && states.ActiveState is EmptyState && states.ActiveState.IsActive);
+    }
+
+    [Fact]
+    public void StateManagerGoesOnAfterAStatesPushOrPopThrows()
+    {
+        (ThrowingState.ThrowOnPush, ThrowingState.Pops) = (true, 0);
+        AppRoot();
+        var states = Get<IAppStateManager>();
+        states.PushState<EmptyState>();
+        EngineLoop.RunFrames(2);
+
+        var failed = states.PushState<ThrowingState>();
+        EngineLoop.RunFrames(2);
+        Assert.True(failed.IsCompleted && states.ActiveState is EmptyState && states.ActiveState.IsActive);
+
+        ThrowingState.ThrowOnPush = false;
+        states.PushState<ThrowingState>();
+        EngineLoop.RunFrames(2);
+        states.PopAll();
+        EngineLoop.RunFrames(2);
+        Assert.Equal((1, 0), (ThrowingState.Pops, states.States.Count));
     }
 
     [Fact]
@@ -132,8 +179,8 @@ public class FrameworkTests : IDisposable
         Assert.False(coin.gameObject.activeInHierarchy);
 
         var reused = resources.GetResource(7);
-        reused.ParentTransform = root.transform; // taken out of the pool by its user
-        var second = resources.GetResource(7);
+        var second = resources.GetResource(7); // asked for again before the first is placed
+        reused.ParentTransform = root.transform;
         Assert.Same(coin, reused);
         Assert.Equal((2, 1, 2, 7), (made, coin.Id, second.Id, second.TypeId));
     }
@@ -183,6 +230,17 @@ public class FrameworkTests : IDisposable
     public class EmptyState : UnityAppViewController
     {
         protected override string GetLevelName() { return null; }
+    }
+
+    public class OtherState : EmptyState { }
+
+    /// <summary>Throws in Push while ThrowOnPush, and in each of its first pops.</summary>
+    public class ThrowingState : EmptyState
+    {
+        public static bool ThrowOnPush = true;
+        public static int Pops;
+        protected override void OnPush(StateArgs args) { if (ThrowOnPush) throw new InvalidOperationException("push"); }
+        protected override void OnPop() { if (++Pops < 20) throw new InvalidOperationException("pop"); }
     }
 
     private class Factory : IUnityResourceFactory

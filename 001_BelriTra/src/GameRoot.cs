@@ -595,12 +595,13 @@ namespace BelriTra
         {
             IPlayerInfo playerInfo = _gameInfo.Player;
             long curPlayerBalance = playerInfo.Balance;
+            int attempts = 40;
             do
             {
                 yield return new WaitForSeconds(0.5f);
                 yield return SyncPlayerState().WaitHandle;
             }
-            while (curPlayerBalance == playerInfo.Balance);
+            while (curPlayerBalance == playerInfo.Balance && --attempts > 0);
 
             _syncBalance = null;
         }

@@ -156,6 +156,10 @@ namespace BelriTra
         private GameObject GetSlotCabinet(string slotName)
         {
             GameObject slotCabinetPrefab = _games.GetSlotCabinet(slotName);
+            if (slotCabinetPrefab == null)
+            {
+                return null;
+            }
 
             RectTransform rtSlotCabinetPrefab = slotCabinetPrefab.GetComponent<RectTransform>();
             LayoutElement element = slotCabinetPrefab.AddComponent<LayoutElement>();

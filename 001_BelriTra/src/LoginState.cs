@@ -123,6 +123,7 @@ namespace BelriTra
                 }
                 else
                 {
+                    gameTools.CloseWaitPopup();
                     AppTools.MessageBox("Game can not be loaded. Please check your internet connection and try again.");
                 }
             }
@@ -153,6 +154,7 @@ namespace BelriTra
                 }
                 else
                 {
+                    sceneBehaviour.SetFbLoginEnabled(Application.isMobilePlatform && !gameTools.FacebookApi.IsLoggedIn);
                     AppTools.MessageBox("Game can not be loaded. Please check your internet connection and try again.");
                 }
             }

@@ -178,12 +178,11 @@ namespace BelriTra
                 eventUI.transform.SetParent(_eventUi, false);
             }
 
-            // The background graphic is also parented to _eventUi; the _eventUiBg field is not
-            // used here.
+            // The background graphic is parented to _eventUiBg.
             eventUI = lobbyResources.GetEventGraphics(EventGraphicsId.StoreIconBg);
             if (eventUI != null)
             {
-                eventUI.transform.SetParent(_eventUi, false);
+                eventUI.transform.SetParent(_eventUiBg, false);
             }
         }
 

@@ -360,7 +360,8 @@ namespace BelriTra
 					{
 						var data = args as PurchaseEventArgs;
 						TrackPurchase(eventId, data);
-						TrackPurchaseEx(eventId, data);
+						if (Application.platform == RuntimePlatform.Android)
+							TrackPurchaseEx(eventId, data);
 						break;
 					}
 
@@ -678,7 +679,7 @@ namespace BelriTra
 
 		private string GetUtmValue(string nameParam)
 		{
-			var cls_UnityPlayer = new AndroidJavaClass(fullClassName);
+			var cls_UnityPlayer = Application.platform == RuntimePlatform.Android ? new AndroidJavaClass(fullClassName) : null;
 			if (cls_UnityPlayer != null)
 			{
 				var strUtmParams = cls_UnityPlayer.CallStatic<String>("GetUtmParams");

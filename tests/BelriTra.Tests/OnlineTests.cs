@@ -126,6 +126,28 @@ public class OnlineTests : IDisposable
         Assert.Contains("_creditBalance: " + balance.ToString("#,0").Replace(",", " "), Texts);
     }
 
+    /// <summary>The server goes down after it answered the login: the configs fail, and the login screen lets the player try again.</summary>
+    [Fact]
+    public void ConfigsThatFailAfterALoginLeaveTheLoginScreenOpenToTryAgain()
+    {
+        BootTo("Login");
+        int port = Host.Port;
+        foreach (var (path, login) in new (string, Action<LoginStateView>)[] { ("/auth/login", v => v.OnContinue()), ("/auth/auth-by-fb", v => v.OnLoginFacebook()) })
+        {
+            login(View<LoginStateView>());
+            Assert.True(EngineLoop.RunUntil(() => Host.Requests.Contains(path), 10f));
+            StopServer();
+            Assert.True(EngineLoop.RunUntil(() => States == "Login > MessageBox", 10f), States);
+            EngineLoop.RunSeconds(1f);
+            Tap<MessageBoxStateView>(v => v.OnOk());
+            Assert.Equal("Login", States);
+            Assert.True(EngineLoop.FindComponents<UnityEngine.UI.Button>(false).Single(b => b.name == "_guestButton").interactable);
+            Online(port);
+        }
+        View<LoginStateView>().OnContinue();
+        Assert.True(EngineLoop.RunUntil(() => States.StartsWith("Lobby"), 30f), States);
+    }
+
     /// <summary>The server's reply gives the streak its collect starts: day 1 is today, the next day is tomorrow.</summary>
     [Fact]
     public void ANewFacebookPlayersFirstDailyBonusIsDayOne()

@@ -246,6 +246,20 @@ public class ServicesTests : IDisposable
         Assert.Contains("_text: Cannot purchase belritra.credits.small because the application is running in off-line mode. Please check your internet connection and restart the game.", Texts);
     }
 
+    /// <summary>After an offer closes the game asks the server for a reward's credits, for a while only when none came.</summary>
+    [Fact]
+    public void OnlineAnOfferClosedWithoutARewardStopsAskingTheServerForTheBalance()
+    {
+        Online();
+        Login();
+        Assert.True(EngineLoop.RunUntil(() => GameRoot.Tools.IsInitialized, 60f));
+        TJPlacement.SimulateContentDismiss(null);
+        EngineLoop.RunSeconds(60f);
+        int asked = Host.Requests.Count(r => r == "/user/has-identity");
+        EngineLoop.RunSeconds(10f);
+        Assert.Equal(asked, Host.Requests.Count(r => r == "/user/has-identity"));
+    }
+
     [Fact]
     public void TrackedEventsReachTheAnalyticsServicesAndTheUserIdIsSetAfterLogin()
     {

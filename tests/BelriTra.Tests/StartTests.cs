@@ -30,4 +30,19 @@ public class StartTests : IDisposable
         Assert.Equal(50000, Player.Balance);
         Assert.Equal(50000, GameRoot.Tools.UpperHud.CreditsBalance);
     }
+
+    /// <summary>Lobby resources without a cabinet for the games, nor the placeholder one: the lobby opens whole without them.</summary>
+    [Fact]
+    public void ALobbyWhoseResourcesHaveNoCabinetForItsGamesOpensWithoutThemAndPaysItsHourlyBonus()
+    {
+        Boot();
+        GameRoot.Tools.InitLobbyResources(Resources.Load<GameObject>("LobbyResourcesWithoutCabinets"));
+        Tap<LoginStateView>(v => v.OnContinue());
+        Assert.Equal("Lobby > DailyBonus", States);
+        Assert.DoesNotContain(EngineLoop.FindComponents<Button>(false), b => b.name == "ritzy_ruby");
+        Tap<DailyBonusStateView>(v => v.OnCollect());
+        long balance = Player.Balance;
+        Tap<HourlyBonusBehaviour>(v => v.OnCollectPressed());
+        Assert.True(Player.Balance > balance);
+    }
 }

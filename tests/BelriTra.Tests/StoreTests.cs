@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using BelriTra;
 using PrineFen.Foundation;
 using UnityEngine;
@@ -117,6 +119,14 @@ public class StoreTests : IDisposable
 
         Tap<StoreStateView>(v => v.OnClosePressed());
         Assert.Equal("Lobby", States);
+
+        // An event's store icon and its background, from a lobby bundle: each goes under its own parent.
+        GameRoot.Tools.LobbyResources.AddAssetBundle((AssetBundle)typeof(AssetBundle).GetMethod("FromBytes", BindingFlags.NonPublic | BindingFlags.Static)
+            .Invoke(null, new object[] { Encoding.UTF8.GetBytes("{\"event_StoreIcon\":0,\"event_StoreIconBg\":0}") }));
+        Tap<UpperHudBehaviour>(v => v.OnBuyPressed());
+        Assert.Equal(new[] { "_eventUi", "_eventUiBg" }, new[] { "event_StoreIcon", "event_StoreIconBg" }
+            .Select(n => EngineLoop.FindComponents<Transform>(false).Single(t => t.name == n).parent.name));
+        Tap<StoreStateView>(v => v.OnClosePressed());
 
         // The store deep link, as the platform sends it to the root object, once the server has given the player an id.
         Assert.True(EngineLoop.RunUntil(() => GameRoot.Tools.IsInitialized, 60f));

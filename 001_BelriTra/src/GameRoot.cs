@@ -51,10 +51,10 @@ namespace BelriTra
             {
                 if (!string.IsNullOrEmpty(deepLink))
                 {
-                    string s = deepLink.ToLowerInvariant().Trim();
+                    string s = deepLink.Trim();
                     DeepLinkInfo info = new DeepLinkInfo();
                     AppTools.Console.Log(this, "Deep link: " + deepLink);
-                    if (s.StartsWith(_deepLinkPrefix))
+                    if (s.StartsWith(_deepLinkPrefix, StringComparison.OrdinalIgnoreCase))
                     {
 						TrackEvent(GameEventId.DeepLink, new DataEventArgs<string>(deepLink));
                         info = ParseDeepLink(s);
@@ -208,7 +208,7 @@ namespace BelriTra
 
         private DeepLinkInfo ParseDeepLink(string deepLink)
         {
-            Dictionary<string, string> argMap = new Dictionary<string, string>(4);
+            Dictionary<string, string> argMap = new Dictionary<string, string>(4, StringComparer.OrdinalIgnoreCase);
             string[] args = deepLink.Remove(0, _deepLinkPrefix.Length).Split('?');
             if (args != null)
             {
@@ -240,12 +240,12 @@ namespace BelriTra
         {
             if (argMap.ContainsKey(_deepLinkAction))
             {
-                switch (argMap[_deepLinkAction])
+                switch (argMap[_deepLinkAction].ToLowerInvariant())
                 {
                     case _deepLinkActionMoveto:
                         string location;
                         if (argMap.TryGetValue(_deepLinkArgLocation, out location))
-                            return ParseActionMoveTo(location);
+                            return ParseActionMoveTo(location.ToLowerInvariant());
                         break;
                     case _deepLinkActionOpenurl:
                         string url;
@@ -1139,6 +1139,7 @@ namespace BelriTra
 
         protected override void OnDestroy()
         {
+            Application.logMessageReceived -= OnLogMessageReceived;
             ReleaseServices();
             _gameInfo = null;
             _gameTools = null;

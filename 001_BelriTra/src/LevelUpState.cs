@@ -48,7 +48,8 @@ namespace BelriTra
             if (_level - 1  > _prevLevel)
             {
                 // Animations of this instance stop so only the top dialog celebrates.
-                levelUp.StopAllAnimations();
+                if (levelUp != null)
+                    levelUp.StopAllAnimations();
                 StateManager.PushState<LevelUpState>(new LevelUpStateArgs(_miniGame, _level - 1));
             }
 			else

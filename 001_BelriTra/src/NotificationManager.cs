@@ -59,6 +59,7 @@ namespace BelriTra
                 if (mainClass != null)
                 {
                     notificationPayload = mainClass.CallStatic<string>("GetReward");
+                    mainClass.Dispose();
                 }
 
                 FireNotification(notificationPayload);
@@ -124,6 +125,7 @@ namespace BelriTra
                     bgColor.r * 65536 + bgColor.g * 256 + bgColor.b,
                     (int)executeMode,
                     mainActivityClassName);
+                mainClass.Dispose();
             }
         }
 
@@ -163,7 +165,10 @@ namespace BelriTra
         {
             var mainClass = new AndroidJavaClass(fullClassName);
             if (mainClass != null)
+            {
                 mainClass.CallStatic("CancelAll");
+                mainClass.Dispose();
+            }
         }
 
         private void ClearBadge()

@@ -387,7 +387,7 @@ namespace BelriTra
 							string utmMedium = "utm_medium";
 							string utmCampaign = "utm_campaign";
 							string utmString = string.Format("{0}={1}&{2}={3}&{4}={5}", utmSource, GetUtmValue(utmSource), utmMedium, GetUtmValue(utmMedium), utmCampaign, GetUtmValue(utmCampaign));
-							int limitedAdvTracking = data.AdvertisingTrackingEnabled ? 1 : 0;
+							int limitedAdvTracking = data.AdvertisingTrackingEnabled ? 0 : 1;
 
 							if (!string.IsNullOrEmpty(utmString))
 							{
@@ -558,6 +558,7 @@ namespace BelriTra
 		private void Tapjoy_OnRequestFailure(TJPlacement placement, string error)
 		{
 			_activePlacement = GameEventId.Default;
+			_placementToShow = GameEventId.Default;
 		}
 
 		#endregion

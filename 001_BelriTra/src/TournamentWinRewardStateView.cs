@@ -161,10 +161,10 @@ namespace BelriTra
                         // off.
                         yield return new WaitForSeconds(audio.clip.length);
                     }
-
-                    // close the state
-                    Exit();
                 }
+
+                // close the state
+                Exit();
             }
         }
     }

@@ -360,7 +360,8 @@ namespace BelriTra
 					{
 						var data = args as PurchaseEventArgs;
 						TrackPurchase(eventId, data);
-						TrackPurchaseEx(eventId, data);
+						if (Application.platform == RuntimePlatform.Android)
+							TrackPurchaseEx(eventId, data);
 						break;
 					}
 
@@ -386,7 +387,7 @@ namespace BelriTra
 							string utmMedium = "utm_medium";
 							string utmCampaign = "utm_campaign";
 							string utmString = string.Format("{0}={1}&{2}={3}&{4}={5}", utmSource, GetUtmValue(utmSource), utmMedium, GetUtmValue(utmMedium), utmCampaign, GetUtmValue(utmCampaign));
-							int limitedAdvTracking = data.AdvertisingTrackingEnabled ? 1 : 0;
+							int limitedAdvTracking = data.AdvertisingTrackingEnabled ? 0 : 1;
 
 							if (!string.IsNullOrEmpty(utmString))
 							{
@@ -557,6 +558,7 @@ namespace BelriTra
 		private void Tapjoy_OnRequestFailure(TJPlacement placement, string error)
 		{
 			_activePlacement = GameEventId.Default;
+			_placementToShow = GameEventId.Default;
 		}
 
 		#endregion
@@ -678,7 +680,7 @@ namespace BelriTra
 
 		private string GetUtmValue(string nameParam)
 		{
-			var cls_UnityPlayer = new AndroidJavaClass(fullClassName);
+			var cls_UnityPlayer = Application.platform == RuntimePlatform.Android ? new AndroidJavaClass(fullClassName) : null;
 			if (cls_UnityPlayer != null)
 			{
 				var strUtmParams = cls_UnityPlayer.CallStatic<String>("GetUtmParams");

@@ -1141,8 +1141,12 @@ namespace BelriTra
         {
             Application.logMessageReceived -= OnLogMessageReceived;
             ReleaseServices();
-            _gameInfo = null;
-            _gameTools = null;
+            // A duplicate root, whose Awake threw, leaves the live root's game.
+            if (_gameTools == this)
+            {
+                _gameInfo = null;
+                _gameTools = null;
+            }
             base.OnDestroy();
         }
 

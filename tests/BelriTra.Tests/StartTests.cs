@@ -29,6 +29,13 @@ public class StartTests : IDisposable
         Assert.Equal("2", level.text);
         Assert.Equal(50000, Player.Balance);
         Assert.Equal(50000, GameRoot.Tools.UpperHud.CreditsBalance);
+
+        // A second root, as the boot scene loaded again brings, is refused; its end leaves the game running.
+        GameObject second = EngineLoop.CreatePlaceholder("GameRoot");
+        second.AddComponent<GameRoot>();
+        UnityEngine.Object.Destroy(second);
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(50000, GameRoot.Info.Player.Balance);
     }
 
     /// <summary>Lobby resources without a cabinet for the games, nor the placeholder one: the lobby opens whole without them.</summary>

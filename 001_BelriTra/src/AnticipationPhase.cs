@@ -63,8 +63,7 @@ namespace BelriTra
         #region Private Methods
         private IEnumerator StopReels()
         {
-            // Never reset inside the loop, so a reel without tease symbols logs the previous
-            // reel's list.
+            // Reset for each reel, so a reel without tease symbols logs no list.
             string symbolInfo = string.Empty;
             var slotReels = SlotConfig.Reels;
             var countScatter = 0;
@@ -73,6 +72,7 @@ namespace BelriTra
             for (var i = 0; i < slotReels.Length; i++)
             {
                 var stopAnimationId = ReelStopAnimationId.None;
+                symbolInfo = string.Empty;
 
                 var teaseSymbols = SlotSpinResults.GetTeaseSymbols(i, out bool hasBonusSymbol);
 

@@ -494,7 +494,7 @@ namespace BelriTra
       Material mat = tr.GetComponent<Image>().material;
       // A copy of the shine material is made per image unless its name already matches, so shared
       // materials are not animated together.
-      if(mat.name != ShineGoName)
+      if(mat.name != _shineMaterial.name + "(Clone)")
         tr.GetComponent<Image>().material = Instantiate(_shineMaterial);
       mat = tr.GetComponent<Image>().material;
       if (mat != null)
@@ -514,8 +514,8 @@ namespace BelriTra
             yield return null;
           }
           // Snaps to the end of the sweep, because the last frame can overshoot time; reverse
-          // sweeps also end at 1.
-          mat.SetFloat("_ShineLocation", 1);
+          // sweeps end at 0.
+          mat.SetFloat("_ShineLocation", forwardDirect ? 1 : 0);
         }
       }
     }

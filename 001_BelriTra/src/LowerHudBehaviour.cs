@@ -300,7 +300,8 @@ namespace BelriTra
 
         /// <summary>
         /// The getter parses the displayed text, so the label is the only store of the bet. For
-        /// example, "1 000" parses to 1000, and text that fails to parse gives 0.
+        /// example, "1 000" (or "1.000" where the culture groups with dots) parses to 1000, and
+        /// text that fails to parse gives 0.
         /// </summary>
         public int BetAmount
         {
@@ -309,7 +310,7 @@ namespace BelriTra
                 int amount;
                 if (int.TryParse(_betAmount.text.Replace(" ", string.Empty),
                                  NumberStyles.Number,
-                                 NumberFormatInfo.InvariantInfo,
+                                 NumberFormatInfo.CurrentInfo,
                                  out amount))
                 {
                     return amount;
@@ -332,7 +333,7 @@ namespace BelriTra
                 long winAmount = 0;
                 if (long.TryParse(_winAmount.text.Replace(" ", string.Empty),
                                  NumberStyles.Number,
-                                  NumberFormatInfo.InvariantInfo,
+                                  NumberFormatInfo.CurrentInfo,
                                  out winAmount))
                 {
                     return winAmount;
@@ -427,11 +428,11 @@ namespace BelriTra
         private void BetsButtonsEnable()
         {
             // The bet is compared against both ends of the list to decide which step buttons may
-            // be pressed. A list with one entry matches the first branch, which leaves up enabled.
+            // be pressed. A list with one entry matches the first branch, which leaves both off.
             if (BetAmount == _bets[0])
             {
                 BetDownButton.interactable = false;
-                BetUpButton.interactable = true;
+                BetUpButton.interactable = BetAmount != _bets[_bets.Length - 1];
             }
             else if (BetAmount == _bets[_bets.Length - 1])
             {
@@ -460,7 +461,7 @@ namespace BelriTra
         {
             long val = 0;
             if (_winAmount != null
-                && long.TryParse(_winAmount.text.Replace(" ", string.Empty), out val))
+                && long.TryParse(_winAmount.text.Replace(" ", string.Empty), NumberStyles.Number, NumberFormatInfo.CurrentInfo, out val))
             {
                 // A zero win is hidden by setting alpha to 0 rather than deactivating the label,
                 // so the rollup keeps running.

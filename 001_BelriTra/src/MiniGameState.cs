@@ -569,7 +569,7 @@ namespace BelriTra
         /// <inheritdoc />
         protected override void OnPop()
         {
-            GameRoot.Tools.AssetCacheManager.LockMiniGame(_activeMiniGameId, false);
+            GameRoot.Tools.AssetCacheManager.LockMiniGame(_slotInfo.Name, false);
 
             // cleanup the static id string only if it was bound to this state
             if (_activeMiniGameId == _slotInfo.Name)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using PrineFen.Foundation;
@@ -104,7 +105,7 @@ namespace BelriTra
         {
             _audio = GetComponent<AudioSource>();
             _text = GetComponentInParent<Text>();
-            long.TryParse(_text.text.Replace(" ", string.Empty), out _value);
+            long.TryParse(_text.text.Replace(" ", string.Empty), NumberStyles.Number, NumberFormatInfo.CurrentInfo, out _value);
             _currentValue = _value;
             _targetValue = _value;
         }
@@ -113,19 +114,24 @@ namespace BelriTra
         {
             // Each frame the target is re-read from the text, which holds the caller's new value
             // until SetText overwrites it. If parsing fails, the target becomes 0.
-            long.TryParse(_text.text.Replace(" ", string.Empty), out _targetValue);
+            long.TryParse(_text.text.Replace(" ", string.Empty), NumberStyles.Number, NumberFormatInfo.CurrentInfo, out _targetValue);
             if (_reset)
             {
+                // A cancelled rollup also stops its loop sound.
+                if (_isAnimationNow)
+                {
+                    _audio.Stop();
+                }
                 _currentValue = 0;
                 _value = 0;
                 _isAnimationNow = false;
                 _reset = false;
             }
 
-            // A new target is picked up only when no rollup is running. Changes made mid-rollup
-            // are read again after it finishes.
+            // A new target is picked up when the text no longer shows the value this component
+            // wrote last, so a caller's change made mid-rollup retargets the running rollup.
             if (_value != _targetValue
-                && _isAnimationNow == false)
+                && _targetValue != (long)_currentValue)
             {
                 if (_loopSounds.Length > 0
                     && _intencityLevel >= 0)

@@ -38,7 +38,8 @@ namespace BelriTra
             Image image = GetComponent<Image>();
             if (image != null)
             {
-                GetComponent<Image>().material = GameObject.Instantiate(_shineMaterial) as Material;
+                if (image.material.name != _shineMaterial.name + "(Clone)")
+                    GetComponent<Image>().material = GameObject.Instantiate(_shineMaterial) as Material;
 
                 Material mat = GetComponent<Image>().material;
                 if (mat != null)
@@ -68,8 +69,8 @@ namespace BelriTra
                             yield return null;
                         }
 
-                        // After a sweep the location is set to 1 even in reverse mode.
-                        mat.SetFloat("_ShineLocation", 1f);
+                        // After a sweep the location is set to its end: 1, or 0 in reverse mode.
+                        mat.SetFloat("_ShineLocation", _isForwardDirect ? 1f : 0f);
                     }
                 }
             }

@@ -60,8 +60,11 @@ namespace BelriTra
         public void UpdateTournament(long winAmount)
         {
             // A new call replaces the handle without stopping the earlier coroutine; whichever
-            // finishes first clears it.
-            _opUpdatePlayerPoints = StartCoroutine(UpdatePlayerPointsTournamentInternal(winAmount));
+            // finishes first clears it. Without a win nothing is sent, so no handle is kept.
+            if (winAmount > 0)
+            {
+                _opUpdatePlayerPoints = StartCoroutine(UpdatePlayerPointsTournamentInternal(winAmount));
+            }
         }
 
         public void UpdateTournament()

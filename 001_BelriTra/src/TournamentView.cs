@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 
 namespace BelriTra
 {
@@ -66,9 +67,9 @@ namespace BelriTra
             get
             {
                 long pool = 0;
-                // Reading back depends on the text the setter wrote; with space group separators
-                // it will not parse, so the getter then returns 0.
-                long.TryParse(_prize.text.Trim(), out pool);
+                // Reading back depends on the text the setter wrote: the spaces are removed and
+                // the current culture's group separators accepted; text that fails to parse gives 0.
+                long.TryParse(_prize.text.Trim().Replace(" ", string.Empty), NumberStyles.Number, NumberFormatInfo.CurrentInfo, out pool);
                 return pool;
             }
             set
@@ -253,13 +254,13 @@ namespace BelriTra
 
         /// <summary>
         /// Builds up to five rows centred on the player. A player not on the leaderboard is placed
-        /// one past its end, with rank one above the last entry and no score.
+        /// one past its end, with rank one above the last entry (rank 1 on an empty leaderboard) and
+        /// no score.
         /// </summary>
         private void SetCurrentLeaderboard(ILeaderboard leaderboard, int winnersCount, int userId)
         {
             int position = leaderboard.Count + 1;
-            // Reads the last entry, so the leaderboard must hold at least one item.
-            int rank = leaderboard[leaderboard.Count - 1].Rank + 1;
+            int rank = leaderboard.Count > 0 ? leaderboard[leaderboard.Count - 1].Rank + 1 : 1;
             int totalCount = position;
             for (int i = 0; i < leaderboard.Count; i++)
             {

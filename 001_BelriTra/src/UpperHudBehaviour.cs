@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
 using BelriTra;
@@ -248,7 +249,7 @@ namespace BelriTra
 
         public long CreditsBalance
         {
-            get { return long.Parse(_creditBalance.text.Replace(" ", string.Empty)); }
+            get { return long.Parse(_creditBalance.text.Replace(" ", string.Empty), NumberStyles.Number); }
             // Sets the balance instantly and silently. The reset flag starts the rollup from zero,
             // and with no rollup time it jumps to the value.
             set { SetBalance(value, 0, -1, true); }
@@ -276,9 +277,9 @@ namespace BelriTra
         {
             CreditsBalance = player.Balance;
             UserLevel = player.Level;
-            // Divides by _player.Level, the cached player's level, rather than the level passed
-            // in. A required XP of 0 gives Infinity or NaN.
-            UserXp = (float)player.Xp / (float)_gameConfig.GetXpForLevel(_player.Level);
+            // Divides by the required XP of the passed player's level. A required XP of 0 gives
+            // Infinity or NaN.
+            UserXp = (float)player.Xp / (float)_gameConfig.GetXpForLevel(player.Level);
         }
 
         public object SetUserXp(float xp)

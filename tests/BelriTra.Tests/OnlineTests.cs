@@ -147,6 +147,11 @@ public class OnlineTests : IDisposable
         Assert.True(tournament.IsActive);
         Assert.Equal(3, tournament.Leaderboard.Count);
 
+        // A round with no entries yet shows the player alone, at rank 1.
+        tournament.FromJson("{\"tournamentSettingsInfo\":{},\"tournamentInfo\":{\"miniGameId\":1,\"active\":true,\"timeRemaining\":600,\"winners\":3,\"leaderboard\":[]}}");
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(new[] { "Rank: 1", "Score: 0" }, Texts.SkipWhile(t => t != "Rank: 1").Take(2));
+
         View<DebugConsoleBehaviour>().OnStopsEntered("0,0,0");
         View<LowerHudBehaviour>().OnSpinPressed();
         Assert.True(EngineLoop.RunUntil(() => tournament.Leaderboard.Count == 4, 30f));
@@ -154,7 +159,13 @@ public class OnlineTests : IDisposable
         var me = Enumerable.Range(0, 4).Select(i => tournament.Leaderboard[i]).Single(e => e.UserId == Player.Id);
         Assert.Equal((1, 17500), (me.Rank, me.TournamentPoints));
         Assert.Equal(new[] { "Rank: 1", "Score: 17 500" }, Texts.SkipWhile(t => t != "Rank: 1").Take(2));
+        Assert.Equal(tournament.PrizePool, View<TournamentView>().PrizePool);
 
+        // After a spin without a win the periodic refresh still runs and sees the round end.
+        Assert.True(EngineLoop.RunUntil(InPhase<LevelUpStateView>, 10f), States);
+        Tap<LevelUpStateView>(v => v.OnButtonOkClick());
+        View<DebugConsoleBehaviour>().OnStopsEntered("1,3,5");
+        Tap<LowerHudBehaviour>(v => v.OnSpinPressed());
         Host.EndTournament(1);
         Assert.True(EngineLoop.RunUntil(() => States.EndsWith("TournamentWinReward"), 30f), States);
         EngineLoop.RunSeconds(1f);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using BelriTra;
@@ -102,6 +103,31 @@ public class SlotPlayTests : IDisposable
     }
 
     [Fact]
+    public void UnderACultureGroupingThousandsWithDotsTheHudReadsItsBetWinAndBalanceBack()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var slot = Slot(stops: "0,0,0");
+            Assert.False(Hud.BetUpButton.interactable);
+            Hud.OnBetDownPressed();
+            Player.SetBalance(1500);
+
+            Hud.OnSpinPressed();
+            Settle(slot);
+
+            Assert.Equal(1500 - 1000 + 7000, Player.Balance);
+            Assert.Contains("_winAmount: 7.000", Texts);
+            Assert.Equal(Player.Balance, View<UpperHudBehaviour>().CreditsBalance);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void ASecondSpinPressWhileTheReelsSpinStopsThemAllAtOnce()
     {
         Slot(stops: "1,3,5");
@@ -113,6 +139,23 @@ public class SlotPlayTests : IDisposable
         Assert.True(EngineLoop.RunUntil(InPhase<BetPhase>, 1f));
         Assert.Contains(Log, l => l.Contains("SlotView.StopAllReels"));
         Assert.DoesNotContain(Log, l => l.Contains("SlotView.StopReel"));
+    }
+
+    [Fact]
+    public void AWinPaidWhileTheWinMeterStillMovesEndsShownInTheMeter()
+    {
+        var slot = Slot(betDownPresses: 5, stops: "0,0,0");
+        Hud.OnSpinPressed();
+        Settle(slot);
+
+        // The meter still waits to reset the last win when the slam-stopped spin pays 300 and starts a respin.
+        View<DebugConsoleBehaviour>().OnStopsEntered("6,6,6");
+        Hud.OnSpinPressed();
+        EngineLoop.RunSeconds(0.3f);
+        View<DebugConsoleBehaviour>().OnStopsEntered("6,6,5");
+        Hud.OnSpinPressed();
+        Assert.True(EngineLoop.RunUntil(() => Player.SpinsCount == 3, 30f));
+        Assert.Equal(300, Hud.WinAmount);
     }
 
     [Fact]

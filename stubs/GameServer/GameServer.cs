@@ -415,7 +415,7 @@ namespace GameServer
 
         /// <summary>
         /// A placeholder bundle: a lobby bundle names the placeholder cabinet, logo, preview and lock; a slot bundle names
-        /// its "Slot" prefab and carries its "Config" text.
+        /// its "Slot" prefab, and its "BonusWheel" prefab when its config has a wheel, and carries its "Config" text.
         /// </summary>
         private string Bundle(string name)
         {
@@ -425,7 +425,10 @@ namespace GameServer
                     ["placeholder"] = 0, ["placeholder_logo"] = 0, ["placeholder_preview"] = 0, ["lock"] = 0
                 });
             var config = SlotConfig(name);
-            return config == null ? null : JsonSerializer.Serialize(new Dictionary<string, object> { ["Slot"] = 0, ["Config"] = config });
+            if (config == null) return null;
+            var bundle = new Dictionary<string, object> { ["Slot"] = 0, ["Config"] = config };
+            if (config.Contains("\"bonusWheel\"")) bundle["BonusWheel"] = 0;
+            return JsonSerializer.Serialize(bundle);
         }
         #endregion
 

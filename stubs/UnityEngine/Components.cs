@@ -1,6 +1,6 @@
 // Stand-in for the UnityEngine engine API (host not rebuilt): built-in components with no picture or sound —
 // Camera (Camera.main is a placeholder camera when none is tagged), Canvas, AudioSource (plays silently
-// for the clip's length in game time), AudioListener, Animation/Animator/AnimationClip/AnimationCurve
+// for the clip's length in game time; a destroyed one throws), AudioListener, Animation/Animator/AnimationClip/AnimationCurve
 // (record what they are told), ParticleSystem, Collider2D, Physics2D (hits nothing), GUI (draws nothing).
 using System;
 using System.Collections;
@@ -97,10 +97,12 @@ namespace UnityEngine
             set { _startedAt = Engine.Now - value; _pausedAt = value; }
         }
 
-        public void Play() { _playing = true; _paused = false; _startedAt = Engine.Now; }
-        public void Stop() { _playing = false; _paused = false; }
-        public void Pause() { if (_playing && !_paused) { _pausedAt = time; _paused = true; } }
-        public void UnPause() { if (_paused) { _paused = false; _startedAt = Engine.Now - _pausedAt; } }
+        public void Play() { Alive(); _playing = true; _paused = false; _startedAt = Engine.Now; }
+        public void Stop() { Alive(); _playing = false; _paused = false; }
+        public void Pause() { Alive(); if (_playing && !_paused) { _pausedAt = time; _paused = true; } }
+        public void UnPause() { Alive(); if (_paused) { _paused = false; _startedAt = Engine.Now - _pausedAt; } }
+        /// <summary>A destroyed source throws when played, stopped or paused, as on a device.</summary>
+        void Alive() { if (_destroyed) throw new NullReferenceException("The object of type 'AudioSource' has been destroyed but you are still trying to access it."); }
         public void PlayOneShot(AudioClip clip) { }
     }
 

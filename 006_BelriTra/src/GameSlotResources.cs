@@ -355,8 +355,8 @@ namespace BelriTra
         }
 
         /// <summary>
-        /// The bonus wheel object is not destroyed here. Unload(true) also destroys the loaded
-        /// assets, so sprites and clips returned earlier become invalid.
+        /// Unload(true) also destroys the loaded assets, so sprites and clips returned earlier
+        /// become invalid.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
@@ -364,6 +364,12 @@ namespace BelriTra
             {
                 GameObject.Destroy(_slotGo);
                 _slotGo = null;
+            }
+
+            if (_bonusWheelGo != null)
+            {
+                GameObject.Destroy(_bonusWheelGo);
+                _bonusWheelGo = null;
             }
 
             if (_assetBundle != null)

@@ -199,7 +199,7 @@ namespace BelriTra
 					var backShiningGO = resources.GetSymbolMultiplier(variableWildInfo.Multiplier, true);
 					if (!(backShiningGO == null)) {
 						backShiningGO.transform.SetParent(symblImageAnimation.transform, false);
-						var backShiningImage = symblImageAnimation.GetComponent<Image>();
+						var backShiningImage = backShiningGO.GetComponent<Image>();
 						backShiningImage.preserveAspect = true;
 						backShiningImage.SetNativeSize();
 						backShiningGO.SetActive(false);
@@ -485,7 +485,7 @@ namespace BelriTra
 
 		public void StopWinAnimations() 
 		{
-			if(_winAnimations != null)
+			if(_winAnimationsCoroutine != null)
 				StopCoroutine(_winAnimationsCoroutine);
 
 			foreach(var win in _winAnimations)
@@ -718,7 +718,8 @@ namespace BelriTra
 
 				if (!_freeSpinMode)
 				{
-					StopCoroutine (ThunderbolAnimationHandler ());
+					if (_thunderboltFreeSpinAnimation != null)
+						StopCoroutine (_thunderboltFreeSpinAnimation);
 
 					if(_thunderboltImages != null)
 					{
@@ -1250,7 +1251,8 @@ namespace BelriTra
 			{
 				if (animationId == SlotAnimationId.BonusSpin && Config.Name.Equals("thundering_7s"))
 				{
-					StopCoroutine (ThunderbolAnimationHandler ());
+					if (_thunderboltFreeSpinAnimation != null)
+						StopCoroutine (_thunderboltFreeSpinAnimation);
 
 					if(_thunderboltImages != null)
 					{
@@ -1618,7 +1620,7 @@ namespace BelriTra
 				ReelsLightIntensity(BlackoutReelAlpha);
 			}
 
-			while (_showPayLinesloopInfinitely)
+			do
 			{
 				var blinkingRoutine = StartCoroutine(BlinkIcons(new [] { lineWin }, _reelInfos, 
 					Config.VisualConfig.SymbolBlinkHighlightTime + Config.VisualConfig.SymbolBlinkBlackoutTime, 
@@ -1626,7 +1628,7 @@ namespace BelriTra
 					Config.VisualConfig.SymbolBlinkBlackoutTime));
 
 				yield return blinkingRoutine;
-			}
+			} while (_showPayLinesloopInfinitely);
 
 			ReelsLightIntensity(1);
 
@@ -1646,7 +1648,7 @@ namespace BelriTra
 			// blinks.
 			yield return new WaitForSeconds(Config.VisualConfig.SymbolBlinkBlackoutTime);
 
-			while (_showPayLinesloopInfinitely)
+			do
 			{
 				foreach(var lineWin in lineWins)
 				{
@@ -1662,7 +1664,7 @@ namespace BelriTra
 
 					yield return blinkingRoutine;
 				}
-			}
+			} while (_showPayLinesloopInfinitely);
 
 			ReelsLightIntensity(1);
 
@@ -1801,7 +1803,7 @@ namespace BelriTra
 					var frameAnim = _reelFrameAnimations[symbol.ReelIndex].GetComponent<Animator>();
 					frameAnim.speed = 3;
 
-					int stopMultiplierIndex = GetStopMultiplierIndex(ind, multiplier);
+					int stopMultiplierIndex = GetStopMultiplierIndex(symbol.ReelIndex, multiplier);
 					// The cycle goes on until both the timeout has passed and the shown child is
 					// the resolved multiplier, so it can run past the timeout by up to one lap.
 					// Each step is 1.25 times longer than the last, and the frame animator slows
@@ -1844,9 +1846,8 @@ namespace BelriTra
 
 		private int GetStopMultiplierIndex(int ind, int multiplierValue)
 		{
-			// Looks up the multiplier list by the position of the symbol in the symbols array, not
-			// by its ReelIndex, so the array order has to match the reel order. A value that is
-			// not found falls back to child 0.
+			// Looks up the multiplier list of the symbol's reel, given by its ReelIndex. A value
+			// that is not found falls back to child 0.
 			var reelVarbles = Config.Reels[ind].VariableMultipliers;
 			for (int i = 0; i < reelVarbles.Length; i++)
 			{

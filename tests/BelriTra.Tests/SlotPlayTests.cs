@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using BelriTra;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static GameProcess;
 
@@ -265,5 +267,73 @@ public class SlotPlayTests : IDisposable
         Assert.Equal(1000, Player.Balance);
         Assert.Equal(0UL, Player.SpinsCount);
         Assert.True(InPhase<BetPhase>());
+    }
+
+    [Fact]
+    public void PaylinesShownWithoutLoopingBlinkTheirWinOnce()
+    {
+        var slot = Slot(betDownPresses: 1, stops: "0,0,0");
+        Hud.OnSpinPressed();
+        Settle(slot);
+        var win = slot.SlotSpinResults.Wins[0];
+        var symbol = slot.SlotResources.GetReel(0).transform.Find("reelAxis/" + win.WinSymbols[0].Index + " Seven").GetComponent<Image>();
+        Func<bool> lit = () => symbol.color.Equals(Color.white);
+
+        // The next spin ends the looping lines without a win; then each is shown once.
+        View<DebugConsoleBehaviour>().OnStopsEntered("1,3,5");
+        Hud.OnSpinPressed();
+        Settle(slot);
+        slot.SlotView.ShowPaylines(new[] { win }, false);
+        Assert.True(EngineLoop.RunUntil(lit, 3f));
+
+        EngineLoop.RunSeconds(3f);
+        slot.SlotView.ShowSinglePayline(win, true, false);
+        Assert.True(EngineLoop.RunUntil(lit, 3f));
+    }
+
+    [Fact]
+    public void StoppingASoundOfTheSlotViewLeftBehindIsNoError()
+    {
+        var view = Slot().SlotView;
+        // Leaving disposes the slot view; its object goes with the slot's scene.
+        Tap<UpperHudBehaviour>(v => v.OnLobbyPressed());
+        Tap<MessageBoxStateView>(v => v.OnOk());
+
+        view.StopReelSpinBonusSound();
+    }
+
+    [Fact]
+    public void LeavingASlotLoadedFromItsBundleTakesItsBonusWheelAlong()
+    {
+        Online();
+        Boot();
+        Tap<LoginStateView>(v => v.OnContinue());
+        Assert.True(EngineLoop.RunUntil(() => States.StartsWith("Lobby") && GameRoot.Tools.IsInitialized, 30f), States);
+        Click("ritzy_ruby");
+        Assert.True(EngineLoop.RunUntil(() => States == "MiniGame", 10f), States);
+        Assert.Contains(EngineLoop.FindComponents<Transform>(true), t => t.name == "BonusWheel");
+
+        Tap<UpperHudBehaviour>(v => v.OnLobbyPressed());
+        Tap<MessageBoxStateView>(v => v.OnOk());
+        Assert.StartsWith("Lobby", States);
+        Assert.DoesNotContain(EngineLoop.FindComponents<Transform>(true), t => t.name == "BonusWheel");
+    }
+
+    [Fact]
+    public void AVariableWildOffTheFirstReelResolvesToAMultiplierOfItsOwnReel()
+    {
+        Slot();
+        // No shipped slot has a variable wild: ritzy_ruby's wild on its second reel is made one, of 5x or 2x (its payout).
+        var json = JsonNode.Parse(Resources.Load<TextAsset>("MiniGameConfigs/ritzy_ruby").text);
+        json["reels"][1]["stops"][10]["tag"] = "VariableWild";
+        json["reels"][1]["variableMultipliers"] = JsonNode.Parse(@"[ { ""multiplier"": 5 }, { ""multiplier"": 2 } ]");
+        var config = GameSlotsRoot.CreateConfig(GameRoot.Info.Config);
+        config.FromJson(json.ToJsonString());
+        var resources = GameSlotViewRoot.CreateSlotResources(Resources.Load<GameObject>("MiniGameResources/ritzy_ruby"), GameRoot.Tools.MiniGameSharedResources, "ritzy_ruby");
+        var view = GameSlotViewRoot.CreateSlotView(config, resources);
+
+        // The wild of the second reel, first in the list, resolves to 2x, the second multiplier of its reel.
+        view.PlayVariableWildAnimations(new[] { config.Reels[1].First(s => s.Tag == SymbolTagId.VariableWild) }, false);
+        Assert.True(resources.GetReel(1).transform.Find("reelAxis/10 Wild/VariableWild").GetChild(1).gameObject.activeSelf);
     }
 }

@@ -53,19 +53,23 @@ namespace BelriTra.Src.Private.Controllers
 
         internal void Stop(SlotSoundId soundId)
         {
-            // The null-conditional call covers a source destroyed together with its container.
-            _sounds[soundId]?.Stop();
+            // The engine's null check covers a source destroyed together with its container.
+            if (_sounds[soundId] != null)
+                _sounds[soundId].Stop();
         }
 
         internal void Pause(SlotSoundId soundId, bool pause)
         {
+            if (_sounds[soundId] == null)
+                return;
+
             if (pause)
             {
-                _sounds[soundId]?.Pause();
+                _sounds[soundId].Pause();
             }
             else
             {
-                _sounds[soundId]?.UnPause();
+                _sounds[soundId].UnPause();
             }
         }
 

@@ -1142,7 +1142,7 @@ namespace BelriTra
             Application.logMessageReceived -= OnLogMessageReceived;
             ReleaseServices();
             // A duplicate root, whose Awake threw, leaves the live root's game.
-            if (_gameTools == this)
+            if (_gameTools == (IGameTools)this)
             {
                 _gameInfo = null;
                 _gameTools = null;

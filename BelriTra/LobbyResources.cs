@@ -31,7 +31,7 @@ namespace BelriTra
             var asset = GetAsset(assetName);
             if (asset != null)
             {
-                var clone = UnityEngine.Object.Instantiate(asset) as GameObject;
+                var clone = UnityEngine.Object.Instantiate(asset);
                 clone.name = assetName;
                 return clone;
             }
@@ -52,7 +52,7 @@ namespace BelriTra
             }
             if (asset != null)
             {
-                var clone = UnityEngine.Object.Instantiate(asset) as GameObject;
+                var clone = UnityEngine.Object.Instantiate(asset);
                 clone.name = slotName;
                 return clone;
             }
@@ -74,7 +74,7 @@ namespace BelriTra
             }
             if (asset != null)
             {
-                var clone = UnityEngine.Object.Instantiate(asset) as GameObject;
+                var clone = UnityEngine.Object.Instantiate(asset);
                 clone.name = slotName;
                 return clone;
             }
@@ -92,7 +92,7 @@ namespace BelriTra
             }
             if (asset != null)
             {
-                var clone = UnityEngine.Object.Instantiate(asset) as GameObject;
+                var clone = UnityEngine.Object.Instantiate(asset);
                 clone.name = slotName;
                 return clone;
             }
@@ -105,7 +105,7 @@ namespace BelriTra
             var asset = GetAsset(CabinetLockName);
             if (asset != null)
             {
-                var clone = UnityEngine.Object.Instantiate(asset) as GameObject;
+                var clone = UnityEngine.Object.Instantiate(asset);
                 clone.name = CabinetLockName;
                 return clone;
             }

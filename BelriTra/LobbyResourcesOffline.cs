@@ -39,7 +39,7 @@ namespace BelriTra
                 var t = _root.GetChild(i);
                 if (t.name == slotName)
                 {
-                    var clone = UnityEngine.Object.Instantiate(t.gameObject) as GameObject;
+                    var clone = UnityEngine.Object.Instantiate(t.gameObject);
                     clone.name = slotName;
                     return clone;
                 }
@@ -47,7 +47,7 @@ namespace BelriTra
 
             if (_dummy != null)
             {
-                var clone = UnityEngine.Object.Instantiate(_dummy) as GameObject;
+                var clone = UnityEngine.Object.Instantiate(_dummy);
                 clone.name = slotName;
                 return clone;
             }
@@ -63,7 +63,7 @@ namespace BelriTra
                 var t = _root.GetChild(i);
                 if (t.name == logoName)
                 {
-                    var clone = UnityEngine.Object.Instantiate(t.gameObject) as GameObject;
+                    var clone = UnityEngine.Object.Instantiate(t.gameObject);
                     clone.name = slotName;
                     return clone;
                 }
@@ -73,7 +73,7 @@ namespace BelriTra
             // named after the bare slot.
             if (_dummyLogo != null)
             {
-                var clone = UnityEngine.Object.Instantiate(_dummyLogo) as GameObject;
+                var clone = UnityEngine.Object.Instantiate(_dummyLogo);
                 clone.name = logoName;
                 return clone;
             }
@@ -89,7 +89,7 @@ namespace BelriTra
                 var t = _root.GetChild(i);
                 if (t.name == previewName)
                 {
-                    var clone = UnityEngine.Object.Instantiate(t.gameObject) as GameObject;
+                    var clone = UnityEngine.Object.Instantiate(t.gameObject);
                     clone.name = slotName;
                     return clone;
                 }
@@ -99,7 +99,7 @@ namespace BelriTra
             // preview placeholder.
             if (_dummyLogo != null)
             {
-                var clone = UnityEngine.Object.Instantiate(_dummyLogo) as GameObject;
+                var clone = UnityEngine.Object.Instantiate(_dummyLogo);
                 clone.name = previewName;
                 return clone;
             }
@@ -110,7 +110,7 @@ namespace BelriTra
         {
             if (_lock != null)
             {
-                var clone = UnityEngine.Object.Instantiate(_lock) as GameObject;
+                var clone = UnityEngine.Object.Instantiate(_lock);
                 clone.name = LobbyResources.CabinetLockName;
                 return clone;
             }

@@ -38,7 +38,7 @@ namespace BelriTra
         /// A rollupTime of zero is the default; isStartFromZero selects whether the counter counts
         /// up from zero rather than from the amount currently shown.
         /// </summary>
-        void SetWinAmount(long winAmount, float rollupTime = 0.0f, int intencityLevel = 0, bool isStartFromZero = false);
+        void SetWinAmount(long winAmount, float rollupTime = 0.0f, int intensityLevel = 0, bool isStartFromZero = false);
         void SetWinAmountWithDelay(long winAmount, float delayTime, bool isStartFromZero = false);
         /// <summary>
         /// Halts any running win or balance count-ups.

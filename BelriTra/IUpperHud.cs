@@ -43,9 +43,9 @@ namespace BelriTra
 
         object SetUserXp(float xp);
         /// <summary>
-        /// Unlike SetWinAmount, intencityLevel defaults to -1 here rather than 0.
+        /// Unlike SetWinAmount, intensityLevel defaults to -1 here rather than 0.
         /// </summary>
-        void SetBalance(long balance, float rollupTime = 0.0f, int intencityLevel = -1, bool isStartFromZero = false);
+        void SetBalance(long balance, float rollupTime = 0.0f, int intensityLevel = -1, bool isStartFromZero = false);
         void StopRollups();
 
         void PiggyFull();

@@ -74,9 +74,9 @@ namespace PrineFen.Foundation.Serialization
             {
                 // The byte overloads parse through the binary reader, not the text reader, so
                 // bytes are not decoded as JSON text here.
-                using (BinaryReader sr = new BinaryReader(ms))
+                using (BinaryReader br = new BinaryReader(ms))
                 {
-                    return Deserialize<T>(sr);
+                    return Deserialize<T>(br);
                 }
             }
         }
@@ -86,9 +86,9 @@ namespace PrineFen.Foundation.Serialization
             if (data == null) throw new ArgumentNullException("data");
             using (MemoryStream ms = new MemoryStream(data))
             {
-                using (BinaryReader sr = new BinaryReader(ms))
+                using (BinaryReader br = new BinaryReader(ms))
                 {
-                    return Json.Deserialize(sr, type);
+                    return Json.Deserialize(br, type);
                 }
             }
         }
@@ -98,9 +98,9 @@ namespace PrineFen.Foundation.Serialization
             if (data == null) throw new ArgumentNullException("data");
             using (MemoryStream ms = new MemoryStream(data))
             {
-                using (BinaryReader sr = new BinaryReader(ms))
+                using (BinaryReader br = new BinaryReader(ms))
                 {
-                    return DeserializeNode(sr);
+                    return DeserializeNode(br);
                 }
             }
         }

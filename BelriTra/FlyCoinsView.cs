@@ -30,11 +30,11 @@ namespace BelriTra
         public void InitCoinsAnimation(IUnityAudioManager audioPlayer)
         {
             _audioPlayer = audioPlayer;
-            var scaller = gameObject.transform.GetComponentInParent<CanvasScaler>();
-            var canvasRect = scaller.gameObject.GetComponent<RectTransform>();
+            var scaler = gameObject.transform.GetComponentInParent<CanvasScaler>();
+            var canvasRect = scaler.gameObject.GetComponent<RectTransform>();
             // Canvas size over the reference resolution; a 2160-high canvas with a 1080 reference
             // gives 2.
-            var scale = new Vector2(canvasRect.rect.width / scaller.referenceResolution.x, canvasRect.rect.height / scaller.referenceResolution.y);
+            var scale = new Vector2(canvasRect.rect.width / scaler.referenceResolution.x, canvasRect.rect.height / scaler.referenceResolution.y);
 
             _startAnimationPosition = _start.GetComponent<RectTransform>().anchoredPosition;
             _finishAnimationPosition = _finish.GetComponent<RectTransform>().anchoredPosition;
@@ -92,7 +92,7 @@ namespace BelriTra
             // loops use 1+2+3+4+5+5+4+3+2+1 = 30 coins.
             int countStep = (int)((_startAnimationPosition - _finishAnimationPosition).magnitude / _coinSize);
             int startDistortionRange = 500;
-            int midleDistortionRange = 2000;
+            int middleDistortionRange = 2000;
             // Zero range means every coin ends exactly at the finish point.
             int endDistortionRange = 0;
 
@@ -117,7 +117,7 @@ namespace BelriTra
                     AnimationClip clip = animation.GetClip("path");
                     clip.ClearCurves();
                     float startDistortion = (UnityEngine.Random.value - 0.5f) * startDistortionRange;
-                    float middleDistortion = (UnityEngine.Random.value - 0.5f) * midleDistortionRange;
+                    float middleDistortion = (UnityEngine.Random.value - 0.5f) * middleDistortionRange;
                     float endDistortion = (UnityEngine.Random.value - 0.5f) * endDistortionRange;
                     AnimationCurve animCurveX = new AnimationCurve(new Keyframe(0, _startAnimationPosition.x + startDistortion), new Keyframe(0.5f, _startAnimationPosition.x + direction.x / 2 + normal.x * middleDistortion), new Keyframe(1, _finishAnimationPosition.x + endDistortion));
                     // Hides the coin frames child as the path ends.
@@ -126,9 +126,9 @@ namespace BelriTra
                     clip.SetCurve(string.Empty, typeof(RectTransform), "m_AnchoredPosition.y", AnimationCurve.Linear(0, _startAnimationPosition.y, 1, _finishAnimationPosition.y));
                     clip.SetCurve("CoinFrames", typeof(GameObject), "m_IsActive", animCurveActive);
 
-                    Animator animetorCoin = instance.transform.GetChild(0).gameObject.GetComponent<Animator>();
+                    Animator coinAnimator = instance.transform.GetChild(0).gameObject.GetComponent<Animator>();
                     // A random start point in the spin keeps the coins from turning in step.
-                    animetorCoin.Play("CoinAnimation", -1, UnityEngine.Random.value);
+                    coinAnimator.Play("CoinAnimation", -1, UnityEngine.Random.value);
 
                     animation.Play("path");
                 }
@@ -150,7 +150,7 @@ namespace BelriTra
                     AnimationClip clip = animation.GetClip("path");
                     clip.ClearCurves();
                     float startDistortion = (UnityEngine.Random.value - 0.5f) * startDistortionRange;
-                    float middleDistortion = (UnityEngine.Random.value - 0.5f) * midleDistortionRange;
+                    float middleDistortion = (UnityEngine.Random.value - 0.5f) * middleDistortionRange;
                     float endDistortion = (UnityEngine.Random.value - 0.5f) * endDistortionRange;
                     AnimationCurve animCurveX = new AnimationCurve(new Keyframe(0, _startAnimationPosition.x + startDistortion), new Keyframe(0.5f, _startAnimationPosition.x + direction.x / 2 + normal.x * middleDistortion), new Keyframe(1, _finishAnimationPosition.x + endDistortion));
                     AnimationCurve animCurveActive = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f)); 

@@ -223,10 +223,10 @@ namespace BelriTra
         protected override IEnumerator Execute ()
         {
 			_gameTools.ShowWaitPopup ();
-			IAsyncOperation fbLoaginRequest = _fbapi.Login ();
-			yield return fbLoaginRequest.WaitHandle;
+			IAsyncOperation fbLoginRequest = _fbapi.Login ();
+			yield return fbLoginRequest.WaitHandle;
 
-			if (fbLoaginRequest.IsCompletedSuccessfully) {
+			if (fbLoginRequest.IsCompletedSuccessfully) {
 				Progress = 0.4f;
 				IAsyncOperation fbNameRequest = _fbapi.GetUserName ();
 				yield return fbNameRequest.WaitHandle;
@@ -251,7 +251,7 @@ namespace BelriTra
 					Fail (fbNameRequest.StatusText);
 				}
 			} else {
-				Fail (fbLoaginRequest.StatusText);
+				Fail (fbLoginRequest.StatusText);
 			}
 			// Reached on every path, so the wait popup opened at the start is always closed.
 			_gameTools.CloseWaitPopup ();
@@ -275,7 +275,7 @@ namespace BelriTra
             {
                 if (!FB.IsLoggedIn)
                 {
-					FB.LogInWithReadPermissions (_fbPermissions, OnLoginIn);
+					FB.LogInWithReadPermissions (_fbPermissions, OnLogIn);
                     while (Status == AsyncOperationStatusId.Running)
                     {
                         yield return null;
@@ -296,7 +296,7 @@ namespace BelriTra
             }
         }
 
-        private void OnLoginIn(ILoginResult result)
+        private void OnLogIn(ILoginResult result)
         {
             // Only cancellation counts as failure; any other result, including one with an error,
             // is treated as success.

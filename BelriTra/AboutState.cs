@@ -19,24 +19,24 @@ namespace BelriTra
             if (view != null)
             {
                 view.PrivacyPolicyClick += this.OnPrivacyPolicyClick;
-                view.TermsOfServiceClick += this.OnTermsOfserviceClick;
+                view.TermsOfServiceClick += this.OnTermsOfServiceClick;
                 view.TapToCopyUserId += this.OnTapToCopyUserIdClick;
             }
         }
 
         private void OnPrivacyPolicyClick(object sender, EventArgs e)
         {
-            string privacyPoliceUrl = GameRoot.Info.Config.PrivacyPolicyUrl;
+            string privacyPolicyUrl = GameRoot.Info.Config.PrivacyPolicyUrl;
             // A missing or empty configured address falls back to the built-in page.
-            if (string.IsNullOrEmpty(privacyPoliceUrl))
+            if (string.IsNullOrEmpty(privacyPolicyUrl))
             {
-                privacyPoliceUrl = "https://www.slotsgame.example/corporate/privacy.html";
+                privacyPolicyUrl = "https://www.slotsgame.example/corporate/privacy.html";
             }
 
-            Application.OpenURL(privacyPoliceUrl);
+            Application.OpenURL(privacyPolicyUrl);
         }
 
-        private void OnTermsOfserviceClick(object sender, EventArgs e)
+        private void OnTermsOfServiceClick(object sender, EventArgs e)
         {
             string termsOfService = GameRoot.Info.Config.TermsOfServiceUrl;
             if (string.IsNullOrEmpty(termsOfService))

@@ -289,7 +289,7 @@ namespace BelriTra
       }
     }
 
-    public IEnumerator PrevBonusWheel(int lineBetmultiplier)
+    public IEnumerator PrevBonusWheel(int lineBetMultiplier)
     {
       if (_animationPrevBonusWheel != null)
       {
@@ -302,7 +302,7 @@ namespace BelriTra
         // The sun keeps running alongside the message; the spin label starts only after the
         // message sequence ends.
         StartCoroutine(PrevBonusWheelSunBehaviour());
-        yield return StartCoroutine(PrevBonusWheelMessageBehaviour(lineBetmultiplier));
+        yield return StartCoroutine(PrevBonusWheelMessageBehaviour(lineBetMultiplier));
         StartCoroutine(PrevBonusWheelSpinBehaviour());
         yield return StartCoroutine(PrevBonusWheelArrowsBehaviour());
       }

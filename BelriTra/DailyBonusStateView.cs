@@ -42,11 +42,11 @@ namespace BelriTra
 
         private GameObject[] _coins;
 
-        private int _countIndex;
+        private int _dayCount;
 
         private long _bonusAmount;
 
-        private bool _isCollectAnimationRoot;
+        private bool _isCollectStarted;
 
         public DailyBonusStateView() : base() {}
 
@@ -56,13 +56,12 @@ namespace BelriTra
             get { return _coinAnimationRoot; }
         }
 
-        public void Initialize(IBonusCredits type)
+        public void Initialize(IBonusCredits bonus)
         {
             // The day count is the shorter of the two sprite arrays, so every day has both a small
             // and a big icon.
-            _countIndex = Math.Min(_iconMultiplierSmall.Length, _iconMultiplierBig.Length);
+            _dayCount = Math.Min(_iconMultiplierSmall.Length, _iconMultiplierBig.Length);
 
-            IBonusCredits bonus = type;
             _bonusAmount = bonus.GetCredits();
 
             // Called from Initialize, which the state runs before Start, so _currentBonus is set
@@ -74,10 +73,10 @@ namespace BelriTra
 
         public void OnCollect()
         {
-            if (!_isCollectAnimationRoot)
+            if (!_isCollectStarted)
             {
                 // Set once and never reset, so pressing collect again does nothing.
-                _isCollectAnimationRoot = true;
+                _isCollectStarted = true;
 
                 StartCoroutine(CollectBonus());
             }
@@ -101,7 +100,7 @@ namespace BelriTra
         {
             StartCoroutine(StartAnimationBg());
             StartCoroutine(StartAnimationCreditsAmount());
-            StartCoroutine(StartanimationEffect());
+            StartCoroutine(StartAnimationEffect());
             if (_currentBonus != null)
                 StartCoroutine(StartAnimationShineTab(_currentBonus));
         }
@@ -109,11 +108,11 @@ namespace BelriTra
         private void ShowMultiplyIndex(int index)
         {
             // An index outside 1 to the day count shows no icons at all.
-            if ((index > 0) && (index <= _countIndex))
+            if ((index > 0) && (index <= _dayCount))
             {
                 float movePointX = 0.0f;
 
-                for (int i = 1; i <= _countIndex; i++)
+                for (int i = 1; i <= _dayCount; i++)
                 {
                     Image go;
                     if (i != index)
@@ -152,7 +151,7 @@ namespace BelriTra
 
                 // Moves today's icon one place later among its siblings so it draws over the
                 // "Tomorrow" icon next to it.
-                if (index < _countIndex)
+                if (index < _dayCount)
                     _multiplyIcons.transform.GetChild(index - 1).SetSiblingIndex(index);
             }
         }
@@ -236,7 +235,7 @@ namespace BelriTra
             }
         }
 
-        private IEnumerator StartanimationEffect()
+        private IEnumerator StartAnimationEffect()
         {
             // Number effects appear one at a time, 0.75 seconds apart.
             foreach (Image num in _numberAnimations)

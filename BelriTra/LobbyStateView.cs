@@ -26,7 +26,7 @@ namespace BelriTra
 
         private float _canvasWidth;
         private float _cabinetWidth;
-        private ILobbyResources _games;
+        private ILobbyResources _lobbyResources;
         private int _countItemsOnDisplay = 4;
 
         public event EventHandler<DataEventArgs<string>> GameSelected;
@@ -118,7 +118,7 @@ namespace BelriTra
                 _countItemsOnDisplay--;
             }
             
-            _games = GameRoot.Tools.LobbyResources;
+            _lobbyResources = GameRoot.Tools.LobbyResources;
             // Canvas width in reference units: for example a reference height of 768 at aspect
             // 1.777 gives about 1365.
             _canvasWidth = _layerSlotCabinet.GetComponentInParent<CanvasScaler>().referenceResolution.y * Camera.main.aspect;
@@ -131,13 +131,13 @@ namespace BelriTra
 
             if (_layerSlotCabinet.transform.childCount > 0)
             {
-                float preferedWidthOfLayoutElement = _layerSlotCabinet.transform.GetChild(0).GetComponent
+                float preferredWidthOfLayoutElement = _layerSlotCabinet.transform.GetChild(0).GetComponent
                 <LayoutElement>().preferredWidth;
                 // Spreads the free width over the gaps between visible cabinets and uses 75% of
                 // it. Example: 1365 wide, 4 cabinets of 300 gives (1365 - 1200) / 3 * 0.75 =
                 // 41.25. A count of 1 would divide by zero.
                 _layerSlotCabinet.GetComponent<HorizontalLayoutGroup>().spacing = (_canvasWidth - (_countItemsOnDisplay *
-                    preferedWidthOfLayoutElement)) / (_countItemsOnDisplay - 1) * 0.75f;
+                    preferredWidthOfLayoutElement)) / (_countItemsOnDisplay - 1) * 0.75f;
             }
 
             _hourlyBonus.CollectPressed += OnHourlyBonusCollected;
@@ -149,13 +149,13 @@ namespace BelriTra
         }
 
         /// <summary>
-        /// Adds a LayoutElement and a Button to the object returned by _games. Its preferred width
+        /// Adds a LayoutElement and a Button to the object returned by _lobbyResources. Its preferred width
         /// comes from the image's native size, and the click passes on the object's name as the
         /// game id.
         /// </summary>
         private GameObject GetSlotCabinet(string slotName)
         {
-            GameObject slotCabinetPrefab = _games.GetSlotCabinet(slotName);
+            GameObject slotCabinetPrefab = _lobbyResources.GetSlotCabinet(slotName);
             if (slotCabinetPrefab == null)
             {
                 return null;
@@ -191,7 +191,7 @@ namespace BelriTra
                 if (slotCabinet != null)
                 {
                     slotCabinet.transform.SetParent(_layerSlotCabinet.transform, false);
-                    GameObject lockObj = _games.GetLock();
+                    GameObject lockObj = _lobbyResources.GetLock();
                     lockObj.transform.SetParent(slotCabinet.transform, false);
                     // ForceLockAllMiniGames finds the overlay by this exact name.
                     lockObj.name = "lock";
@@ -212,34 +212,34 @@ namespace BelriTra
         {
             // Each graphic is optional; only the ones returned non-null are placed. Background
             // graphics go under _eventUiBg, the others under _eventUi.
-            GameObject empireSlotsBgView = _games.GetEventGraphics(EventGraphicsId.EmpireStickersBg);
-            if (empireSlotsBgView != null)
+            GameObject eventGraphics = _lobbyResources.GetEventGraphics(EventGraphicsId.EmpireStickersBg);
+            if (eventGraphics != null)
             {
-                empireSlotsBgView.transform.SetParent(_eventUiBg, false);
+                eventGraphics.transform.SetParent(_eventUiBg, false);
             }
 
-            empireSlotsBgView = _games.GetEventGraphics(EventGraphicsId.MayanPyramidBg);
-            if (empireSlotsBgView != null)
+            eventGraphics = _lobbyResources.GetEventGraphics(EventGraphicsId.MayanPyramidBg);
+            if (eventGraphics != null)
             {
-                empireSlotsBgView.transform.SetParent(_eventUiBg, false);
+                eventGraphics.transform.SetParent(_eventUiBg, false);
             }
 
-            empireSlotsBgView = _games.GetEventGraphics(EventGraphicsId.EmpireStickers);
-            if (empireSlotsBgView != null)
+            eventGraphics = _lobbyResources.GetEventGraphics(EventGraphicsId.EmpireStickers);
+            if (eventGraphics != null)
             {
-                empireSlotsBgView.transform.SetParent(_eventUi, false);
+                eventGraphics.transform.SetParent(_eventUi, false);
             }
 
-            empireSlotsBgView = _games.GetEventGraphics(EventGraphicsId.MayanPyramid);
-            if (empireSlotsBgView != null)
+            eventGraphics = _lobbyResources.GetEventGraphics(EventGraphicsId.MayanPyramid);
+            if (eventGraphics != null)
             {
-                empireSlotsBgView.transform.SetParent(_eventUi, false);
+                eventGraphics.transform.SetParent(_eventUi, false);
             }
 
-            empireSlotsBgView = _games.GetEventGraphics(EventGraphicsId.CasinoSlotMachine);
-            if (empireSlotsBgView != null)
+            eventGraphics = _lobbyResources.GetEventGraphics(EventGraphicsId.CasinoSlotMachine);
+            if (eventGraphics != null)
             {
-                empireSlotsBgView.transform.SetParent(_eventUi, false);
+                eventGraphics.transform.SetParent(_eventUi, false);
             }
         }
 

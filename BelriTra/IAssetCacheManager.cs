@@ -17,10 +17,10 @@ namespace BelriTra
         /// <summary>
         /// Initializes asset manager to check and update assets.
         /// </summary>
-        /// <param name="assetmanager">Pointer to asset manager instance.</param>
+        /// <param name="assetManager">Pointer to asset manager instance.</param>
         /// <param name="miniGames">Mini games collection.</param>
         /// <returns>IAsyncWaitHandle instance.</returns>
-        IAsyncWaitHandle InitializeAssets(IAssetManager assetmanager, IMiniGameCollection miniGames);
+        IAsyncWaitHandle InitializeAssets(IAssetManager assetManager, IMiniGameCollection miniGames);
 
         /// <summary>
         /// Updates the assets.

@@ -13,7 +13,7 @@ namespace BelriTra
     public sealed class AnticipationPhase : SpinPhase
     {
         #region Private Fields
-        private IEnumerator _enum;
+        private IEnumerator _stopReelsRoutine;
         #endregion
 
         #region Constructors
@@ -32,10 +32,10 @@ namespace BelriTra
         {
             base.OnStopAllReels();
 
-            if (_enum != null)
+            if (_stopReelsRoutine != null)
             {
-                StopCoroutine(_enum);
-                _enum = null;
+                StopCoroutine(_stopReelsRoutine);
+                _stopReelsRoutine = null;
             }
         }
         #endregion
@@ -49,8 +49,8 @@ namespace BelriTra
             // stops the reels a second time.
             if (firstActivate)
             {
-                _enum = StopReels();
-                StartCoroutine(_enum);
+                _stopReelsRoutine = StopReels();
+                StartCoroutine(_stopReelsRoutine);
             }
         }
 

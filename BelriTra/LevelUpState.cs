@@ -94,8 +94,8 @@ namespace BelriTra
                 
             long credits = hud.CreditsBalance;
             // Second SetBalance argument is 1 only for the dialog of the player's current level.
-            int level = _level == player.Level ? 1 : 0;
-            hud.SetBalance(credits + _award, level, -1, false);
+            int rollupTime = _level == player.Level ? 1 : 0;
+            hud.SetBalance(credits + _award, rollupTime, -1, false);
 
             if (_level != player.Level)
             {

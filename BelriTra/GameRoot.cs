@@ -327,8 +327,8 @@ namespace BelriTra
 
 		private void onDeeplink(string deeplink)
 		{
-			var kvkey = "?";
-			int idx = deeplink.IndexOf(kvkey);
+			var argsSeparator = "?";
+			int idx = deeplink.IndexOf(argsSeparator);
 			if (idx >= 0) {
 				string url = _deepLinkPrefix + deeplink.Substring (idx);
 				ProcessDeeplink (url, null);

@@ -367,7 +367,7 @@ namespace BelriTra
         {
             try
             {
-                ((IGameEventHandler)_tapjoyManager).SetUserIdentity(userId);
+                _tapjoyManager.SetUserIdentity(userId);
             }
             catch (Exception e)
             {
@@ -375,7 +375,7 @@ namespace BelriTra
             }
             try
             {
-                ((IGameEventHandler)_kochavaManager).SetUserIdentity(userId);
+                _kochavaManager.SetUserIdentity(userId);
             }
             catch (Exception e)
             {
@@ -383,7 +383,7 @@ namespace BelriTra
             }
             try
             {
-                ((IGameEventHandler)_unityAnalytics).SetUserIdentity(userId);
+                _unityAnalytics.SetUserIdentity(userId);
             }
             catch (Exception e)
             {
@@ -396,7 +396,7 @@ namespace BelriTra
             AppTools.Console.Log(this, "<color=cyan>Event</color> triggered: {0}", eventId);
             try
             {
-                ((IGameEventHandler)_unityAnalytics).TrackEvent(eventId, args);
+                _unityAnalytics.TrackEvent(eventId, args);
             }
             catch (Exception e)
             {
@@ -404,7 +404,7 @@ namespace BelriTra
             }
             try
             {
-                ((IGameEventHandler)_tapjoyManager).TrackEvent(eventId, args);
+                _tapjoyManager.TrackEvent(eventId, args);
             }
             catch (Exception e)
             {
@@ -412,7 +412,7 @@ namespace BelriTra
             }
             try
             {
-                ((IGameEventHandler)_kochavaManager).TrackEvent(eventId, args);
+                _kochavaManager.TrackEvent(eventId, args);
             }
             catch (Exception e)
             {

@@ -955,7 +955,7 @@ namespace BelriTra
                 {
                     _upperHud = value;
                     _upperHudNeedUpdate = false;
-                    _upperHud.SetBalance(_gameInfo.Player.Balance, 2f, -1);
+                    _upperHud.SetBalance(_gameInfo.Player.Balance, GameConstants.DefaultBalanceAnimationTime, -1);
                 }
                 else
                 {
@@ -1208,17 +1208,17 @@ namespace BelriTra
                         case PlayerOperationId.PromotionalRewards:
                         case PlayerOperationId.DailyBonus:
                         case PlayerOperationId.HourlyBonus:
-                            _upperHud.SetBalance(args.PlayerState.Balance, 2f, 2);
+                            _upperHud.SetBalance(args.PlayerState.Balance, GameConstants.DefaultBalanceAnimationTime, 2);
                             break;
                         case PlayerOperationId.GameSpin:
                         case PlayerOperationId.Denom:
-                            _upperHud.SetBalance(args.PlayerState.Balance, 2f, -1);
+                            _upperHud.SetBalance(args.PlayerState.Balance, GameConstants.DefaultBalanceAnimationTime, -1);
                             break;
                         case PlayerOperationId.Payout:
-                            _upperHud.SetBalance(args.PlayerState.Balance, 2f, 1);
+                            _upperHud.SetBalance(args.PlayerState.Balance, GameConstants.DefaultBalanceAnimationTime, 1);
                             break;
                         case PlayerOperationId.Purchase:
-                            _upperHud.SetBalance(args.PlayerState.Balance, 2f, 1, true);
+                            _upperHud.SetBalance(args.PlayerState.Balance, GameConstants.DefaultBalanceAnimationTime, 1, true);
                             break;
                         case PlayerOperationId.Reset:
                             _upperHud.SetBalance(args.PlayerState.Balance, 0f, -1);

@@ -527,7 +527,7 @@ namespace BelriTra
 
                 if (e.IsRestored)
                 {
-                    AppTools.MessageBox(string.Format("Pending purchase of {0} credits has been restored. Your balance has been updated. Good luck!", amount));
+                    AppTools.MessageBox(string.Format(GameConstants.MsgStorePurchaseRestored, amount));
                 }
                 else if (e.StoreItem.PostPurchaseInfo != null)
                 {
@@ -558,7 +558,7 @@ namespace BelriTra
                 TrackEvent(GameEventId.StorePurchaseComplete, e);
                 TrackEvent(GameEventId.StorePurchaseValidationFailed, e);
             }
-            AppTools.MessageBox("Something went wrong. No credits will be added to your balance. Please contact our support team regarding this issue.");
+            AppTools.MessageBox(GameConstants.MsgStoreInvalidReceipt);
         }
 
         private void OnTapjoyDeepLinkRequested(object sender, TapjoyDeepLinkEventArgs e)
@@ -666,13 +666,13 @@ namespace BelriTra
                     int playerLevelReq = info.PlayerLevel;
                     if (playerLevel < playerLevelReq && !_gameInfo.MiniGames.MiniGamesUnlocked)
                     {
-                        AppTools.MessageBox(string.Format("{0} cannot be opened because player level is too low (current: {1}, required: {2}).", info.DisplayName, playerLevel, playerLevelReq));
+                        AppTools.MessageBox(string.Format(GameConstants.MsgMiniGameNotEligible, info.DisplayName, playerLevel, playerLevelReq));
                     }
                     else if (info.SlotEngineVersionId > 6) //check for locked version
                     {
                         ForceUpdateStateArgs args = new ForceUpdateStateArgs()
                         {
-                            Text = string.Format(" Please update to the latest version of {1} to play {0}.", info.DisplayName, Application.productName),
+                            Text = string.Format(GameConstants.MsgMiniGameNeedsAppUpdate, info.DisplayName, Application.productName),
                             ShowCloseButton = true
                         };
                         AppTools.StateManager.PushState<ForceUpdateState>(args);
@@ -691,7 +691,7 @@ namespace BelriTra
                         }
                         else
                         {
-                            AppTools.MessageBox(string.Format("{0} can not be loaded. Please check your internet connection and try again.", info.DisplayName));
+                            AppTools.MessageBox(string.Format(GameConstants.MsgMiniGameNeedsInternet, info.DisplayName));
                         }
                     }
                     else
@@ -758,7 +758,7 @@ namespace BelriTra
             }
             else
             {
-                AppTools.MessageBox(string.Format("{0} is not available. Please contact the game support team.", miniGameId));
+                AppTools.MessageBox(string.Format(GameConstants.MsgMiniGameNotAvailable, miniGameId));
             }
             return false;
         }
@@ -808,7 +808,7 @@ namespace BelriTra
                 }
                 if(!_serverApi.IsServerOnline)
                 {
-                    string error = string.Format("Cannot purchase {0} because the application is running in off-line mode. Please check your internet connection and restart the game.", productId);
+                    string error = string.Format(GameConstants.MsgStoreOfflineMode, productId);
                     AppTools.Console.LogError(this, error);
                     if(!silent)
                     {
@@ -817,7 +817,7 @@ namespace BelriTra
                 }
                 else if(_purchaseManager.IsBusy)
                 {
-                    string error = string.Format("Cannot purchase {0} because the store is busy at the moment. Please try again later.", productId);
+                    string error = string.Format(GameConstants.MsgStoreIsBusy, productId);
                     AppTools.Console.LogError(this, error);
                     if (!silent)
                     {
@@ -826,7 +826,7 @@ namespace BelriTra
                 }
                 else if(_purchaseManager.IsInitializationFailed)
                 {
-                    string error = string.Format("Cannot purchase {0} because the store is not initialized.", productId);
+                    string error = string.Format(GameConstants.MsgStoreNotInitialized, productId);
                     AppTools.Console.LogError(this, error);
                     if (!silent)
                     {
@@ -843,7 +843,7 @@ namespace BelriTra
                 ProcessException(e);
                 if (!silent)
                 {
-                    AppTools.MessageBox("Something went wrong. No credits will be added to your balance. Please contact our support team regarding this issue.");
+                    AppTools.MessageBox(GameConstants.MsgStorePurchaseFailed);
                 }
             }
         }

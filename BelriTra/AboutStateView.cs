@@ -58,8 +58,7 @@ namespace BelriTra
         {
             if (_version != null)
             {
-                string format = "Version {0}";
-                _version.text = string.Format(format, Application.version);
+                _version.text = string.Format("Version {0}", Application.version);
             }
 
             if (_userID != null)

@@ -22,9 +22,9 @@ namespace BelriTra
 		float _reelHeight;
 		float _elapsedAccelerationTime;
 		int[] _stopPositions;
-		bool _reelIsStoped;
+		bool _reelIsStopped;
 		SoundController _soundController;
-		bool _showPayLinesloopInfinitely;
+		bool _showPaylinesLoopInfinitely;
 		SlotSoundId _spinSound;
 		GameObject[] _anticipationAnimations;
 		GameObject[] _reelFrameAnimations;
@@ -182,23 +182,23 @@ namespace BelriTra
 			var multiplierGo = new GameObject(SymbolTagId.VariableWild.ToString());
 			multiplierGo.transform.SetParent(symbolGo.transform, false);
 
-			GameObject symblImageAnimation = null;
+			GameObject symbolImageAnimation = null;
 
 			foreach (var variableWildInfo in variableMultipliers) {
-				symblImageAnimation = resources.GetSymbolMultiplier(variableWildInfo.Multiplier, false);
+				symbolImageAnimation = resources.GetSymbolMultiplier(variableWildInfo.Multiplier, false);
 
-				if (!(symblImageAnimation == null)) {
-					symblImageAnimation.transform.SetParent(multiplierGo.transform, false);
+				if (!(symbolImageAnimation == null)) {
+					symbolImageAnimation.transform.SetParent(multiplierGo.transform, false);
 					
-					var image = symblImageAnimation.GetComponent<Image>();
+					var image = symbolImageAnimation.GetComponent<Image>();
 					image.preserveAspect = true;
 					image.SetNativeSize();
-					symblImageAnimation.transform.SetAsLastSibling();
-					symblImageAnimation.SetActive(false);
+					symbolImageAnimation.transform.SetAsLastSibling();
+					symbolImageAnimation.SetActive(false);
 
 					var backShiningGO = resources.GetSymbolMultiplier(variableWildInfo.Multiplier, true);
 					if (!(backShiningGO == null)) {
-						backShiningGO.transform.SetParent(symblImageAnimation.transform, false);
+						backShiningGO.transform.SetParent(symbolImageAnimation.transform, false);
 						var backShiningImage = backShiningGO.GetComponent<Image>();
 						backShiningImage.preserveAspect = true;
 						backShiningImage.SetNativeSize();
@@ -426,14 +426,14 @@ namespace BelriTra
 		{
 			_reelId = reelId;
 			_stopIndex = stopPosition;
-			_reelIsStoped = false;
+			_reelIsStopped = false;
 
 			// A locked reel counts as stopped at once, so the wait handle finishes without a
 			// spin-down.
 			var lockedReel = _lockedReels.Find(r => r.Equals(_reelInfos[reelId]));
 			if (lockedReel != null)
 			{
-				_reelIsStoped = true;
+				_reelIsStopped = true;
 			}
 
 			_currentAnimation = animation;
@@ -517,7 +517,7 @@ namespace BelriTra
 				return;
 			}
 
-			var reelInFoSymbolsToBlink = new List<ReelSymbolInfo>();
+			var reelInfoSymbolsToBlink = new List<ReelSymbolInfo>();
 
 			for (int i = 0; i < symbols.Length && i < _reelInfos.Count; i++)
 			{
@@ -528,14 +528,14 @@ namespace BelriTra
 				{
 					if (symb.Index == index && symbols[i].IsBonus)
 					{
-						reelInFoSymbolsToBlink.Add(symb);
+						reelInfoSymbolsToBlink.Add(symb);
 						break;
 					}
 				}
 			}
 
-			_blinkingSymbols = reelInFoSymbolsToBlink;
-			_blinkingIconsCoroutine = StartCoroutine(BlinkIcons(reelInFoSymbolsToBlink, _reelInfos, 60f, 0.5f, 0.5f, false));
+			_blinkingSymbols = reelInfoSymbolsToBlink;
+			_blinkingIconsCoroutine = StartCoroutine(BlinkIcons(reelInfoSymbolsToBlink, _reelInfos, 60f, 0.5f, 0.5f, false));
 		}
 
 		public void StopAllAnimations()
@@ -543,7 +543,7 @@ namespace BelriTra
 			StopAllCoroutines();
 			RestoreSequence(_reelInfos);
 			ReelsLightIntensity(1);
-			_reelIsStoped = true;
+			_reelIsStopped = true;
 
 			foreach (var anim in _anticipationAnimations)
 			{
@@ -804,7 +804,7 @@ namespace BelriTra
 
 		void InitializeAnimations(IGameSlotResources resources)
 		{
-			var bgGameCOntent = resources.GetBackground();
+			var bgGameContent = resources.GetBackground();
 			var reelAnticipationAnimation = resources.GetAnimation(SlotAnimationId.ReelAnticipation);
 			var reelFrameAnimation = resources.GetAnimation (SlotAnimationId.ReelFrame);
 			_anticipationAnimations = new GameObject[_reelInfos.Count];
@@ -812,11 +812,11 @@ namespace BelriTra
 
 			for (var i = 0; i < _reelInfos.Count; i++)
 			{
-				var animation = InitializeAnimation(reelAnticipationAnimation, bgGameCOntent, _reelInfos[i].ReelGo.GetComponent<RectTransform>(),
+				var animation = InitializeAnimation(reelAnticipationAnimation, bgGameContent, _reelInfos[i].ReelGo.GetComponent<RectTransform>(),
 					GetNormalizedColor(Config.VisualConfig.MainColor));
 				_anticipationAnimations[i] = animation;
 
-				animation = InitializeAnimation(reelFrameAnimation, bgGameCOntent, _reelInfos[i].ReelGo.GetComponent<RectTransform>(), 
+				animation = InitializeAnimation(reelFrameAnimation, bgGameContent, _reelInfos[i].ReelGo.GetComponent<RectTransform>(), 
 					GetNormalizedColor(Config.VisualConfig.SecondaryColor));
 				animation.transform.localScale = new Vector3(0.783f, 0.783f, 1);
 				_reelFrameAnimations[i] = animation;
@@ -829,7 +829,7 @@ namespace BelriTra
 				for (var j = 0; j < winAnimClips.Length; j++)
 				{
 					GameObject winAnimationPrefab = resources.GetAnimation(winAnimClips[j]);
-					GameObject winAnimationGO = InitializeAnimation(winAnimationPrefab, bgGameCOntent, _reelInfos[i].ReelGo.GetComponent<RectTransform>(),
+					GameObject winAnimationGO = InitializeAnimation(winAnimationPrefab, bgGameContent, _reelInfos[i].ReelGo.GetComponent<RectTransform>(),
 						GetNormalizedColor(Config.VisualConfig.MainColor));
 
 					// Clip-specific tweaks match the name Unity gives an instantiated clone, so
@@ -894,7 +894,7 @@ namespace BelriTra
 			while (currentTime < time)
 			{
 				currentTime += Time.deltaTime;
-				if (_reelIsStoped)
+				if (_reelIsStopped)
 				{
 					_anticipationAnimations[_reelId].SetActive(false);
 					_reelFrameAnimations[_reelId].SetActive(false);
@@ -916,7 +916,7 @@ namespace BelriTra
 
 		IEnumerator WaitReelStop()
 		{
-			while (!_reelIsStoped)
+			while (!_reelIsStopped)
 			{
 				yield return null;
 			}
@@ -941,7 +941,7 @@ namespace BelriTra
 			return true;
 		}
 
-		IEnumerator ThunderbolAnimationHandler() {
+		IEnumerator ThunderboltAnimationHandler() {
 			var thunderboltAnimationCount = 0;
 			var thunderboltAnimationTime = 0f;
 			// Twelve flashes, each OverlapImagesPercent apart. About half the images light up at
@@ -1233,7 +1233,7 @@ namespace BelriTra
 				{
 					if (_thunderboltFreeSpinAnimation == null) 
 					{
-						_thunderboltFreeSpinAnimation = StartCoroutine (ThunderbolAnimationHandler ());
+						_thunderboltFreeSpinAnimation = StartCoroutine (ThunderboltAnimationHandler ());
 					}
 				}
 			}
@@ -1393,20 +1393,20 @@ namespace BelriTra
 		IEnumerator ShakeReel(ReelInfo reelInfo, float shakingTime, Func<float, float, float> shakeBehaviour)
 		{
 			float currTime = 0;
-			float currenAngle = GetReelAngle(reelInfo);
+			float currentAngle = GetReelAngle(reelInfo);
 
 			while (currTime <= shakingTime)
 			{
-				var delta = currenAngle - shakeBehaviour(currTime, shakingTime);
+				var delta = currentAngle - shakeBehaviour(currTime, shakingTime);
 				reelInfo.AxisReelGo.transform.rotation = Quaternion.Euler(delta, 0, 0);
 				currTime += Time.deltaTime;
 				yield return null;
 			}
 
-			// Only after the bounce ends is the reel set to None and _reelIsStoped raised, so the
+			// Only after the bounce ends is the reel set to None and _reelIsStopped raised, so the
 			// stop handles return only after the bounce.
 			reelInfo.ReelPhase = EReelPhase.None;
-			_reelIsStoped = true;
+			_reelIsStopped = true;
 			yield return null;
 		}
 
@@ -1427,10 +1427,10 @@ namespace BelriTra
 		{
 			var sortedInfos = new List<ReelSymbolInfo>();
 			var rt = reel.GetComponent<Canvas>().GetComponent<RectTransform>();
-			var containerHeigth = rt.rect.height;
+			var containerHeight = rt.rect.height;
 			var containerWidth = reel.GetComponent<RectTransform>().rect.width;
 			var maxImageWidth = 0f;
-			var startingPoint = -containerHeigth / 2;
+			var startingPoint = -containerHeight / 2;
 
 			foreach (ReelSymbolInfo image in icons)
 			{
@@ -1610,7 +1610,7 @@ namespace BelriTra
 
 		IEnumerator ShowSinglePaylineInternal(ISlotWinInfo lineWin, bool highlightPayline, bool loopInfinitely)
 		{
-			_showPayLinesloopInfinitely = loopInfinitely;
+			_showPaylinesLoopInfinitely = loopInfinitely;
 			foreach (var reelInfo in _reelInfos)
 			{
 				ChangeIconsHighlight(reelInfo, false);
@@ -1628,7 +1628,7 @@ namespace BelriTra
 					Config.VisualConfig.SymbolBlinkBlackoutTime));
 
 				yield return blinkingRoutine;
-			} while (_showPayLinesloopInfinitely);
+			} while (_showPaylinesLoopInfinitely);
 
 			ReelsLightIntensity(1);
 
@@ -1636,7 +1636,7 @@ namespace BelriTra
 		}
 		IEnumerator ShowPaylinesInternal(ISlotWinInfo[] lineWins, bool loopInfinitely)
 		{
-			_showPayLinesloopInfinitely = loopInfinitely;
+			_showPaylinesLoopInfinitely = loopInfinitely;
 			foreach (var reelInfo in _reelInfos)
 			{
 				ChangeIconsHighlight(reelInfo, false);
@@ -1664,7 +1664,7 @@ namespace BelriTra
 
 					yield return blinkingRoutine;
 				}
-			} while (_showPayLinesloopInfinitely);
+			} while (_showPaylinesLoopInfinitely);
 
 			ReelsLightIntensity(1);
 
@@ -1772,7 +1772,7 @@ namespace BelriTra
 
 				if(symbol.Tag == SymbolTagId.VariableWild)
 				{
-					int activIndex = 0;
+					int activeIndex = 0;
 					float curTimeAnimation = 0;
 					float time = OverlapImagesPercent;
 					float t = 0;
@@ -1808,16 +1808,16 @@ namespace BelriTra
 					// the resolved multiplier, so it can run past the timeout by up to one lap.
 					// Each step is 1.25 times longer than the last, and the frame animator slows
 					// by 0.85 each time.
-					while (curTimeAnimation < _timeVariableMultiplierAnimation || activIndex != stopMultiplierIndex)
+					while (curTimeAnimation < _timeVariableMultiplierAnimation || activeIndex != stopMultiplierIndex)
 					{
 						curTimeAnimation += Time.deltaTime;
 						t += Time.deltaTime;
 						if(t > time)
 						{
 							t = 0;
-							variableMultiplierGo.transform.GetChild(activIndex).gameObject.SetActive(false);
-							activIndex = (activIndex + 1) % countMultipliers;
-							variableMultiplierGo.transform.GetChild(activIndex).gameObject.SetActive(true);
+							variableMultiplierGo.transform.GetChild(activeIndex).gameObject.SetActive(false);
+							activeIndex = (activeIndex + 1) % countMultipliers;
+							variableMultiplierGo.transform.GetChild(activeIndex).gameObject.SetActive(true);
 
 							_soundController.Play(SlotSoundId.VariableWildChange);
 							time = time * 1.25f;
@@ -1848,10 +1848,10 @@ namespace BelriTra
 		{
 			// Looks up the multiplier list of the symbol's reel, given by its ReelIndex. A value
 			// that is not found falls back to child 0.
-			var reelVarbles = Config.Reels[ind].VariableMultipliers;
-			for (int i = 0; i < reelVarbles.Length; i++)
+			var reelVariables = Config.Reels[ind].VariableMultipliers;
+			for (int i = 0; i < reelVariables.Length; i++)
 			{
-				if(reelVarbles[i].Multiplier == multiplierValue)
+				if(reelVariables[i].Multiplier == multiplierValue)
 					return i;
 			}
 

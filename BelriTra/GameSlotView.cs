@@ -154,15 +154,15 @@ namespace BelriTra
 			// Chooses enough background tiles that their chords close a full ring, then the radius
 			// is recomputed so the tiles meet edge to edge. With a tile height of 100 and a radius
 			// of 150 this gives ceil(PI / atan(1/3)) = 10 tiles, each turned by 36 degrees.
-			var reelsCount = Mathf.CeilToInt(Mathf.PI / Mathf.Atan(reelHeight / (2 * radius)));
+			var tilesCount = Mathf.CeilToInt(Mathf.PI / Mathf.Atan(reelHeight / (2 * radius)));
 
 			// Recomputed radius for the whole tile count: 100 / (2 * tan(18 degrees)) is about
 			// 154, a little larger than the input so the tiles overlap slightly rather than leave
 			// gaps.
-			radius = reelHeight / (2 * Mathf.Tan(Mathf.PI / reelsCount));
-			var angle = 360f / reelsCount;
+			radius = reelHeight / (2 * Mathf.Tan(Mathf.PI / tilesCount));
+			var angle = 360f / tilesCount;
 
-			for (var i = 0; i < reelsCount; i++) 
+			for (var i = 0; i < tilesCount; i++) 
 			{
 				var image = UnityEngine.Object.Instantiate(prefab);
 				image.transform.SetParent(root.transform, false);
@@ -300,9 +300,9 @@ namespace BelriTra
 
 				var rect = symbolGo.GetComponent<RectTransform>().rect;
 
-				var reelInfo = _reelInfos[symbol.ReelIndex].ReelSymbols.Find(s => s.Index == symbol.Index);
-				reelInfo.Image.sprite = symbolGo.GetComponent<Image>().sprite;
-				reelInfo.ImageGo.GetComponent<RectTransform>().sizeDelta = new Vector2(rect.width, rect.height);
+				var reelSymbol = _reelInfos[symbol.ReelIndex].ReelSymbols.Find(s => s.Index == symbol.Index);
+				reelSymbol.Image.sprite = symbolGo.GetComponent<Image>().sprite;
+				reelSymbol.ImageGo.GetComponent<RectTransform>().sizeDelta = new Vector2(rect.width, rect.height);
 				Destroy(symbolGo);
 			}
 		}
@@ -437,13 +437,13 @@ namespace BelriTra
 			}
 
 			_currentAnimation = animation;
-			bool wasTease = SetupAnimation(_currentAnimation, _reelId);
+			bool isAnticipation = SetupAnimation(_currentAnimation, _reelId);
 			// While paused, the phase is left alone so that Pause(false) brings back the saved
 			// phase.
 			if (_slotPhase != ESlotPhase.Pause)
 				_slotPhase = ESlotPhase.StopByOne;
 
-			if (wasTease)
+			if (isAnticipation)
 			{
     			return this.CreateWaitObject(ContinueSpinBeforeReelStop(_reelSpinTime));
 			}
@@ -850,12 +850,12 @@ namespace BelriTra
 			}
 		}
 
-		GameObject InitializeAnimation(GameObject reelAnticipationAnimation, GameObject rootAnimations, RectTransform rectTransform, Color color) 
+		GameObject InitializeAnimation(GameObject animationPrefab, GameObject rootAnimations, RectTransform rectTransform, Color color) 
 		{
 			var scale = Resources.SlotTransform.localScale.y;
 			var animationScale = 0.95f * scale;
 
-			var animation = UnityEngine.Object.Instantiate(reelAnticipationAnimation);
+			var animation = UnityEngine.Object.Instantiate(animationPrefab);
 			RectTransform tr = animation.GetComponent<RectTransform>();
 			CopyRectTransform(rectTransform, tr);
 			// Animations are sized to 95% of the slot's vertical scale and applied uniformly,
@@ -1454,42 +1454,42 @@ namespace BelriTra
 			var imagePosition = -1f * (currentHeight / 2);
 			var previousHeight = currentHeight;
 			var reelSize = 0f;
-			var blanksOnReelCount = 0;
+			var nonBlankRunCount = 0;
 			//stack all images and calculate size of the whole reel
 			for (var i = icons.Count - 1; i >= 0; i--)
 			{
 				var symbolGo = icons[i].ImageGo;
 				symbolGo.name = i + " " + icons[i].Name;
 				var imageRect = symbolGo.GetComponent<RectTransform>();
-				var image = symbolGo.transform.localPosition;
+				var localPosition = symbolGo.transform.localPosition;
 				var imageHeight = imageRect.rect.height * scale;
 
 				if (!icons[i].IsBlank)
 				{
-					blanksOnReelCount++;
-					imageHeight = blanksOnReelCount % 2 > 0 ? imageHeight : 1f;
+					nonBlankRunCount++;
+					imageHeight = nonBlankRunCount % 2 > 0 ? imageHeight : 1f;
 				}
 				else
 				{
-					blanksOnReelCount = 0;
+					nonBlankRunCount = 0;
 				}
-				var prevImageOffset = imageHeight / 2 * 0.9f;
-				var currImageOffset = previousHeight / 2 * 0.9f;
-				image.y = startingPoint + currImageOffset + prevImageOffset + imagePosition;
-				imagePosition = imagePosition + currImageOffset + prevImageOffset;
+				var currImageOffset = imageHeight / 2 * 0.9f;
+				var prevImageOffset = previousHeight / 2 * 0.9f;
+				localPosition.y = startingPoint + prevImageOffset + currImageOffset + imagePosition;
+				imagePosition = imagePosition + prevImageOffset + currImageOffset;
 				previousHeight = imageHeight;
 				if (!icons[i].IsBlank)
 				{
 					reelSize = reelSize + imageHeight;
 				}
-				symbolGo.transform.localPosition = image;
+				symbolGo.transform.localPosition = localPosition;
 				var sortedInfo = icons[i];
 				sortedInfo.Index = i;
 				sortedInfo.Priority = icons[i].Priority;
 				// An icon is reported as blank when it is blank in the config or when it sits in
 				// an odd position of a non-blank run. This value is what later callers see in
 				// IsBlank.
-				sortedInfo.IsBlank = icons[i].IsBlank || blanksOnReelCount % 2 > 0 ;
+				sortedInfo.IsBlank = icons[i].IsBlank || nonBlankRunCount % 2 > 0 ;
 
 				sortedInfos.Add(sortedInfo);
 			}
@@ -1844,11 +1844,11 @@ namespace BelriTra
 			_variableWildOp = null;
 		}
 
-		private int GetStopMultiplierIndex(int ind, int multiplierValue)
+		private int GetStopMultiplierIndex(int reelIndex, int multiplierValue)
 		{
 			// Looks up the multiplier list of the symbol's reel, given by its ReelIndex. A value
 			// that is not found falls back to child 0.
-			var reelVariables = Config.Reels[ind].VariableMultipliers;
+			var reelVariables = Config.Reels[reelIndex].VariableMultipliers;
 			for (int i = 0; i < reelVariables.Length; i++)
 			{
 				if(reelVariables[i].Multiplier == multiplierValue)

@@ -1516,7 +1516,7 @@ namespace BelriTra
 				Quaternion delta = Quaternion.Euler(angle * image.Index, 0, 0);
 				Vector3 position = delta * Vector3.forward;
 				position.Normalize();
-				Vector3 offset = position * (float)radius;
+				Vector3 offset = position * radius;
 				image.Image.transform.localRotation = delta;
 				image.Image.transform.localPosition = offset;
 			}
@@ -1525,7 +1525,7 @@ namespace BelriTra
 			// clipped to the flat reel rectangle.
 			Destroy(reel.GetComponent<UnityEngine.UI.Mask>());
 
-			InitializeBackgroundReel(axisReel, rt.rect, (float)radius);
+			InitializeBackgroundReel(axisReel, rt.rect, radius);
 
 			return sortedInfos;
 		}

@@ -42,7 +42,7 @@ namespace BelriTra
         public const string MessageExGoName = "Message2";
         public const string ReelBackgroundGoName = "ReelBackground";
         public const string WinLabelGoName = "WinLabel";
-        public const string PaylineMarkerGoName = "PaylineCounter";
+        public const string PaylineCounterGoName = "PaylineCounter";
         public const string BlankSymbolName = "BLANK";
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace BelriTra
             _animationsTransform = _slotGo.transform.FindChild(AnimationsGoName);
             _reelBgTransform = _reelsTransform.FindChild(ReelBackgroundGoName);
             _winLabelTransform = _slotGo.transform.FindChild(WinLabelGoName);
-            _paylineCounterTransform = _slotGo.transform.FindChild(PaylineMarkerGoName);
+            _paylineCounterTransform = _slotGo.transform.FindChild(PaylineCounterGoName);
 
             var sharedResourceAnimationsTransform = sharedResources.transform.FindChild(AnimationsGoName);
             if (sharedResourceAnimationsTransform != null)

@@ -79,16 +79,16 @@ namespace BelriTra
             if (t != null)
                 _reelBgGo = t.gameObject;
 
-            Transform tt = slotTransform.FindChild("Animations");
-            _animationGo = tt != null
-                ? tt.gameObject
+            Transform animationsTransform = slotTransform.FindChild("Animations");
+            _animationGo = animationsTransform != null
+                ? animationsTransform.gameObject
                 : null;
 
-            tt = sharedResources.transform.FindChild("Animations");
-            if (tt != null)
+            animationsTransform = sharedResources.transform.FindChild("Animations");
+            if (animationsTransform != null)
             {
                 // The clone is parented under the root object so it is destroyed along with it.
-                _animationsGo2 = GameObject.Instantiate(tt.gameObject);
+                _animationsGo2 = GameObject.Instantiate(animationsTransform.gameObject);
                 _animationsGo2.name = "Animations2";
                 _animationsGo2.transform.SetParent(_go.transform, false);
             }
@@ -126,12 +126,12 @@ namespace BelriTra
         {
             for (var i = 0; i < _goSounds.transform.childCount; i++)
             {
-                var goTest = _goSounds.transform.GetChild(i).gameObject;
-                var audioSourceTest = goTest.GetComponent<AudioSource>();
+                var soundGo = _goSounds.transform.GetChild(i).gameObject;
+                var audioSource = soundGo.GetComponent<AudioSource>();
                 // Children are matched by the enum member name. Every child needs an AudioSource,
                 // or the loop throws.
-                if (audioSourceTest.name == System.Enum.GetName(typeof(SlotSoundId), soundId))
-                    return audioSourceTest.clip;
+                if (audioSource.name == System.Enum.GetName(typeof(SlotSoundId), soundId))
+                    return audioSource.clip;
             }
             return null;
         }

@@ -21,19 +21,19 @@ namespace BelriTra.Src.Private.Controllers
             _audioManager = audioManager;
 
             // create audio sources
-            foreach (var source in System.Enum.GetValues(typeof(SlotSoundId)))
+            foreach (var soundId in System.Enum.GetValues(typeof(SlotSoundId)))
             {
-                var clip = resources.GetSound((SlotSoundId) source);
+                var clip = resources.GetSound((SlotSoundId) soundId);
                 // Continuous spin sounds loop until stopped explicitly; all other ids are
                 // one-shot.
-                var shouldLoop = (SlotSoundId) source == SlotSoundId.ReelSpin ||
-                                 (SlotSoundId) source == SlotSoundId.ReelSpin_02 ||
-                                 (SlotSoundId) source == SlotSoundId.ReelSpin_03 ||
-                                 (SlotSoundId) source == SlotSoundId.ReelAnticipation ||
-                                 (SlotSoundId) source == SlotSoundId.ReelSpinBonus ||
-                                 (SlotSoundId) source == SlotSoundId.BonusWheelSpin;
+                var shouldLoop = (SlotSoundId) soundId == SlotSoundId.ReelSpin ||
+                                 (SlotSoundId) soundId == SlotSoundId.ReelSpin_02 ||
+                                 (SlotSoundId) soundId == SlotSoundId.ReelSpin_03 ||
+                                 (SlotSoundId) soundId == SlotSoundId.ReelAnticipation ||
+                                 (SlotSoundId) soundId == SlotSoundId.ReelSpinBonus ||
+                                 (SlotSoundId) soundId == SlotSoundId.BonusWheelSpin;
 
-                _sounds[(SlotSoundId) source] = CreateAudioSource(clip, shouldLoop);
+                _sounds[(SlotSoundId) soundId] = CreateAudioSource(clip, shouldLoop);
             }
         }
 

@@ -388,14 +388,14 @@ namespace BelriTra
 			}
 		}
 
-		private void SpinLightOn(int[] lightsEnable, bool enabled)
+		private void SpinLightOn(int[] reelIndexes, bool enabled)
 		{
-			foreach (var reelLightOn in lightsEnable)
+			foreach (var reelIndex in reelIndexes)
 			{
-				var reelLightOnGo = _reelInfos[reelLightOn].ReelGo.transform.FindChild("SpinLight");
-				var spinImage = reelLightOnGo.GetComponent<Image>();
+				var spinLight = _reelInfos[reelIndex].ReelGo.transform.FindChild("SpinLight");
+				var spinImage = spinLight.GetComponent<Image>();
 				spinImage.color = GetNormalizedColor(Config.VisualConfig.MainColor);
-				reelLightOnGo.gameObject.SetActive(enabled);
+				spinLight.gameObject.SetActive(enabled);
 			}
 		}
 

@@ -19,9 +19,9 @@ namespace BelriTra
         /// <summary>
         /// The guest button is always re-enabled here.
         /// </summary>
-        public void SetFbLoginEnabled(bool enableFbBooton)
+        public void SetFbLoginEnabled(bool enableFbButton)
         {
-            _fbButton.interactable = enableFbBooton;
+            _fbButton.interactable = enableFbButton;
             _guestButton.interactable = true;
         }
 

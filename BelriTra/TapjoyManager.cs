@@ -59,7 +59,7 @@ namespace BelriTra
 		private GameEventId _activePlacement;
 		private bool _gameSoundOn;
 		private bool _gameMusicOn;
-		private bool _isFirtsLaunch;
+		private bool _isFirstLaunch;
 		private IPurchaseManager _purchaseManager;
 		private float _timeLoadAd;
 
@@ -154,7 +154,7 @@ namespace BelriTra
 		public void Initialize(IServerApi sapi, bool isFirstLaunch, IPurchaseManager purchaseManager)
 		{
 			_serverApi = sapi;
-			_isFirtsLaunch = isFirstLaunch;
+			_isFirstLaunch = isFirstLaunch;
 			_purchaseManager = purchaseManager;
 		}
 
@@ -312,13 +312,13 @@ namespace BelriTra
 					{
 						var data = args as MiniGameEnterEventArgs;
 						var loadTime = data.LoadTime.ToString(NumberFormatInfo.InvariantInfo);
-						Tapjoy.TrackEvent(_isFirtsLaunch ? _eventCategoryFirstTime : _eventCategoryGame,
+						Tapjoy.TrackEvent(_isFirstLaunch ? _eventCategoryFirstTime : _eventCategoryGame,
 							GameRoot.GetEventName(eventId), data.MiniGameId, loadTime);
 					}
 					break;
 
 				case GameEventId.PlayerLogin:
-					if (_isFirtsLaunch && args is UserLoginEventArgs)
+					if (_isFirstLaunch && args is UserLoginEventArgs)
 					{
 						var data = args as UserLoginEventArgs;
 						Tapjoy.TrackEvent(_eventCategoryFirstTime, GameRoot.GetEventName(eventId), data.LoginType.ToString());
@@ -329,7 +329,7 @@ namespace BelriTra
 					if (args is UserLoginEventArgs)
 					{
 						var data = args as UserLoginEventArgs;
-						if (_isFirtsLaunch)
+						if (_isFirstLaunch)
 						{
 							Tapjoy.TrackEvent(_eventCategoryFirstTime, GameRoot.GetEventName(eventId), data.LoginType.ToString());
 						}
@@ -343,8 +343,8 @@ namespace BelriTra
 
 				case GameEventId.StorePurchaseInitiated:
 					{
-						var urlArgs = args as DataEventArgs<string>;
-						Tapjoy.TrackEvent(_eventCategoryGame, GameRoot.GetEventName(eventId), urlArgs.Value);
+						var productArgs = args as DataEventArgs<string>;
+						Tapjoy.TrackEvent(_eventCategoryGame, GameRoot.GetEventName(eventId), productArgs.Value);
 						break;
 					}
 				case GameEventId.StorePurchaseFailed:
@@ -378,7 +378,7 @@ namespace BelriTra
 					FireEvent(GameRoot.GetEventName(eventId));
 					//Формат для реферальной информации:
 					//utm_source=...&utm_medium=...&utm_campaign=...
-					if (_isFirtsLaunch && args is AppStartEventArgs)
+					if (_isFirstLaunch && args is AppStartEventArgs)
 					{
 						if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
 						{
@@ -403,7 +403,7 @@ namespace BelriTra
 					{
 						var data = args as DataEventArgs<float>;
 						var loadTime = data.Value.ToString(NumberFormatInfo.InvariantInfo);
-						Tapjoy.TrackEvent(_isFirtsLaunch ? _eventCategoryFirstTime : _eventCategoryGame,
+						Tapjoy.TrackEvent(_isFirstLaunch ? _eventCategoryFirstTime : _eventCategoryGame,
 							GameRoot.GetEventName(eventId), loadTime);
 					}
 					break;
@@ -568,7 +568,7 @@ namespace BelriTra
 		private void FireEvent(string eventName, long value)
 		{
 			Tapjoy.TrackEvent(_eventCategoryGame, eventName, value);
-			if (_isFirtsLaunch)
+			if (_isFirstLaunch)
 			{
 				Tapjoy.TrackEvent(_eventCategoryFirstTime, eventName, value);
 			}
@@ -577,7 +577,7 @@ namespace BelriTra
 		private void FireEvent(string eventName, string value = null)
 		{
 			Tapjoy.TrackEvent(_eventCategoryGame, eventName, value);
-			if (_isFirtsLaunch)
+			if (_isFirstLaunch)
 			{
 				Tapjoy.TrackEvent(_eventCategoryFirstTime, eventName, value);
 			}
@@ -680,10 +680,10 @@ namespace BelriTra
 
 		private string GetUtmValue(string nameParam)
 		{
-			var cls_UnityPlayer = Application.platform == RuntimePlatform.Android ? new AndroidJavaClass(fullClassName) : null;
-			if (cls_UnityPlayer != null)
+			var notificationManagerClass = Application.platform == RuntimePlatform.Android ? new AndroidJavaClass(fullClassName) : null;
+			if (notificationManagerClass != null)
 			{
-				var strUtmParams = cls_UnityPlayer.CallStatic<String>("GetUtmParams");
+				var strUtmParams = notificationManagerClass.CallStatic<String>("GetUtmParams");
 				var utmValues = strUtmParams.Split('&');
 				foreach (var utmValue in utmValues)
 				{

@@ -251,7 +251,7 @@ namespace BelriTra
       RollupAnimationBehaviour component = _totalWin.GetComponentInChildren<RollupAnimationBehaviour>();
       component.Delay = 0;
       component.RollupTime = rollupTime;
-      component.IntencityLevel = intencityLevel;
+      component.IntensityLevel = intencityLevel;
       _totalWin.text = string.Format("{0:n0}", winAmount).Replace(",", " ");
     }
 

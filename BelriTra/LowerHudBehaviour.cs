@@ -375,14 +375,14 @@ namespace BelriTra
         /// Only sets the rollup parameters and the target text. The RollupAnimationBehaviour under
         /// the label reads them in its LateUpdate and animates toward the new value.
         /// </summary>
-        public void SetWinAmount(long winAmount, float rollupTime, int intencityLevel, bool isStartFromZero = false)
+        public void SetWinAmount(long winAmount, float rollupTime, int intensityLevel, bool isStartFromZero = false)
         {
             RollupAnimationBehaviour rollup = _winAmount.GetComponentInChildren<RollupAnimationBehaviour>();
             // Delay is set first so that its setter resets the rollup's timer from the delay that
             // was in effect before.
             rollup.Delay = 0;
             rollup.RollupTime = rollupTime;
-            rollup.IntencityLevel = intencityLevel;
+            rollup.IntensityLevel = intensityLevel;
             rollup.IsReset = isStartFromZero;
             _winAmount.text = string.Format("{0:n0}", winAmount).Replace(",", " ");
         }

@@ -44,7 +44,7 @@ namespace BelriTra
 
         private bool _reset = false;
 
-        private int _intencityLevel = -1;
+        private int _intensityLevel = -1;
 
         public float RollupTime
         {
@@ -76,16 +76,16 @@ namespace BelriTra
             }
         }
 
-        public int IntencityLevel
+        public int IntensityLevel
         {
             get
             {
-                return _intencityLevel;
+                return _intensityLevel;
             }
             set
             {
                 // The level is clamped to a valid loop-sound index. -1 means silent.
-                _intencityLevel = Mathf.Clamp(value, -1, _loopSounds.Length - 1);
+                _intensityLevel = Mathf.Clamp(value, -1, _loopSounds.Length - 1);
             }
         }
 
@@ -134,9 +134,9 @@ namespace BelriTra
                 && _targetValue != (long)_currentValue)
             {
                 if (_loopSounds.Length > 0
-                    && _intencityLevel >= 0)
+                    && _intensityLevel >= 0)
                 {
-                    _audio.clip = _loopSounds[_intencityLevel];
+                    _audio.clip = _loopSounds[_intensityLevel];
                     _audio.loop = true;
                     PlaySound();
                 }
@@ -198,16 +198,16 @@ namespace BelriTra
             _isAnimationNow = false;
 
             _audio.Stop();
-            if (_terminateSounds.Length > 0 && _intencityLevel >= 0)
+            if (_terminateSounds.Length > 0 && _intensityLevel >= 0)
             {
                 _audio.loop = false;
-                _audio.clip = _terminateSounds[_intencityLevel];
+                _audio.clip = _terminateSounds[_intensityLevel];
                 PlaySound();
             }
 
             // The intensity is reset to -1, so the next rollup is silent unless a caller sets it
             // again.
-            _intencityLevel = -1;
+            _intensityLevel = -1;
             SetText(_value);
         }
 

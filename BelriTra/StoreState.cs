@@ -271,14 +271,14 @@ namespace BelriTra
         /// </summary>
         /// <param name="value">User balance.</param>
         /// <param name="time">Animation time.</param>
-        /// <param name="intencityLevel">Intencity level.</param>
-        private void SetBalance(long value, float time = 0, int intencityLevel = -1)
+        /// <param name="intensityLevel">Intencity level.</param>
+        private void SetBalance(long value, float time = 0, int intensityLevel = -1)
         {
             if (_balance != null)
             {
                 RollupAnimationBehaviour rollupAnimation = _balance.GetComponentInChildren<RollupAnimationBehaviour>();
                 rollupAnimation.RollupTime = time;
-                rollupAnimation.IntencityLevel = intencityLevel;
+                rollupAnimation.IntensityLevel = intensityLevel;
                 // Group separators become spaces, for example 1234567 shows as "1 234 567" when
                 // the culture uses ",".
                 _balance.text = string.Format("{0:n0}", value).Replace(",", " ");

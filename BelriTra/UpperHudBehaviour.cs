@@ -302,12 +302,12 @@ namespace BelriTra
             return StartCoroutine(_xpAnimation);
         }
 
-        public void SetBalance(long balance, float rollupTime, int intencityLevel = -1, bool isStartFromZero = false)
+        public void SetBalance(long balance, float rollupTime, int intensityLevel = -1, bool isStartFromZero = false)
         {
             RollupAnimationBehaviour rollup = _creditBalance.GetComponentInChildren<RollupAnimationBehaviour>();
             rollup.RollupTime = rollupTime;
             rollup.IsReset = isStartFromZero;
-            rollup.IntencityLevel = intencityLevel;
+            rollup.IntensityLevel = intensityLevel;
             _creditBalance.text = string.Format("{0:n0}", balance).Replace(",", " ");
         }
 

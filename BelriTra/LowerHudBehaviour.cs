@@ -483,7 +483,7 @@ namespace BelriTra
             var rect = _autoSpinMenu.GetComponent<RectTransform>().rect;
             var pos = _autoSpinMenu.GetComponent<RectTransform>().anchoredPosition;
             var time = 0.0f;
-            var wop = new WaitForFixedUpdate();
+            var waitForFixedUpdate = new WaitForFixedUpdate();
 
             if (!up)
             {
@@ -511,10 +511,10 @@ namespace BelriTra
             {
                 // The position is clamped to [-height, 0], so the last fixed step cannot
                 // overshoot.
-                var temp = Mathf.Clamp(_autoSpinMenu.GetComponent<RectTransform>().anchoredPosition.y + step * Time.fixedDeltaTime, -rect.height, 0f);              
-                _autoSpinMenu.GetComponent<RectTransform>().anchoredPosition = new Vector2(pos.x, temp);
+                var posY = Mathf.Clamp(_autoSpinMenu.GetComponent<RectTransform>().anchoredPosition.y + step * Time.fixedDeltaTime, -rect.height, 0f);              
+                _autoSpinMenu.GetComponent<RectTransform>().anchoredPosition = new Vector2(pos.x, posY);
                 time += Time.fixedDeltaTime;
-                yield return wop;
+                yield return waitForFixedUpdate;
             }
             if (!up)
             {
@@ -535,21 +535,21 @@ namespace BelriTra
         /// </summary>
         private void CorrectHud()
         {
-            var custWinLbl = _slotResources.GetWinLabel();
-            if (custWinLbl != null)
+            var customWinLabel = _slotResources.GetWinLabel();
+            if (customWinLabel != null)
             {
-                custWinLbl.SetActive(true);
+                customWinLabel.SetActive(true);
                 _winAmount.transform.parent.gameObject.SetActive(false);
-                var nwl = custWinLbl.transform.FindChild(_winAmount.name);
-                if (nwl != null)
+                var newWinLabel = customWinLabel.transform.FindChild(_winAmount.name);
+                if (newWinLabel != null)
                 {
-                    _winAmount = nwl.GetComponent<Text>();
+                    _winAmount = newWinLabel.GetComponent<Text>();
                     // The rollup prefab is attached only if the custom label has no rollup,
                     // because SetWinAmount requires one under the label.
-                    if (nwl.GetComponentInChildren<RollupAnimationBehaviour>() == null)
+                    if (newWinLabel.GetComponentInChildren<RollupAnimationBehaviour>() == null)
                     {
                         var rollupAnim = Instantiate(_rollUpPrefub);
-                        rollupAnim.transform.SetParent(nwl, false);                        
+                        rollupAnim.transform.SetParent(newWinLabel, false);                        
                     }
                 }
             }

@@ -45,7 +45,7 @@ namespace BelriTra
         {
             if (op == PdaStackOperationId.Start)
             {
-                var wop = new WaitForEndOfFrame();
+                var waitForEndOfFrame = new WaitForEndOfFrame();
 
                 _fadeTime = 0.0f;
                 SetFadePhase(1.0f);
@@ -56,7 +56,7 @@ namespace BelriTra
                 {
                     _fadeTime += Time.deltaTime;
                     SetFadePhase(Mathf.Lerp(1.0f, 0.0f, _fadeTime / FadeDuration));
-                    yield return wop;
+                    yield return waitForEndOfFrame;
                 }
 
                 SetFadePhase(0.0f);
@@ -71,7 +71,7 @@ namespace BelriTra
         {
             if (op == PdaStackOperationId.Start)
             {
-                var wop = new WaitForEndOfFrame();
+                var waitForEndOfFrame = new WaitForEndOfFrame();
 
                 // Turned back on because the push animation ended with it off; the screen stays
                 // black after the loop.
@@ -84,7 +84,7 @@ namespace BelriTra
                 {
                     _fadeTime += Time.deltaTime;
                     SetFadePhase(Mathf.Lerp(0.0f, 1.0f, _fadeTime / FadeDuration));
-                    yield return wop;
+                    yield return waitForEndOfFrame;
                 }
 
                 SetFadePhase(1.0f);

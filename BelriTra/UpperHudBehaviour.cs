@@ -335,7 +335,7 @@ namespace BelriTra
         private IEnumerator SetXpAnimation(float targetXp, float timeAnim = 0)
         {
             var time = 0.0f;
-            var wop = new WaitForEndOfFrame();
+            var waitForEndOfFrame = new WaitForEndOfFrame();
 
             // An equal or lower target means the level has wrapped, so the bar restarts from
             // empty.
@@ -354,7 +354,7 @@ namespace BelriTra
                 // the final UpdateXP.
                 UpdateXP(Mathf.Clamp(_progressXP.value + step * Time.deltaTime, 0, targetXp));
                 time += Time.deltaTime;
-                yield return wop;
+                yield return waitForEndOfFrame;
             }
             UpdateXP(targetXp);
         }
@@ -381,7 +381,7 @@ namespace BelriTra
         private IEnumerator LevelShine(float timeTransit, float timeAnimation)
         {
             var time = 0.0f;
-            var wop = new WaitForEndOfFrame();
+            var waitForEndOfFrame = new WaitForEndOfFrame();
 
             // The alpha is raised for timeTransit, held until timeAnimation, then faded for 0.5 s
             // and forced to 0. The steps assume alpha starts at 0.
@@ -392,13 +392,13 @@ namespace BelriTra
             {
                 _xpShine.color = new Color(col.r, col.g, col.b, _xpShine.color.a + step * Time.deltaTime);
                 time += Time.deltaTime;
-                yield return wop;
+                yield return waitForEndOfFrame;
             }
 
             while (time < timeAnimation)
             {
                 time += Time.deltaTime;
-                yield return wop;
+                yield return waitForEndOfFrame;
             }
 
             var timeFadeOut = 0.5f;
@@ -408,7 +408,7 @@ namespace BelriTra
             {
                 _xpShine.color = new Color(col.r, col.g, col.b, _xpShine.color.a - step * Time.deltaTime);
                 time += Time.deltaTime;
-                yield return wop;
+                yield return waitForEndOfFrame;
             }
 
             // Guarantees the shine ends invisible, whatever error the per-frame steps have built

@@ -502,7 +502,7 @@ namespace BelriTra
             }
             // The duration scales with the distance left, so a full slide takes 0.25 s. For
             // example, reversing halfway through takes 0.125 s.
-            var timeExpand = Mathf.Abs(((pos.y - targetPosY) / rect.height)) * 0.25f;
+            var timeExpand = Mathf.Abs(((pos.y - targetPosY) / rect.height)) * GameConstants.AutoSpinMenuAnimationTime;
             // If the menu is already at the target, timeExpand is 0 and this divides by zero. The
             // loop below never runs in that case.
             var step = (targetPosY - pos.y) / timeExpand;

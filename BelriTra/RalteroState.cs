@@ -12,7 +12,7 @@ namespace BelriTra
     /// </summary>
     public abstract class RalteroState : UnityAppViewController
     {
-        private const float FadeDuration = 0.7f;
+        private const float FadeDuration = GameConstants.FadeEffectTimeout;
 
         /// <summary>
         /// Shared by every state; Awake creates the 1x1 black texture only once.

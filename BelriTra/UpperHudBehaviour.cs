@@ -290,7 +290,7 @@ namespace BelriTra
                 // When an animation is interrupted, the new duration is 2 s per full bar of
                 // distance. For example, going from 0.3 to 0.5 takes 0.4 s. If the bar moves
                 // backwards, the duration is xp*2, because the bar refills from 0.
-                float time = (_progressXP.value < xp) ? (xp - _progressXP.value) * 2 : xp * 2;
+                float time = (_progressXP.value < xp) ? (xp - _progressXP.value) * GameConstants.LevelProgressAnimationTime : xp * GameConstants.LevelProgressAnimationTime;
                 _xpAnimation = SetXpAnimation(xp, time);
             }
             else
@@ -346,7 +346,7 @@ namespace BelriTra
             float step = timeAnim > 0 ? (targetXp - _progressXP.value) / timeAnim : 0;
             if (timeAnim > 0)
             {
-                XpShine(0.25f, timeAnim);
+                XpShine(GameConstants.LevelProgressAnimationFadeInTime, timeAnim);
             }
             while (time < timeAnim)
             {
@@ -401,7 +401,7 @@ namespace BelriTra
                 yield return waitForEndOfFrame;
             }
 
-            var timeFadeOut = 0.5f;
+            var timeFadeOut = GameConstants.LevelProgressAnimationFadeOutTime;
             step = timeFadeOut > 0 ? 1 / timeFadeOut : 0;
 
             while (time >= timeAnimation && time < timeAnimation + timeFadeOut)

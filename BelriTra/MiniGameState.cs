@@ -280,7 +280,7 @@ namespace BelriTra
                     }
 
                     HideFreeSpinsText();
-                    _rollupOp = StartCoroutine(PlayWinRollups2());
+                    _rollupOp = StartCoroutine(PlayTotalWinRollups());
                     CheckBigWin();
                 }
                 else
@@ -317,7 +317,7 @@ namespace BelriTra
                         // silence out the reel fast-spin
                         SlotView.StopReelSpinBonusSound();
                         
-                        _rollupOp = StartCoroutine(PlayWinRollups2());
+                        _rollupOp = StartCoroutine(PlayTotalWinRollups());
                     }
                     else if (_spinResults.IsWin)
                     {
@@ -529,30 +529,30 @@ namespace BelriTra
 
             if (args is MiniGameStateArgs)
             {
-                var freeSpinStateArgs = args as MiniGameStateArgs;
+                var miniGameArgs = args as MiniGameStateArgs;
                 // Exactly one source is used, in this order: bundle load operation, pair of
                 // resource requests, or resources already created. LoadContent builds the
                 // resources for the first two.
-                if (freeSpinStateArgs.LoadOp != null)
+                if (miniGameArgs.LoadOp != null)
                 {
-                    _loadOp = freeSpinStateArgs.LoadOp;
+                    _loadOp = miniGameArgs.LoadOp;
                 }
-                else if (freeSpinStateArgs.LoadOp2 != null)
+                else if (miniGameArgs.ResourcesRequest != null)
                 {
-                    _loadOp2 = freeSpinStateArgs.LoadOp2;
-                    _loadOp3 = freeSpinStateArgs.LoadOp3;
+                    _resourcesRequest = miniGameArgs.ResourcesRequest;
+                    _configRequest = miniGameArgs.ConfigRequest;
                 }
                 else
                 {
-                    _slotResources = freeSpinStateArgs.SlotResources;
+                    _slotResources = miniGameArgs.SlotResources;
                 }
 
-                _slotConfig = freeSpinStateArgs.SlotConfig;
-                _slotInfo = freeSpinStateArgs.MiniGame;
+                _slotConfig = miniGameArgs.SlotConfig;
+                _slotInfo = miniGameArgs.MiniGame;
 
-                _slotTournament = freeSpinStateArgs.Tournament;
+                _slotTournament = miniGameArgs.Tournament;
 
-                _loadTime = freeSpinStateArgs.LoadTime;
+                _loadTime = miniGameArgs.LoadTime;
                 
                 // The static id follows the most recently pushed mini-game. The cache lock keeps
                 // its assets from being evicted while this state is on the stack.
@@ -622,15 +622,15 @@ namespace BelriTra
 
                 _loadOp = null;
             }
-            else if (_loadOp2 != null && _loadOp3 != null)
+            else if (_resourcesRequest != null && _configRequest != null)
             {
-                yield return _loadOp2;
-                yield return _loadOp3;
+                yield return _resourcesRequest;
+                yield return _configRequest;
 
-                if (_loadOp2.asset != null && _loadOp3.asset != null)
+                if (_resourcesRequest.asset != null && _configRequest.asset != null)
                 {
-                    _slotResources = GameSlotViewRoot.CreateSlotResources(_loadOp2.asset as GameObject, GameRoot.Tools.MiniGameSharedResources, _slotInfo.Name);
-                    _slotConfig.FromJson((_loadOp3.asset as TextAsset).text);
+                    _slotResources = GameSlotViewRoot.CreateSlotResources(_resourcesRequest.asset as GameObject, GameRoot.Tools.MiniGameSharedResources, _slotInfo.Name);
+                    _slotConfig.FromJson((_configRequest.asset as TextAsset).text);
                 }
             }
 
@@ -947,7 +947,7 @@ namespace BelriTra
             _winRollupPlaying = false;
         }
 
-        private IEnumerator PlayWinRollups2()
+        private IEnumerator PlayTotalWinRollups()
         {
             _winRollupPlaying = true;
             if (_spinResults.IsWin)
@@ -960,9 +960,9 @@ namespace BelriTra
 
             // Integer division gives the win multiple, for example a win of 1500 on a bet of 100
             // picks the rollup info for 15. A bet of 0 throws.
-            ISlotWinRollupInfo rollupInfo2 = _slotConfig.GetWinRollupInfo((int)(_winAmount / _spinResults.Bet));
-            Hud.Upper.SetBalance(GameRoot.Info.Player.Balance, rollupInfo2.Time, -1, false);
-            yield return new WaitForSeconds(rollupInfo2.Time);
+            ISlotWinRollupInfo balanceRollupInfo = _slotConfig.GetWinRollupInfo((int)(_winAmount / _spinResults.Bet));
+            Hud.Upper.SetBalance(GameRoot.Info.Player.Balance, balanceRollupInfo.Time, -1, false);
+            yield return new WaitForSeconds(balanceRollupInfo.Time);
 
             EnableBigWinAnimation(false);
             _winRollupPlaying = false;
@@ -1047,7 +1047,7 @@ namespace BelriTra
 
         private MiniGameStateView _view;
         private MiniGameLoadOperation _loadOp;
-        private ResourceRequest _loadOp2;
-        private ResourceRequest _loadOp3;
+        private ResourceRequest _resourcesRequest;
+        private ResourceRequest _configRequest;
     }
 }

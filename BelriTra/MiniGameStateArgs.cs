@@ -5,7 +5,7 @@ namespace BelriTra
     public class MiniGameStateArgs : MiniGameLoadStateArgs
     {
         /// <summary>
-        /// Preloaded path: the base gets no load operation, and LoadOp2 and LoadOp3 stay null.
+        /// Preloaded path: the base gets no load operation, and ResourcesRequest and ConfigRequest stay null.
         /// </summary>
         public MiniGameStateArgs(ISlotConfig config, IMiniGameSummary miniGameInfo, ITournament tournament, IGameSlotResources resources, float loadTime)
             : base(config, miniGameInfo, tournament, null)
@@ -24,19 +24,19 @@ namespace BelriTra
         /// stays 0.
         /// </summary>
         public MiniGameStateArgs(ISlotConfig config,  IMiniGameSummary miniGameInfo, ITournament tournament,
-            ResourceRequest op,
-            ResourceRequest op2)
+            ResourceRequest resourcesRequest,
+            ResourceRequest configRequest)
             : base(config, miniGameInfo, tournament, null)
         {
-            LoadOp2 = op;
-            LoadOp3 = op2;
+            ResourcesRequest = resourcesRequest;
+            ConfigRequest = configRequest;
         }
 
         public IGameSlotResources SlotResources { get; private set; }
 
         public float LoadTime { get; private set; }
 
-        public ResourceRequest LoadOp2 { get; private set; }
-        public ResourceRequest LoadOp3 { get; private set; }
+        public ResourceRequest ResourcesRequest { get; private set; }
+        public ResourceRequest ConfigRequest { get; private set; }
     }
 }

@@ -82,7 +82,7 @@ namespace BelriTra
             // overflows.
             SendNotification(
                 id,
-                (long)(int)delay.TotalSeconds,
+                (int)delay.TotalSeconds,
                 title,
                 message,
                 Color.gray,

@@ -39,7 +39,7 @@ namespace BelriTra
             if (image != null)
             {
                 if (image.material.name != _shineMaterial.name + "(Clone)")
-                    GetComponent<Image>().material = GameObject.Instantiate(_shineMaterial) as Material;
+                    GetComponent<Image>().material = GameObject.Instantiate(_shineMaterial);
 
                 Material mat = GetComponent<Image>().material;
                 if (mat != null)

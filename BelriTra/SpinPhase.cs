@@ -41,9 +41,7 @@ namespace BelriTra
             }
             else if (Game.IsNextRound)
             {
-                // Assumes the slot config also implements ISlotVisualConfig; the cast throws
-                // otherwise.
-                yield return new WaitForSeconds(((ISlotVisualConfig)SlotConfig).AutoSpinTimeout);
+                yield return new WaitForSeconds(SlotConfig.AutoSpinTimeout);
                 Game.NextRound();
             }
             else

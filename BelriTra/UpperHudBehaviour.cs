@@ -279,7 +279,7 @@ namespace BelriTra
             UserLevel = player.Level;
             // Divides by the required XP of the passed player's level. A required XP of 0 gives
             // Infinity or NaN.
-            UserXp = (float)player.Xp / (float)_gameConfig.GetXpForLevel(player.Level);
+            UserXp = (float)player.Xp / _gameConfig.GetXpForLevel(player.Level);
         }
 
         public object SetUserXp(float xp)
@@ -329,7 +329,7 @@ namespace BelriTra
             CreditsBalance = _player.Balance;
             PiggyBalance = _player.PiggyBalance;
             UserLevel = _player.Level;
-            UserXp = (float)_player.Xp / (float)_gameConfig.GetXpForLevel(_player.Level);
+            UserXp = (float)_player.Xp / _gameConfig.GetXpForLevel(_player.Level);
         }
 
         private IEnumerator SetXpAnimation(float targetXp, float timeAnim = 0)

@@ -108,10 +108,10 @@ namespace BelriTra
             {
                 // Called every frame with zero rollup time, so the popup label shows the HUD
                 // balance as it is at that moment.
-                long _balance = GameRoot.Tools.UpperHud.CreditsBalance;
+                long balance = GameRoot.Tools.UpperHud.CreditsBalance;
 
                 // update view balance animation
-                _view.SetBalance(_balance, 0);
+                _view.SetBalance(balance, 0);
             }
         }
     }

@@ -35,8 +35,8 @@ namespace BelriTra
             base.OnLevelLoaded();
 
             // The view is looked up, but nothing is configured on it.
-            WaitBoxStateView hoppingPurse = ContentManager.GetComponent<WaitBoxStateView>();
-            if (hoppingPurse != null)
+            WaitBoxStateView view = ContentManager.GetComponent<WaitBoxStateView>();
+            if (view != null)
             {
             }
         }

@@ -82,8 +82,8 @@ namespace BelriTra
         private IEnumerator StopAllReels()
         {
             AppTools.Console.Log(this, "SlotView.StopAllReels");
-            var async = SlotView.StopAllReels(SlotSpinResults.Outcome.ReelStops, SlotSpinResults.VariableWilds);
-            yield return async.WaitHandle;
+            var stopReelsOp = SlotView.StopAllReels(SlotSpinResults.Outcome.ReelStops, SlotSpinResults.VariableWilds);
+            yield return stopReelsOp.WaitHandle;
 
             yield return StartCoroutine(SwitchNext());
         }

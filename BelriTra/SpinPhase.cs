@@ -41,9 +41,7 @@ namespace BelriTra
             }
             else if (Game.IsNextRound)
             {
-                // Assumes the slot config also implements ISlotVisualConfig; the cast throws
-                // otherwise.
-                yield return new WaitForSeconds(((ISlotVisualConfig)SlotConfig).AutoSpinTimeout);
+                yield return new WaitForSeconds(SlotConfig.AutoSpinTimeout);
                 Game.NextRound();
             }
             else
@@ -84,8 +82,8 @@ namespace BelriTra
         private IEnumerator StopAllReels()
         {
             AppTools.Console.Log(this, "SlotView.StopAllReels");
-            var async = SlotView.StopAllReels(SlotSpinResults.Outcome.ReelStops, SlotSpinResults.VariableWilds);
-            yield return async.WaitHandle;
+            var stopReelsOp = SlotView.StopAllReels(SlotSpinResults.Outcome.ReelStops, SlotSpinResults.VariableWilds);
+            yield return stopReelsOp.WaitHandle;
 
             yield return StartCoroutine(SwitchNext());
         }

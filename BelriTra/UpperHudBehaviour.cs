@@ -279,7 +279,7 @@ namespace BelriTra
             UserLevel = player.Level;
             // Divides by the required XP of the passed player's level. A required XP of 0 gives
             // Infinity or NaN.
-            UserXp = (float)player.Xp / (float)_gameConfig.GetXpForLevel(player.Level);
+            UserXp = (float)player.Xp / _gameConfig.GetXpForLevel(player.Level);
         }
 
         public object SetUserXp(float xp)
@@ -290,7 +290,7 @@ namespace BelriTra
                 // When an animation is interrupted, the new duration is 2 s per full bar of
                 // distance. For example, going from 0.3 to 0.5 takes 0.4 s. If the bar moves
                 // backwards, the duration is xp*2, because the bar refills from 0.
-                float time = (_progressXP.value < xp) ? (xp - _progressXP.value) * 2 : xp * 2;
+                float time = (_progressXP.value < xp) ? (xp - _progressXP.value) * GameConstants.LevelProgressAnimationTime : xp * GameConstants.LevelProgressAnimationTime;
                 _xpAnimation = SetXpAnimation(xp, time);
             }
             else
@@ -302,12 +302,12 @@ namespace BelriTra
             return StartCoroutine(_xpAnimation);
         }
 
-        public void SetBalance(long balance, float rollupTime, int intencityLevel = -1, bool isStartFromZero = false)
+        public void SetBalance(long balance, float rollupTime, int intensityLevel = -1, bool isStartFromZero = false)
         {
             RollupAnimationBehaviour rollup = _creditBalance.GetComponentInChildren<RollupAnimationBehaviour>();
             rollup.RollupTime = rollupTime;
             rollup.IsReset = isStartFromZero;
-            rollup.IntencityLevel = intencityLevel;
+            rollup.IntensityLevel = intensityLevel;
             _creditBalance.text = string.Format("{0:n0}", balance).Replace(",", " ");
         }
 
@@ -329,13 +329,13 @@ namespace BelriTra
             CreditsBalance = _player.Balance;
             PiggyBalance = _player.PiggyBalance;
             UserLevel = _player.Level;
-            UserXp = (float)_player.Xp / (float)_gameConfig.GetXpForLevel(_player.Level);
+            UserXp = (float)_player.Xp / _gameConfig.GetXpForLevel(_player.Level);
         }
 
         private IEnumerator SetXpAnimation(float targetXp, float timeAnim = 0)
         {
             var time = 0.0f;
-            var wop = new WaitForEndOfFrame();
+            var waitForEndOfFrame = new WaitForEndOfFrame();
 
             // An equal or lower target means the level has wrapped, so the bar restarts from
             // empty.
@@ -346,7 +346,7 @@ namespace BelriTra
             float step = timeAnim > 0 ? (targetXp - _progressXP.value) / timeAnim : 0;
             if (timeAnim > 0)
             {
-                XpShine(0.25f, timeAnim);
+                XpShine(GameConstants.LevelProgressAnimationFadeInTime, timeAnim);
             }
             while (time < timeAnim)
             {
@@ -354,7 +354,7 @@ namespace BelriTra
                 // the final UpdateXP.
                 UpdateXP(Mathf.Clamp(_progressXP.value + step * Time.deltaTime, 0, targetXp));
                 time += Time.deltaTime;
-                yield return wop;
+                yield return waitForEndOfFrame;
             }
             UpdateXP(targetXp);
         }
@@ -381,7 +381,7 @@ namespace BelriTra
         private IEnumerator LevelShine(float timeTransit, float timeAnimation)
         {
             var time = 0.0f;
-            var wop = new WaitForEndOfFrame();
+            var waitForEndOfFrame = new WaitForEndOfFrame();
 
             // The alpha is raised for timeTransit, held until timeAnimation, then faded for 0.5 s
             // and forced to 0. The steps assume alpha starts at 0.
@@ -392,23 +392,23 @@ namespace BelriTra
             {
                 _xpShine.color = new Color(col.r, col.g, col.b, _xpShine.color.a + step * Time.deltaTime);
                 time += Time.deltaTime;
-                yield return wop;
+                yield return waitForEndOfFrame;
             }
 
             while (time < timeAnimation)
             {
                 time += Time.deltaTime;
-                yield return wop;
+                yield return waitForEndOfFrame;
             }
 
-            var timeFadeOut = 0.5f;
+            var timeFadeOut = GameConstants.LevelProgressAnimationFadeOutTime;
             step = timeFadeOut > 0 ? 1 / timeFadeOut : 0;
 
             while (time >= timeAnimation && time < timeAnimation + timeFadeOut)
             {
                 _xpShine.color = new Color(col.r, col.g, col.b, _xpShine.color.a - step * Time.deltaTime);
                 time += Time.deltaTime;
-                yield return wop;
+                yield return waitForEndOfFrame;
             }
 
             // Guarantees the shine ends invisible, whatever error the per-frame steps have built

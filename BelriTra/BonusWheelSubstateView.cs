@@ -238,7 +238,7 @@ namespace BelriTra
       _multiplier.text = string.Format("{0:n0}", multiplier).Replace(",", " ");
     }
 
-    public void SetTotalWin(long winAmount, float rollupTime, int intencityLevel = -1)
+    public void SetTotalWin(long winAmount, float rollupTime, int intensityLevel = -1)
     {
       Color color = _totalWin.color;
       // Alpha 0 hides a zero win; any other amount, including a negative one, is shown opaque.
@@ -251,7 +251,7 @@ namespace BelriTra
       RollupAnimationBehaviour component = _totalWin.GetComponentInChildren<RollupAnimationBehaviour>();
       component.Delay = 0;
       component.RollupTime = rollupTime;
-      component.IntensityLevel = intencityLevel;
+      component.IntensityLevel = intensityLevel;
       _totalWin.text = string.Format("{0:n0}", winAmount).Replace(",", " ");
     }
 

@@ -271,7 +271,7 @@ namespace BelriTra
         /// </summary>
         /// <param name="value">User balance.</param>
         /// <param name="time">Animation time.</param>
-        /// <param name="intensityLevel">Intencity level.</param>
+        /// <param name="intensityLevel">Intensity level.</param>
         private void SetBalance(long value, float time = 0, int intensityLevel = -1)
         {
             if (_balance != null)

@@ -7,9 +7,9 @@ namespace BelriTra
     /// Uses the crypto provider with rejection sampling so that value % maxValue has no modulo
     /// bias.
     /// </summary>
-    internal class SlotRng_Cryptho : SlotRng
+    internal class SlotRng_Crypto : SlotRng
     {
-        public SlotRng_Cryptho(int[] weights) : base(weights) { }
+        public SlotRng_Crypto(int[] weights) : base(weights) { }
 
         /// <summary>
         /// maxValue must be positive; zero throws DivideByZeroException.

@@ -58,7 +58,7 @@ namespace BelriTra
 
         public static ISlotPostPurchaseGame CreateGame(IStorePostPurchaseInfo info) { return new SlotPostPurchaseGame(CreateRng(info.Weights), info.Multipliers); }
 
-        public static ISlotSimulationTest CrateSimulationTest(ISlotGame game)
+        public static ISlotSimulationTest CreateSimulationTest(ISlotGame game)
         {
             if (game == null)
                 throw new ArgumentNullException("game");

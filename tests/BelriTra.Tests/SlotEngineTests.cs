@@ -86,7 +86,7 @@ public class SlotEngineTests
     [Fact]
     public void SimulationReportsCreditsRtpAndPayruleStatisticsThatAgree()
     {
-        ISlotSimulationTest simulation = GameSlotsRoot.CrateSimulationTest(GameSlotsRoot.CreateGame(RitzyRuby()));
+        ISlotSimulationTest simulation = GameSlotsRoot.CreateSimulationTest(GameSlotsRoot.CreateGame(RitzyRuby()));
         int spins = 0;
         long paid = 0;
         simulation.SpinCompleted += (s, e) => { spins++; paid += e.SpinResults.TotalWin; };

@@ -101,21 +101,21 @@ namespace BelriTra
                 (spinResults.SpinMode == SlotSpinModeId.Respin))
             {
                 _numberOfBonusSpins++;
-                _credistOutBonusSpins += spinResults.TotalWin;
+                _creditsOutBonusSpins += spinResults.TotalWin;
             }
             else if (spinResults.BonusWheelResult != null)
             {
-                _credistIn += spinResults.Bet;
+                _creditsIn += spinResults.Bet;
                 _numberOfBonusSpins++;
-                _credistOutBonusSpins += spinResults.TotalWin;
+                _creditsOutBonusSpins += spinResults.TotalWin;
             }
             else
             {
-                _credistIn += spinResults.Bet;
+                _creditsIn += spinResults.Bet;
             }
             
             // Every win counts, so TotalReturnToPlayer already includes the bonus share.
-            _credistOut += spinResults.TotalWin;
+            _creditsOut += spinResults.TotalWin;
         }
 
         public SimulationSettings Settings
@@ -146,7 +146,7 @@ namespace BelriTra
         {
             get
             {
-                return _credistIn;
+                return _creditsIn;
             }
         }
 
@@ -154,7 +154,7 @@ namespace BelriTra
         {
             get
             {
-                return _credistOut;
+                return _creditsOut;
             }
         }
 
@@ -162,7 +162,7 @@ namespace BelriTra
         {
             get
             {
-                return _credistOutBonusSpins;
+                return _creditsOutBonusSpins;
             }
         }
 
@@ -173,9 +173,9 @@ namespace BelriTra
         {
             get
             {
-                if (_credistIn > 0)
+                if (_creditsIn > 0)
                 {
-                    return (float)((double)_credistOut / _credistIn);
+                    return (float)((double)_creditsOut / _creditsIn);
                 }
                 return 0f; 
             }
@@ -188,9 +188,9 @@ namespace BelriTra
         {
             get
             {
-                if (_credistIn > 0)
+                if (_creditsIn > 0)
                 {
-                    return (float)((double)_credistOutBonusSpins / _credistIn);
+                    return (float)((double)_creditsOutBonusSpins / _creditsIn);
                 }
                 return 0f;
             }
@@ -204,7 +204,7 @@ namespace BelriTra
         {
             get
             {
-                if (_credistOutBonusSpins > 0)
+                if (_creditsOutBonusSpins > 0)
                 {
                     return (float)((double)_numberOfSpins / _numberOfBonusSpins);
                 }
@@ -245,9 +245,9 @@ namespace BelriTra
 
         private readonly ISlotConfig _config;
         private readonly SimulationSettings _settings;
-        private long _credistIn;
-        private long _credistOut;
-        private long _credistOutBonusSpins;
+        private long _creditsIn;
+        private long _creditsOut;
+        private long _creditsOutBonusSpins;
         private int _numberOfSpins;
         private int _numberOfBonusSpins;
         private Dictionary<string, SlotSimulationOutcome> _outcomes = new Dictionary<string, SlotSimulationOutcome>(1024);

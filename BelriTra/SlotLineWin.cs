@@ -98,15 +98,15 @@ namespace BelriTra {
 			ISlotSymbolInstance[] symbols, ISlotPayline payline, ISlotSpinContext context) {
 
 			int winSize = 0;
-			int numberOfSubTyped = 0;
+			int numberOfExactMatches = 0;
 			int wildMultiplier = 1;
 
 			// Only the shorter of the two lengths is compared, so a pattern longer than the line
 			// can still win on the visible reels.
 			int n = Math.Min(symbols.Length, rule.SymbolPattern.Length);
 			for (int i = 0; i < n; i++) {
-				bool subTyped;
-				int result = symbols[i].Substitute(rule.SymbolPattern[i], out subTyped);
+				bool exactMatch;
+				int result = symbols[i].Substitute(rule.SymbolPattern[i], out exactMatch);
 				if (result <= 0) {
 					break;
 				}
@@ -116,8 +116,8 @@ namespace BelriTra {
 				wildMultiplier *= result;
 
 				winSize++;
-				if (subTyped) {
-					numberOfSubTyped++;
+				if (exactMatch) {
+					numberOfExactMatches++;
 				}
 			}
 
@@ -128,7 +128,7 @@ namespace BelriTra {
 					winSymbols[i] = symbols[i];
 				}
 				return new SlotWinInfo(rule, payline, context, wildMultiplier) {
-					WinSymbols = winSymbols, IsExactMatch = (numberOfSubTyped == symbols.Length)
+					WinSymbols = winSymbols, IsExactMatch = (numberOfExactMatches == symbols.Length)
 				};
 			} else {
 				return null;
@@ -145,21 +145,21 @@ namespace BelriTra {
 			List<ISlotSymbolInstance> collectedSymbols = null;
 			var remainingRuleSymbols = new List<string>(rule.SymbolPattern);
 
-			int numberOfSubTyped = 0;
+			int numberOfExactMatches = 0;
 			int wildMultiplier = 1;
 
 			for (int i = 0; i < symbols.Length; i++) {
 				var symbol = symbols[i];
 				string collectedRuleSymbol = null;
 				foreach (var ruleSymbol in remainingRuleSymbols) {
-					bool subTyped;
-					int result = symbol.Substitute(ruleSymbol, out subTyped);
+					bool exactMatch;
+					int result = symbol.Substitute(ruleSymbol, out exactMatch);
 					if (result > 0) {
 						wildMultiplier *= result;
 						collectedRuleSymbol = ruleSymbol;
 
-						if (subTyped) {
-							numberOfSubTyped++;
+						if (exactMatch) {
+							numberOfExactMatches++;
 						}
 						break;
 					}
@@ -183,7 +183,7 @@ namespace BelriTra {
 					winSymbols[i] = collectedSymbols[i];
 				}
 				return new SlotWinInfo(rule, payline, context, wildMultiplier) {
-					WinSymbols = winSymbols, IsExactMatch = (numberOfSubTyped == symbols.Length)
+					WinSymbols = winSymbols, IsExactMatch = (numberOfExactMatches == symbols.Length)
 				};
 			}
 

@@ -19,9 +19,9 @@ namespace BelriTra
 			List<ISlotSymbolInstance> symbolList = new List<ISlotSymbolInstance>(reelsCount);
 
 			int numberOfSymbols = 0;
-			int actualNumberOfSymbols = 0;
-			int numberOfMatchingSymbols = 1;
-			bool scatterSubstitutionUsed = false;
+			int numberOfExactMatches = 0;
+			int wildMultiplier = 1;
+			bool exactMatch = false;
 			int minNumberOfSymbols;
 
 			// start with the slot pattern, and work back by the number of reels that don't participate in this rule
@@ -38,24 +38,24 @@ namespace BelriTra
 			{
 				foreach (ISlotSymbolInstance symbol in context.Outcome.GetSymbolsForReel(x))
 				{
-					int matches = symbol.Substitute(rule.SymbolPattern[numberOfSymbols], out scatterSubstitutionUsed);
+					int matches = symbol.Substitute(rule.SymbolPattern[numberOfSymbols], out exactMatch);
 					if (matches > 0)
 					{
 						// Match counts multiply, so matches of 2 and 3 give 6.
-						numberOfMatchingSymbols *= matches;
+						wildMultiplier *= matches;
 						numberOfSymbols++;
 
 						symbolList.Add(symbol);
-						// Only a match with scatterSubstitutionUsed set is counted toward
+						// Only a match with exactMatch set is counted toward
 						// IsExactMatch.
-						if (!scatterSubstitutionUsed)
+						if (!exactMatch)
 						{
 							break;
 						}
 						else
 						{
 							// increment the counter only on Match
-							actualNumberOfSymbols++;
+							numberOfExactMatches++;
 							break;
 						}
 					}
@@ -71,10 +71,10 @@ namespace BelriTra
 			if (numberOfSymbols >= minNumberOfSymbols)
 			{
 				// found!
-				var result = new SlotWinInfo(rule, null, context, numberOfMatchingSymbols)
+				var result = new SlotWinInfo(rule, null, context, wildMultiplier)
 				{
 					WinSymbols = symbolList.ToArray(),
-					IsExactMatch = actualNumberOfSymbols == numberOfSymbols
+					IsExactMatch = numberOfExactMatches == numberOfSymbols
 				};
 
 				return result;

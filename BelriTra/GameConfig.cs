@@ -309,7 +309,7 @@ namespace BelriTra
                 _userLevelsTable    = ReadPlayerLevels(node["playerLevels"]);
                 _dailyBonusTable    = ReadBonusTable(node["dailyBonusTable"]);
                 _hourlyBonusTable   = ReadBonusTable(node["hourlyBonusTable"]);
-                _lobbyAssets        = node.Attributes.GetStringArray("lobbyAssets", (string)null);
+                _lobbyAssets        = node.Attributes.GetStringArray("lobbyAssets", null);
 
                 _localNotifications.SetData(ReadLocalNotifications(node["notifications"]));
 

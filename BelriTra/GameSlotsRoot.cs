@@ -15,7 +15,7 @@ namespace BelriTra
 
         public static ISlotSymbolCollection CreateSymbolSet() { return new SlotSymbolCollection(); }
 
-        public static ISlotRng CreateRng(int[] weights) { return weights == null ? throw new ArgumentNullException("weights") : new SlotRng_Random(weights) as ISlotRng; }
+        public static ISlotRng CreateRng(int[] weights) { return weights == null ? throw new ArgumentNullException("weights") : new SlotRng_Random(weights); }
 
         /// <summary>
         /// Builds one RNG for each reel and each weight set, plus the bonus wheel RNG.

@@ -50,7 +50,7 @@ namespace BelriTra {
 			var results = new Dictionary<string, ISlotWinInfo>(4);
 
 			foreach (var rule in this) {
-				var winInfos = ((ISlotPayCalculator)rule).GetWins(context, reelsCount);
+				var winInfos = rule.GetWins(context, reelsCount);
 				if (winInfos != null && winInfos.Length > 0) {
 					string symbol = rule.BonusSymbol;
 					// Triggers whose pattern has no non-placeholder symbol are dropped entirely.

@@ -48,7 +48,7 @@ namespace BelriTra {
 		public override ISlotWinInfo[] GetWins(ISlotSpinContext context, int reelsCount) {
 			var result = new List<ISlotWinInfo>(4);
 			foreach (var rule in _rules) {
-				var winInfos = ((ISlotPayCalculator)rule).GetWins(context, reelsCount);
+				var winInfos = rule.GetWins(context, reelsCount);
 				if (winInfos != null) {
 					result.AddRange(winInfos);
 				}

@@ -18,7 +18,7 @@ namespace BelriTra {
             _bet = bet;
             // Passing 0 asks for the wins of the full outcome, unlike the tease and anticipation
             // queries further down, which pass a reel count.
-            _wins = ((ISlotPayCalculator)config.Paytable).GetWins(this, 0);
+            _wins = config.Paytable.GetWins(this, 0);
             _totalWin = CalcTotalWin(_wins, bet, LineBet);
 
             // A respin counts as a win only if it pays, so a respin trigger with no payout alone
@@ -200,7 +200,7 @@ namespace BelriTra {
         {
             // Evaluates wins from every reel but the last, to decide what to highlight before the
             // last reel stops.
-            var wins = ((ISlotPayCalculator)_config.Paytable).GetWins(this, _outcome.Length - 1);
+            var wins = _config.Paytable.GetWins(this, _outcome.Length - 1);
             if (wins.Length > 0) {
                 var list = new List<ISlotSymbolInstance>(4);
                 foreach (var win in wins) {
@@ -230,7 +230,7 @@ namespace BelriTra {
 
         public ISlotSymbolInstance[] GetTeaseSymbols(int reelIndex, out bool bonusWin) {
             // Evaluates wins using only the reels up to and including reelIndex.
-            var wins = ((ISlotPayCalculator)_config.Paytable).GetWins(this, reelIndex + 1);
+            var wins = _config.Paytable.GetWins(this, reelIndex + 1);
             var teaseBonusWin = false;
 
             if (wins.Length > 0) {

@@ -79,7 +79,7 @@ namespace BelriTra
             var settingsNode = node["tournamentSettingsInfo"];
             // Without a settings node the tournament is disabled; with one, a missing flag counts
             // as enabled.
-            if (settingsNode is IDataNode)
+            if (settingsNode != null)
             {
                 _enabled = settingsNode.Attributes.GetBoolean("enabled", true);
             }
@@ -88,7 +88,7 @@ namespace BelriTra
                 _enabled = false;
             }
 
-            if (_enabled && (tournamentNode is IDataNode))
+            if (_enabled && tournamentNode != null)
             {
                 int miniGameId = tournamentNode.Attributes.GetInt32("miniGameId", 0);
                 // Data for another mini-game's tournament marks this one inactive and clears it.

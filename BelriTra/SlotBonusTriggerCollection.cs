@@ -67,9 +67,9 @@ namespace BelriTra {
 				}
 			}
 
-			var winInfo2 = new ISlotWinInfo[results.Count];
-			results.Values.CopyTo(winInfo2, 0);
-			return winInfo2;
+			var wins = new ISlotWinInfo[results.Count];
+			results.Values.CopyTo(wins, 0);
+			return wins;
 		}
 
 		protected override ISlotBonusTrigger CreatePayrule() {

@@ -444,15 +444,15 @@ namespace BelriTra
                     // colour, so the reel count still matches the JSON.
                     if (childNode != null)
                     {
-                        ISlotSymbolInstance[] outcome;
+                        ISlotSymbolInstance[] strip;
                         ISlotVariableWildInfo[] multipliers;
                         int numberOfRows = childNode.Attributes.GetInt32("numberOfRows", _numberOfRows);
                         int stopRow = childNode.Attributes.GetInt32("stopRow", defaultStopRow);
                         byte[] color = childNode.Attributes.GetByteArray("color", 0);
                         if (color == null || color.Length == 0) color = _mainColor;
-                        ReadReelStrip(reelIndex, childNode["stops"], format, out outcome);
+                        ReadReelStrip(reelIndex, childNode["stops"], format, out strip);
                         ReadVariableMultipliers(reelIndex, childNode["variableMultipliers"], format, out multipliers);
-                        _reels[reelIndex] = new SlotReel(reelIndex, numberOfRows, stopRow, outcome, multipliers, color);
+                        _reels[reelIndex] = new SlotReel(reelIndex, numberOfRows, stopRow, strip, multipliers, color);
                     }
                     else
                     {

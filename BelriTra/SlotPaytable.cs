@@ -58,9 +58,9 @@ namespace BelriTra {
 			}
 
 			// Order them.
-			var rules2 = rules.ToArray();
+			var sortedRules = rules.ToArray();
 			// Higher rank first, then higher payout, then lower id, so ties keep creation order.
-			Array.Sort(rules2, (x, y) => {
+			Array.Sort(sortedRules, (x, y) => {
 				if (x.Rank != y.Rank) {
 					return y.Rank - x.Rank;
 				} else if (y.Payout != x.Payout) {
@@ -70,7 +70,7 @@ namespace BelriTra {
 				}
 			});
 
-			return rules2;
+			return sortedRules;
 		}
 		#endregion
 
@@ -102,8 +102,8 @@ namespace BelriTra {
 
 			// Collect wins from all bonus trigger payrules.
 			var bonusTriggerResult = _bonusTriggers.GetWins(context, reelsCount);
-			foreach (var wins in bonusTriggerResult) {
-				results.Add(wins);
+			foreach (var win in bonusTriggerResult) {
+				results.Add(win);
 			}
 
 			return results.ToArray();

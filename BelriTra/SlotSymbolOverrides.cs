@@ -19,9 +19,9 @@ namespace BelriTra {
                 foreach (var symbol in reel) {
                     if (symbol.Tag == SymbolTagId.VariableWild || symbol.Tag == SymbolTagId.VariableWildSimple) {
                         // Each variable wild on a reel draws its own multiplier.
-                        var multstop = varWildRng.NextStop();
-                        var mult = reel.VariableMultipliers[multstop].Multiplier;
-                        _overrides.Add(symbol, new SlotSymbolInstance(symbol, mult));
+                        var multiplierStop = varWildRng.NextStop();
+                        var multiplier = reel.VariableMultipliers[multiplierStop].Multiplier;
+                        _overrides.Add(symbol, new SlotSymbolInstance(symbol, multiplier));
                     }
                 }
             }

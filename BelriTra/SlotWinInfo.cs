@@ -6,12 +6,12 @@ namespace BelriTra {
 	/// Result of one payrule hit, carrying its multiplier and any bonus data.
 	/// </summary>
 	internal class SlotWinInfo : ISlotWinInfo, ISlotBonusInfo {
-		public static ISlotWinInfo NoWin { get { return _nowin; } }
+		public static ISlotWinInfo NoWin { get { return _noWin; } }
 
 		/// <summary>
 		/// NoWin has no payrule, so its Payout is 0 and its win-type flags are false.
 		/// </summary>
-		private static SlotWinInfo _nowin = new SlotWinInfo();
+		private static SlotWinInfo _noWin = new SlotWinInfo();
 		private readonly ISlotSpinContext _context;
 		private readonly ISlotPayrule _payrule;
 		private readonly ISlotPayline _payline;

@@ -407,16 +407,16 @@ namespace BelriTra
         {
             if (node != null)
             {
-                BonusCreditsData[] dailyBonusTable = new BonusCreditsData[node.ChildNodesCount];
-                for (int i = 0; i < dailyBonusTable.Length; ++i)
+                BonusCreditsData[] bonusTable = new BonusCreditsData[node.ChildNodesCount];
+                for (int i = 0; i < bonusTable.Length; ++i)
                 {
                     IDataNodeAttributes attributes = node[i].Attributes;
 
                     int credits = attributes.GetInt32("credits", 0);
                     int weight  = attributes.GetInt32("weight", 0);
-                    dailyBonusTable[i] = new BonusCreditsData() { Credits = credits, Weight = weight };
+                    bonusTable[i] = new BonusCreditsData() { Credits = credits, Weight = weight };
                 }
-                return dailyBonusTable;
+                return bonusTable;
             }
             return null;
         }

@@ -73,8 +73,7 @@ namespace BelriTra {
             var wheelPos = _rngBonusWheel == null ? -1 : _rngBonusWheel.NextStop();
             if (stopPos == null)
             {
-                var k = _config.NumberOfReels;
-                stopPos = new int[k];
+                stopPos = new int[_config.NumberOfReels];
                 for (var i = 0; i < stopPos.Length; i++)
                     stopPos[i] = rng[i].NextStop();
                 // Locked reels are only kept for random stops; supplied StopIndexes are used

@@ -71,13 +71,11 @@ namespace BelriTra
 			if (numberOfSymbols >= minNumberOfSymbols)
 			{
 				// found!
-				var result = new SlotWinInfo(rule, null, context, wildMultiplier)
+				return new SlotWinInfo(rule, null, context, wildMultiplier)
 				{
 					WinSymbols = symbolList.ToArray(),
 					IsExactMatch = numberOfExactMatches == numberOfSymbols
 				};
-
-				return result;
 			}
 			else
 			{

@@ -309,7 +309,7 @@ namespace BelriTra
                 _userLevelsTable    = ReadPlayerLevels(node["playerLevels"]);
                 _dailyBonusTable    = ReadBonusTable(node["dailyBonusTable"]);
                 _hourlyBonusTable   = ReadBonusTable(node["hourlyBonusTable"]);
-                _lobbyAssets        = node.Attributes.GetStringArray("lobbyAssets", (string)null);
+                _lobbyAssets        = node.Attributes.GetStringArray("lobbyAssets", null);
 
                 _localNotifications.SetData(ReadLocalNotifications(node["notifications"]));
 
@@ -407,16 +407,16 @@ namespace BelriTra
         {
             if (node != null)
             {
-                BonusCreditsData[] dailyBonusTable = new BonusCreditsData[node.ChildNodesCount];
-                for (int i = 0; i < dailyBonusTable.Length; ++i)
+                BonusCreditsData[] bonusTable = new BonusCreditsData[node.ChildNodesCount];
+                for (int i = 0; i < bonusTable.Length; ++i)
                 {
                     IDataNodeAttributes attributes = node[i].Attributes;
 
                     int credits = attributes.GetInt32("credits", 0);
                     int weight  = attributes.GetInt32("weight", 0);
-                    dailyBonusTable[i] = new BonusCreditsData() { Credits = credits, Weight = weight };
+                    bonusTable[i] = new BonusCreditsData() { Credits = credits, Weight = weight };
                 }
-                return dailyBonusTable;
+                return bonusTable;
             }
             return null;
         }

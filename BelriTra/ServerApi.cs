@@ -61,12 +61,12 @@ namespace BelriTra
         {
             return GetResourcePath(miniGameId);
         }
-        public virtual void Initialize(IGameSettings settings, string deviceId, string deviceId2, string verdorId, string advertisingId, string storeId)
+        public virtual void Initialize(IGameSettings settings, string deviceId, string deviceId2, string vendorId, string advertisingId, string storeId)
         {
             Settings = settings;
             DeviceId = deviceId;
             DeviceId2 = deviceId2;
-            VerdorId = verdorId;
+            VendorId = vendorId;
             AdvertisingId = advertisingId;
             StoreId = storeId;
 
@@ -158,7 +158,7 @@ namespace BelriTra
 
             request.AddParam("apiAccessToken", _apiAccessToken);
             request.AddParam("deviceId", DeviceId);
-            request.AddParam("vendorId", VerdorId);
+            request.AddParam("vendorId", VendorId);
             request.AddParam("advertisingId", AdvertisingId);
             request.AddParam("storeId", StoreId);
             request.AddParam("deviceInfo", ToJsonString(SystemInfo.deviceModel));
@@ -174,7 +174,7 @@ namespace BelriTra
 
             request.AddParam("apiAccessToken", _apiAccessToken);
             request.AddParam("deviceId", DeviceId);
-            request.AddParam("vendorId", VerdorId);
+            request.AddParam("vendorId", VendorId);
             request.AddParam("advertisingId", AdvertisingId);
             request.AddParam("storeId", StoreId);
             request.AddParam("deviceInfo", ToJsonString(SystemInfo.deviceModel));
@@ -422,7 +422,7 @@ namespace BelriTra
         protected IGameSettings Settings { get; private set; }
         protected string DeviceId { get; private set; }
         protected string DeviceId2 { get; private set; }
-        protected string VerdorId { get; private set; }
+        protected string VendorId { get; private set; }
         protected string AdvertisingId { get; private set; }
         protected string StoreId { get; private set; }
 

@@ -13,7 +13,7 @@ namespace BelriTra
         #endregion
         #region Functions
         string GetUrlForSlot(string miniGameId);
-        void Initialize(IGameSettings settings, string deviceId, string deviceId2, string vendorId, string advertisingId, string storeId);
+        void Initialize(IGameSettings settings, string deviceId, string kochavaDeviceId, string vendorId, string advertisingId, string storeId);
         void SetOfflineMode();
 
         IServerRequest<string> InitSession();

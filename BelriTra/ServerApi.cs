@@ -61,11 +61,11 @@ namespace BelriTra
         {
             return GetResourcePath(miniGameId);
         }
-        public virtual void Initialize(IGameSettings settings, string deviceId, string deviceId2, string vendorId, string advertisingId, string storeId)
+        public virtual void Initialize(IGameSettings settings, string deviceId, string kochavaDeviceId, string vendorId, string advertisingId, string storeId)
         {
             Settings = settings;
             DeviceId = deviceId;
-            DeviceId2 = deviceId2;
+            KochavaDeviceId = kochavaDeviceId;
             VendorId = vendorId;
             AdvertisingId = advertisingId;
             StoreId = storeId;
@@ -145,7 +145,7 @@ namespace BelriTra
         {
             var request = CreateRequest<string>(InitSessionInfoRequestName, "/auth/get-version");
             request.AddParam("deviceId", DeviceId);
-            request.AddParam("kochavaDeviceId", DeviceId2);
+            request.AddParam("kochavaDeviceId", KochavaDeviceId);
             request.AddParam("clientVersion", 11.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
             request.AddParam("resourceVersion", 2.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
             request.AddParam("apiVersion", 3.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
@@ -421,7 +421,7 @@ namespace BelriTra
         #region Protected members
         protected IGameSettings Settings { get; private set; }
         protected string DeviceId { get; private set; }
-        protected string DeviceId2 { get; private set; }
+        protected string KochavaDeviceId { get; private set; }
         protected string VendorId { get; private set; }
         protected string AdvertisingId { get; private set; }
         protected string StoreId { get; private set; }

@@ -40,9 +40,9 @@ namespace BelriTra
         {
             get { return _isOfflineMode; }
         }
-        public override void Initialize(IGameSettings settings, string deviceId, string deviceId2, string vendorId, string advertisingId, string storeId)
+        public override void Initialize(IGameSettings settings, string deviceId, string kochavaDeviceId, string vendorId, string advertisingId, string storeId)
         {
-            base.Initialize(settings, deviceId, deviceId2, vendorId, advertisingId, storeId);
+            base.Initialize(settings, deviceId, kochavaDeviceId, vendorId, advertisingId, storeId);
             // Until a login gives a token, player updates are encrypted without one (and refused).
             InitEncryptKey(_sessionToken);
         }

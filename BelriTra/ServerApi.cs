@@ -146,8 +146,8 @@ namespace BelriTra
             var request = CreateRequest<string>(InitSessionInfoRequestName, "/auth/get-version");
             request.AddParam("deviceId", DeviceId);
             request.AddParam("kochavaDeviceId", KochavaDeviceId);
-            request.AddParam("clientVersion", 11.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
-            request.AddParam("resourceVersion", 2.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
+            request.AddParam("clientVersion", GameCommonRoot.Version.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
+            request.AddParam("resourceVersion", GameCommonRoot.ResourceVersion.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
             request.AddParam("apiVersion", 3.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
             request.Execute();
             return request;
@@ -351,8 +351,7 @@ namespace BelriTra
         internal string GetResourcePath(string resourceName)
         {
             var platformName = GetPlatformId();
-            var resourceVersion = 2;
-            return string.Format("/v{0}/{1}/{2}", resourceVersion.ToString(), platformName, resourceName);
+            return string.Format("/v{0}/{1}/{2}", GameCommonRoot.ResourceVersion.ToString(), platformName, resourceName);
         }
         internal string GetGetUrl(string url, Dictionary<string, string> requestParams)
         {

@@ -437,7 +437,7 @@ namespace BelriTra
                 handler(this, new ServerStatusEventArgs { IsOnline = online });
             }
         }
-        protected abstract ServerApiRequest<T> CreateRequest<T>(string methodName, string methodUrl, ServerUrlId url = ServerUrlId.GameServer, string hash = null, uint crc = 0) where T: class;
+        protected abstract ServerApiRequest<T> CreateRequest<T>(string methodName, string methodUrl, ServerUrlId urlType = ServerUrlId.GameServer, string hash = null, uint crc = 0) where T: class;
         #endregion
         #region Private members
         private static string ComposePlayerData(long addBalance, IPlayerState playerInfo, IPlayerOperationInfo[] ops, long requestId, string sessionId)

@@ -500,11 +500,11 @@ namespace BelriTra
             }
             var derivedPass = new Rfc2898DeriveBytes(key, _saltSize, _keyDeriveIterations);
             var salt = derivedPass.Salt;
-            var ivBytes = derivedPass.GetBytes(_saltSize);
-            var keyBytes = derivedPass.GetBytes(16);//for 128 bits should be 16 bytes => 128/8
+            var keyBytes = derivedPass.GetBytes(_saltSize);
+            var ivBytes = derivedPass.GetBytes(16);//for 128 bits should be 16 bytes => 128/8
             using (var algo = new AesManaged())
             {
-                using (var encryptor = algo.CreateEncryptor(ivBytes, keyBytes))
+                using (var encryptor = algo.CreateEncryptor(keyBytes, ivBytes))
                 {
                     using (var ms = new MemoryStream())
                     {

@@ -20,8 +20,8 @@ namespace PrineFen.Foundation.Unity {
 
     private Dictionary<AudioClip, AudioSource> _clips = new Dictionary<AudioClip, AudioSource>();
 
-    private EventHandler _soundSetttingsChanged;
-    private EventHandler _musicSetttingsChanged;
+    private EventHandler _soundSettingsChanged;
+    private EventHandler _musicSettingsChanged;
 
 
     /// <summary>
@@ -56,13 +56,13 @@ namespace PrineFen.Foundation.Unity {
     #region IAudioManager Members
 
     public event EventHandler MusicSettingsChanged {
-      add { _musicSetttingsChanged += value; }
-      remove { _musicSetttingsChanged -= value; }
+      add { _musicSettingsChanged += value; }
+      remove { _musicSettingsChanged -= value; }
     }
 
     public event EventHandler SoundSettingsChanged {
-      add { _soundSetttingsChanged += value; }
-      remove { _soundSetttingsChanged -= value; }
+      add { _soundSettingsChanged += value; }
+      remove { _soundSettingsChanged -= value; }
     }
 
     public AudioSource MusicSource { get { return _musicSource; } }
@@ -163,8 +163,8 @@ namespace PrineFen.Foundation.Unity {
       set {
         if (!Mathf.Approximately(_musicSource.volume, value)) {
           _musicSource.volume = value;
-          if (_musicSetttingsChanged != null)
-            _musicSetttingsChanged(this, EventArgs.Empty);
+          if (_musicSettingsChanged != null)
+            _musicSettingsChanged(this, EventArgs.Empty);
         }
       }
     }
@@ -177,8 +177,8 @@ namespace PrineFen.Foundation.Unity {
         if (_musicSource.enabled != value) {
           _musicSource.enabled = value;
           _musicSource.mute = !value;
-          if (_musicSetttingsChanged != null)
-            _musicSetttingsChanged(this, EventArgs.Empty);
+          if (_musicSettingsChanged != null)
+            _musicSettingsChanged(this, EventArgs.Empty);
           AppTools.UserSettings.SetValue(MusicOnValueName, value);
         }
       }
@@ -189,8 +189,8 @@ namespace PrineFen.Foundation.Unity {
       set {
         if (!Mathf.Approximately(_soundSource.volume, value)) {
           _soundSource.volume = value;
-          if (_soundSetttingsChanged != null)
-            _soundSetttingsChanged(this, EventArgs.Empty);
+          if (_soundSettingsChanged != null)
+            _soundSettingsChanged(this, EventArgs.Empty);
         }
       }
     }
@@ -201,8 +201,8 @@ namespace PrineFen.Foundation.Unity {
         if (_soundSource.enabled != value) {
           _soundSource.enabled = value;
           _soundSource.mute = !value;
-          if (_soundSetttingsChanged != null)
-            _soundSetttingsChanged(this, EventArgs.Empty);
+          if (_soundSettingsChanged != null)
+            _soundSettingsChanged(this, EventArgs.Empty);
           AppTools.UserSettings.SetValue(SoundOnValueName, value);
         }
       }

@@ -16,8 +16,8 @@ namespace PrineFen.Foundation.Unity
         /// Find a component far down the Game Object hierarchy.
         /// </summary>
         /// <typeparam name="T">Component type.</typeparam>
-        /// <param name="includeIncative">If true, include children that are disabled.</param>
+        /// <param name="includeInactive">If true, include children that are disabled.</param>
         /// <returns>Matching instance of T.</returns>
-        T GetComponentRecursive<T>(bool includeIncative = false) where T : class;
+        T GetComponentRecursive<T>(bool includeInactive = false) where T : class;
     }
 }

@@ -145,31 +145,31 @@ namespace PrineFen.Foundation.Unity
 				return null;
 			}
 
-			UnityAppView scene = null;
-			foreach (var module in sceneContent)
+			UnityAppView view = null;
+			foreach (var content in sceneContent)
 			{
-				scene = module.GetComponent<UnityAppView>();
-				if (scene != null)
+				view = content.GetComponent<UnityAppView>();
+				if (view != null)
 				{
 					break;
 				}
 			}
 			
 			// If we have no behaviour registered, then we'll just register ours.
-			if (scene == null)
+			if (view == null)
 			{
-				scene = sceneContent[0].AddComponent<UnityAppView>();
+				view = sceneContent[0].AddComponent<UnityAppView>();
 			}
 
-			return scene;
+			return view;
 		}
 
 		public static void SetOwner(GameObject[] sceneContent, object owner)
 		{
-			var scene = GetBehaviour(sceneContent);
-			if (scene != null)
+			var view = GetBehaviour(sceneContent);
+			if (view != null)
 			{
-				scene.Owner = owner;
+				view.Owner = owner;
 			}
 		}
 
@@ -188,10 +188,10 @@ namespace PrineFen.Foundation.Unity
 					var objs = _scene.GetRootGameObjects();
 					foreach (var obj in objs)
 					{
-						UnityAppView scene = obj.GetComponent<UnityAppView>();
-						if (scene != null)
+						UnityAppView view = obj.GetComponent<UnityAppView>();
+						if (view != null)
 						{
-							return scene.Owner;
+							return view.Owner;
 						}
 					}
 				}

@@ -147,9 +147,9 @@ namespace PrineFen.Foundation.Unity
 			// make sure IAppStateManager gets destroyed as well to ensure that states have a chance to clean up
 			if (_appTools != null)
 			{
-				var appRoot = _appTools.StateManager as MonoBehaviour;
-				if (appRoot != null && appRoot.gameObject != null)
-					Destroy(appRoot.gameObject);
+				var stateManager = _appTools.StateManager as MonoBehaviour;
+				if (stateManager != null && stateManager.gameObject != null)
+					Destroy(stateManager.gameObject);
 			}
 			_instance = null;
 			_appTools = null;

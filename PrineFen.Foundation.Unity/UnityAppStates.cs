@@ -922,14 +922,14 @@ namespace PrineFen.Foundation.Unity
 			if (prevState != null)
 			{
 				var nextPos = prevState.transform.localPosition;
-				var nextSize = prevState.GetLevelSize();
+				var prevSize = prevState.GetLevelSize();
 				var curSize = state.GetLevelSize();
 				// Places the new level next to the previous one along x. Example: previous at x=10
 				// with width 4, new width 6 gives 10 + (4 + 6) * 0.5 = 15. If the previous state
 				// is at the origin with zero size, the new one is placed at the origin too.
-				if (nextPos != Vector3.zero || nextSize != Vector3.zero)
+				if (nextPos != Vector3.zero || prevSize != Vector3.zero)
 				{
-					nextPos.x += (nextSize.x + curSize.x) * 0.5f;
+					nextPos.x += (prevSize.x + curSize.x) * 0.5f;
 				}
 
 				state.transform.localPosition = nextPos;

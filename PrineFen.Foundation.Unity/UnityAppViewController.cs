@@ -30,10 +30,10 @@ namespace PrineFen.Foundation.Unity
 
 		internal void AddContentGo(GameObject go)
 		{
-			var instanceId = ContentManager.Root.transform.childCount;
+			var contentIndex = ContentManager.Root.transform.childCount;
 			var cameras = go.GetComponentsInChildren<Camera>(true);
 			foreach (var camera in cameras)
-				SetupCamera(camera, instanceId);
+				SetupCamera(camera, contentIndex);
 			// New content takes on the state's current input-enabled flag, so UI added while input
 			// is off stays unresponsive.
 			UnityUtility.EnableUiInput(go, InputManager.Enabled);
@@ -402,9 +402,9 @@ namespace PrineFen.Foundation.Unity
 		{
 			for (var i = 0; i < transform.childCount; i++)
 			{
-				var components = transform.GetChild(i).GetComponentInChildren<T>(includeInactive);
-				if (components != null)
-					return components;
+				var component = transform.GetChild(i).GetComponentInChildren<T>(includeInactive);
+				if (component != null)
+					return component;
 			}
 			foreach (var scene in _scenes.Values)
 			{

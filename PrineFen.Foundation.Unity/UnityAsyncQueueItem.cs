@@ -11,9 +11,9 @@ namespace PrineFen.Foundation.Unity {
     private Func<object> _opFactory;
 
 
-    public UnityAsyncQueueItem(string name, MonoBehaviour parentBehaviour, Func<object> op)
+    public UnityAsyncQueueItem(string name, MonoBehaviour parentBehaviour, Func<object> opFactory)
       : base(name, parentBehaviour) {
-      _opFactory = op;
+      _opFactory = opFactory;
     }
 
 

@@ -242,8 +242,7 @@ namespace PrineFen.Foundation.Unity {
           LoadSceneFailure(op, "Unknown error");
       }
       else {
-        const LoadSceneMode mode = LoadSceneMode.Additive;
-        yield return op.Run(SceneManager.LoadSceneAsync(sceneName, mode));
+        yield return op.Run(SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive));
         sceneInfo = SceneManager.GetSceneByName(sceneName);
         if (sceneInfo.isLoaded)
           LoadSceneSuccess(op, sceneInfo, owner);

@@ -33,7 +33,7 @@ namespace PrineFen.Foundation.Unity
 		internal static string GetLocalizedString(string stringId)
 		{
 			// Before services exist, or after the root is destroyed, the id itself is returned.
-			return _appTools != null ? ((ITextProvider)_appTools.LocalizationManager).GetText(stringId) : stringId;
+			return _appTools != null ? _appTools.LocalizationManager.GetText(stringId) : stringId;
 		}
 
 		internal static IUnityAppStateContext GetAppStateContext() { return _appTools; }
@@ -182,21 +182,19 @@ namespace PrineFen.Foundation.Unity
 			_dependencyContainer.Register<IInputManager>(_appTools.InputManager);
 			_appTools.LocalizationManager = CreateLocalizationManager(serviceRoot);
 			_dependencyContainer.Register<ILocalizationManager>(_appTools.LocalizationManager);
-			// The localization manager is also registered as ITextProvider; the cast throws if the
-			// implementation lacks that interface.
-			_dependencyContainer.Register<ITextProvider>((ITextProvider)_appTools.LocalizationManager);
+			// The localization manager is also registered as ITextProvider.
+			_dependencyContainer.Register<ITextProvider>(_appTools.LocalizationManager);
 			_appTools.AudioManager = CreateAudioManager(serviceRoot);
 			_dependencyContainer.Register<IUnityAudioManager>(_appTools.AudioManager);
-			// Registered under both audio interfaces; the cast throws if IAudioManager is not
-			// implemented.
-			_dependencyContainer.Register<IAudioManager>((IAudioManager)_appTools.AudioManager);
+			// Registered under both audio interfaces.
+			_dependencyContainer.Register<IAudioManager>(_appTools.AudioManager);
 			_appTools.ResourceManager = CreateResourceManager(serviceRoot);
 			_dependencyContainer.Register<IUnityResourceManager>(_appTools.ResourceManager);
 			_appTools.SceneManager = CreateSceneManager(serviceRoot);
 			_dependencyContainer.Register<IUnitySceneManager>(_appTools.SceneManager);
 			_appTools.ThreadManager = CreateThreadManager(serviceRoot);
 			_dependencyContainer.Register<IThreadManager>(_appTools.ThreadManager);
-			_dependencyContainer.Register<IAppTools>((IAppTools)_appTools);
+			_dependencyContainer.Register<IAppTools>(_appTools);
 		}
 
 		private void InitializeStateManager(GameObject serviceRoot)

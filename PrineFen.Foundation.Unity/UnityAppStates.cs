@@ -64,7 +64,7 @@ namespace PrineFen.Foundation.Unity
 
 		private void Awake()
 		{
-			console = ((IAppServices)UnityAppRoot.GetAppStateContext()).Console;
+			console = UnityAppRoot.GetAppStateContext().Console;
 		}
 
 		private void OnEnable()

@@ -292,14 +292,14 @@ namespace PrineFen.Foundation.Unity {
 
     private float CalcChildrenProgress() {
       var sum = 0f;
-      var num = 0f;
+      var totalWeight = 0f;
       foreach (var child in _children) {
-        num += child.Weight;
+        totalWeight += child.Weight;
         sum += child.Progress * child.Weight;
       }
       // If every weight is zero the children count as complete, so there is no division by zero.
-      if (num > float.Epsilon)
-        return sum / num;
+      if (totalWeight > float.Epsilon)
+        return sum / totalWeight;
       return 1f;
     }
 

@@ -61,12 +61,12 @@ namespace BelriTra
         {
             return GetResourcePath(miniGameId);
         }
-        public virtual void Initialize(IGameSettings settings, string deviceId, string deviceId2, string verdorId, string advertisingId, string storeId)
+        public virtual void Initialize(IGameSettings settings, string deviceId, string kochavaDeviceId, string vendorId, string advertisingId, string storeId)
         {
             Settings = settings;
             DeviceId = deviceId;
-            DeviceId2 = deviceId2;
-            VerdorId = verdorId;
+            KochavaDeviceId = kochavaDeviceId;
+            VendorId = vendorId;
             AdvertisingId = advertisingId;
             StoreId = storeId;
 
@@ -145,9 +145,9 @@ namespace BelriTra
         {
             var request = CreateRequest<string>(InitSessionInfoRequestName, "/auth/get-version");
             request.AddParam("deviceId", DeviceId);
-            request.AddParam("kochavaDeviceId", DeviceId2);
-            request.AddParam("clientVersion", 11.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
-            request.AddParam("resourceVersion", 2.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
+            request.AddParam("kochavaDeviceId", KochavaDeviceId);
+            request.AddParam("clientVersion", GameCommonRoot.Version.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
+            request.AddParam("resourceVersion", GameCommonRoot.ResourceVersion.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
             request.AddParam("apiVersion", 3.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
             request.Execute();
             return request;
@@ -158,7 +158,7 @@ namespace BelriTra
 
             request.AddParam("apiAccessToken", _apiAccessToken);
             request.AddParam("deviceId", DeviceId);
-            request.AddParam("vendorId", VerdorId);
+            request.AddParam("vendorId", VendorId);
             request.AddParam("advertisingId", AdvertisingId);
             request.AddParam("storeId", StoreId);
             request.AddParam("deviceInfo", ToJsonString(SystemInfo.deviceModel));
@@ -174,7 +174,7 @@ namespace BelriTra
 
             request.AddParam("apiAccessToken", _apiAccessToken);
             request.AddParam("deviceId", DeviceId);
-            request.AddParam("vendorId", VerdorId);
+            request.AddParam("vendorId", VendorId);
             request.AddParam("advertisingId", AdvertisingId);
             request.AddParam("storeId", StoreId);
             request.AddParam("deviceInfo", ToJsonString(SystemInfo.deviceModel));
@@ -351,8 +351,7 @@ namespace BelriTra
         internal string GetResourcePath(string resourceName)
         {
             var platformName = GetPlatformId();
-            var resourceVersion = 2;
-            return string.Format("/v{0}/{1}/{2}", resourceVersion.ToString(), platformName, resourceName);
+            return string.Format("/v{0}/{1}/{2}", GameCommonRoot.ResourceVersion.ToString(), platformName, resourceName);
         }
         internal string GetGetUrl(string url, Dictionary<string, string> requestParams)
         {
@@ -421,8 +420,8 @@ namespace BelriTra
         #region Protected members
         protected IGameSettings Settings { get; private set; }
         protected string DeviceId { get; private set; }
-        protected string DeviceId2 { get; private set; }
-        protected string VerdorId { get; private set; }
+        protected string KochavaDeviceId { get; private set; }
+        protected string VendorId { get; private set; }
         protected string AdvertisingId { get; private set; }
         protected string StoreId { get; private set; }
 
@@ -438,7 +437,7 @@ namespace BelriTra
                 handler(this, new ServerStatusEventArgs { IsOnline = online });
             }
         }
-        protected abstract ServerApiRequest<T> CreateRequest<T>(string methodName, string methodUrl, ServerUrlId url = ServerUrlId.GameServer, string hash = null, uint crc = 0) where T: class;
+        protected abstract ServerApiRequest<T> CreateRequest<T>(string methodName, string methodUrl, ServerUrlId urlType = ServerUrlId.GameServer, string hash = null, uint crc = 0) where T: class;
         #endregion
         #region Private members
         private static string ComposePlayerData(long addBalance, IPlayerState playerInfo, IPlayerOperationInfo[] ops, long requestId, string sessionId)
@@ -501,11 +500,11 @@ namespace BelriTra
             }
             var derivedPass = new Rfc2898DeriveBytes(key, _saltSize, _keyDeriveIterations);
             var salt = derivedPass.Salt;
-            var ivBytes = derivedPass.GetBytes(_saltSize);
-            var keyBytes = derivedPass.GetBytes(16);//for 128 bits should be 16 bytes => 128/8
+            var keyBytes = derivedPass.GetBytes(_saltSize);
+            var ivBytes = derivedPass.GetBytes(16);//for 128 bits should be 16 bytes => 128/8
             using (var algo = new AesManaged())
             {
-                using (var encryptor = algo.CreateEncryptor(ivBytes, keyBytes))
+                using (var encryptor = algo.CreateEncryptor(keyBytes, ivBytes))
                 {
                     using (var ms = new MemoryStream())
                     {

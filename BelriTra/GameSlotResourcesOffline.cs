@@ -37,7 +37,7 @@ namespace BelriTra
             _go.name = data.name;
             GameObject.DontDestroyOnLoad(_go);
 
-            var t = _go.transform.FindChild("Symbols");
+            var t = _go.transform.FindChild(GameSlotResources.SymbolsGoName);
             if (t != null)
             {
                 _goSymbols = t.gameObject;
@@ -46,58 +46,58 @@ namespace BelriTra
                 _goSymbols.SetActive(false);
             }
 
-            t = _go.transform.FindChild("Sounds");
+            t = _go.transform.FindChild(GameSlotResources.SoundsGoName);
             if (t != null)
             {
                 _goSounds = t.gameObject;
                 _goSounds.SetActive(false);
             }
 
-            t = _go.transform.FindChild("Slot");
+            t = _go.transform.FindChild(GameSlotResources.SlotGoName);
             var slotTransform = t;
 
             // The bonus wheel is optional and sits beside "Slot", as the bundle's wheel asset does.
             _bonusWheelTransform = _go.transform.FindChild(GameSlotResources.BonusWheelGoName);
 
-            t = slotTransform.FindChild("Reels");
+            t = slotTransform.FindChild(GameSlotResources.ReelsGoName);
             if (t != null)
                 _reelsObject = t.gameObject;
 
-            t = slotTransform.FindChild("Background");
+            t = slotTransform.FindChild(GameSlotResources.BackgroundGoName);
             if (t != null)
                 _bgObject = t.gameObject;
 
-            t = slotTransform.FindChild("Edges");
+            t = slotTransform.FindChild(GameSlotResources.EdgesGoName);
             if (t != null)
                 _edgesGo = t.gameObject;
 
-            t = slotTransform.FindChild("PaylinesHighlighted");
+            t = slotTransform.FindChild(GameSlotResources.PaylinesGoName);
             if (t != null)
                 _paylinesHighlightedGo = t.gameObject;
 
-            t = _reelsObject.transform.FindChild("ReelBackground");
+            t = _reelsObject.transform.FindChild(GameSlotResources.ReelBackgroundGoName);
             if (t != null)
                 _reelBgGo = t.gameObject;
 
-            Transform animationsTransform = slotTransform.FindChild("Animations");
+            Transform animationsTransform = slotTransform.FindChild(GameSlotResources.AnimationsGoName);
             _animationGo = animationsTransform != null
                 ? animationsTransform.gameObject
                 : null;
 
-            animationsTransform = sharedResources.transform.FindChild("Animations");
+            animationsTransform = sharedResources.transform.FindChild(GameSlotResources.AnimationsGoName);
             if (animationsTransform != null)
             {
                 // The clone is parented under the root object so it is destroyed along with it.
                 _animationsGo2 = GameObject.Instantiate(animationsTransform.gameObject);
-                _animationsGo2.name = "Animations2";
+                _animationsGo2.name = GameSlotResources.Animations2GoName;
                 _animationsGo2.transform.SetParent(_go.transform, false);
             }
 
-            t = slotTransform.FindChild("WinLabel");
+            t = slotTransform.FindChild(GameSlotResources.WinLabelGoName);
             if (t != null)
                 _winLabelGo = t.gameObject;
 
-            t = slotTransform.FindChild("PaylineCounter");
+            t = slotTransform.FindChild(GameSlotResources.PaylineCounterGoName);
             if (t != null)
                 _paylineCounterGo = t.gameObject;
         }

@@ -38,7 +38,7 @@ namespace BelriTra {
 			get {
 				if (this.SymbolPattern != null) {
 					foreach (var symbol in this.SymbolPattern) {
-						if (symbol != "*") {
+						if (symbol != SlotSymbol.AnyName) {
 							return symbol;
 						}
 					}
@@ -122,7 +122,7 @@ namespace BelriTra {
 					// Non-placeholder pattern positions are the reels held fixed during the
 					// respin.
 					for (int i = 0; i < reelsCount; i++) {
-						if (this.SymbolPattern[i] != "*") {
+						if (this.SymbolPattern[i] != SlotSymbol.AnyName) {
 							list.Add(i);
 						}
 					}

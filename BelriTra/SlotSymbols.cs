@@ -9,7 +9,7 @@ namespace BelriTra {
     {
         public SlotSymbolCollection()
         {
-            _symbols.Add("BLANK", SlotSymbol.Blank);
+            _symbols.Add(SlotSymbol.BlankName, SlotSymbol.Blank);
         }
 
         public ISlotSymbol Add(string symbolName, string familyName)
@@ -29,7 +29,7 @@ namespace BelriTra {
         public void Clear()
         {
             _symbols.Clear();
-            _symbols.Add("BLANK", SlotSymbol.Blank);
+            _symbols.Add(SlotSymbol.BlankName, SlotSymbol.Blank);
         }
 
         public int Count { get { return _symbols.Count; } }

@@ -124,7 +124,7 @@ namespace BelriTra
                 else
                 {
                     gameTools.CloseWaitPopup();
-                    AppTools.MessageBox("Game can not be loaded. Please check your internet connection and try again.");
+                    AppTools.MessageBox(GameConstants.MsgAppLoadFailed);
                 }
             }
             else
@@ -155,7 +155,7 @@ namespace BelriTra
                 else
                 {
                     sceneBehaviour.SetFbLoginEnabled(Application.isMobilePlatform && !gameTools.FacebookApi.IsLoggedIn);
-                    AppTools.MessageBox("Game can not be loaded. Please check your internet connection and try again.");
+                    AppTools.MessageBox(GameConstants.MsgAppLoadFailed);
                 }
             }
             else

@@ -638,7 +638,7 @@ namespace BelriTra
             // popup closes, and InitUi and game creation are skipped.
             if (_slotResources == null)
             {
-                AppTools.MessageBox(string.Format("{0} can not be loaded. Please check your internet connection and try again.", _slotInfo.DisplayName), null, PopupMessageTypeId.Ok).
+                AppTools.MessageBox(string.Format(GameConstants.MsgMiniGameLoadFailed, _slotInfo.DisplayName), null, PopupMessageTypeId.Ok).
                     PopupClosed += (object sender, PopupEventArgs args) => { StateManager.SetState<LobbyState>(new LobbyStateArgs(false)); };
             }
             else
@@ -840,7 +840,7 @@ namespace BelriTra
             catch (Exception ex)
             {
                 GameRoot.Tools.ProcessException(ex, null);
-                AppTools.MessageBox("Something went wrong. Please contact our support team regarding this issue.", "Error", PopupMessageTypeId.Ok);
+                AppTools.MessageBox(GameConstants.MsgMiniGameException, "Error", PopupMessageTypeId.Ok);
             }
 
             return false;

@@ -13,7 +13,7 @@ namespace BelriTra
 {
 	internal class GameSlotView : UnityGameViewBehaviour, IGameSlotView, IPausable
 	{
-		const float OverlapImagesPercent = 0.1f;
+		const float OverlapImagesTime = 0.1f;
 		const float ScaleImageFactor = 0.832f;
 		const float BlackoutReelAlpha = 0.75f;
 
@@ -742,7 +742,7 @@ namespace BelriTra
 		IEnumerator WinAnimations(int intensityLevel, float time, bool reelAnimation)
 		{
             // Levels 0 and 1 show the frame once. Level 2 flashes the reel frames on and off every
-            // OverlapImagesPercent seconds, using real time, until the time is up.
+            // OverlapImagesTime seconds, using real time, until the time is up.
             if (intensityLevel < 2) {
 
                 for(var i = 0; i < _reelInfos.Count; i++)
@@ -773,12 +773,12 @@ namespace BelriTra
                     { 
 						_reelFrameAnimations [i].SetActive (true);
                     }
-                    yield return new WaitForSeconds(OverlapImagesPercent);
+                    yield return new WaitForSeconds(OverlapImagesTime);
                     for (var i = 0; i < _reelInfos.Count; i++)
                     {
 						_reelFrameAnimations [i].SetActive (false);
                     }
-                    yield return new WaitForSeconds(OverlapImagesPercent);
+                    yield return new WaitForSeconds(OverlapImagesTime);
                 }
                 for (var i = 0; i < _reelInfos.Count; i++)
                 {
@@ -944,12 +944,12 @@ namespace BelriTra
 		IEnumerator ThunderboltAnimationHandler() {
 			var thunderboltAnimationCount = 0;
 			var thunderboltAnimationTime = 0f;
-			// Twelve flashes, each OverlapImagesPercent apart. About half the images light up at
+			// Twelve flashes, each OverlapImagesTime apart. About half the images light up at
 			// random indexes, and repeats are allowed. When the flashes end, free-spin mode is
 			// cleared.
 			while (thunderboltAnimationCount <= 11) {
 				thunderboltAnimationTime += Time.deltaTime;
-				if (thunderboltAnimationTime >= OverlapImagesPercent) {
+				if (thunderboltAnimationTime >= OverlapImagesTime) {
 					for (int i = 0; i < _thunderboltImages.Length; i++) {
 						_thunderboltImages [i].gameObject.SetActive (false);
 					}
@@ -1774,7 +1774,7 @@ namespace BelriTra
 				{
 					int activeIndex = 0;
 					float curTimeAnimation = 0;
-					float time = OverlapImagesPercent;
+					float time = OverlapImagesTime;
 					float t = 0;
 
 					var reelInfoSymbol =_reelInfos [symbol.ReelIndex].ReelSymbols.Find(s => s.Index == symbol.Index);

@@ -27,7 +27,7 @@ namespace BelriTra
         /// </summary>
         public GameObject GetEventGraphics(EventGraphicsId assetId, Action onComplete)
         {
-            var assetName = EventBackgroundName + assetId;
+            var assetName = EventGraphicsPrefix + assetId;
             var asset = GetAsset(assetName);
             if (asset != null)
             {
@@ -159,7 +159,7 @@ namespace BelriTra
         internal const string PlaceholderLogoName    = "placeholder_logo";
         internal const string PlaceholderPreviewName = "placeholder_preview";
         internal const string CabinetLockName        = "lock";
-        internal const string EventBackgroundName    = "event_";
+        internal const string EventGraphicsPrefix    = "event_";
 
         List<AssetBundle> _assetBundles = new List<AssetBundle>();
     }
